@@ -1,0 +1,48 @@
+using UnityEngine;
+using System.Collections;
+
+public class CancelStatsButton : MonoBehaviour {
+	Vector3 origScale;
+	bool beingTapped;
+
+	void OnTap () {
+
+		if (beingTapped)
+			return;
+		beingTapped = true;
+
+		origScale = gameObject.transform.localScale;
+		LeanTween.scale(gameObject, origScale*1.1f, 0.25f);
+
+		StartCoroutine(WaitForSelection());
+	}
+
+	IEnumerator WaitForSelection () {
+		// The action runs only on release, after the finger-lift phase is seen, not on the initial
+		// tap.
+		Touch touchinfo = Input.GetTouch(0);
+		while (touchinfo.phase != TouchPhase.Ended) {
+			touchinfo = Input.GetTouch(0);
+			yield return null;
+		}
+
+		LeanTween.cancel(gameObject);
+		gameObject.transform.localScale = origScale;
+
+		(FindObjectOfType(typeof(SoundManager)) as SoundManager).PlayEffect(1);
+
+		CustomPerformance cP = FindObjectOfType(typeof(CustomPerformance)) as CustomPerformance;
+		CustomFreeplay cF = FindObjectOfType(typeof(CustomFreeplay)) as CustomFreeplay;
+
+		// The stats page is removed first. The 0.2 s wait lets it clear before the custom play
+		// page is shown again.
+		cP.RemoveCustomPerformance();
+
+		// Keep this delay matched with the one in StatsButton, so switching pages in either
+		// direction takes the same time.
+		yield return new WaitForSeconds(0.2f);
+		cF.DisplayCustomPlayPage();
+
+		beingTapped = false;
+	}
+}
