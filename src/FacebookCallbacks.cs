@@ -321,7 +321,7 @@ public class FacebookCallbacks : MonoBehaviour {
             // Cancelled invites are logged as Result 0 and successful ones as Result 1. Errors
             // send no analytics event.
             eventValues.Add("Result", 0);
-            Analytics.Analytics.CustomEvent("Invite Friend", eventValues);
+            UnityEngine.Analytics.Analytics.CustomEvent("Invite Friend", eventValues);
 
 			Debug.Log ("Invite cancelled");
 		} else if (!string.IsNullOrEmpty (response.Error)) {
@@ -329,7 +329,7 @@ public class FacebookCallbacks : MonoBehaviour {
 		} else {
             Dictionary<string, object> eventValues = new Dictionary<string, object>();
             eventValues.Add("Result", 1);
-            Analytics.Analytics.CustomEvent("Invite Friend", eventValues);
+            UnityEngine.Analytics.Analytics.CustomEvent("Invite Friend", eventValues);
 
 			Debug.Log ("Invite made");
 		}

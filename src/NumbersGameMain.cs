@@ -6,6 +6,7 @@ using System.Collections.Generic;
 
 public class NumbersGameMain : MonoBehaviour
 {
+	public enum gameMode { CHALLENGE = 200000, CHALLENGE_TEST = 100000 }	// currentLevel codes: prize challenge, and training (LevelDisplayer gives it the training board)
 	public const int Main = 0;
 	public const int Wall = 1;
 	public const int FriendsPage = 2;

@@ -37,6 +37,8 @@ public class SoundManager : MonoBehaviour {
 	public const int Snipe = 32;
 	public const int CoinReward = 33;
 	private const int NumSoundEffects = 34;
+	public enum SoundEffects { Tap = ButtonPress }
+	public enum SoundFx { BoosterPress = OperatorSelect, ShuffleOp = Shuffle, GenPowerUp = Snipe, PowerOpSpin = CascadeHit, NukeClear = Nuke, Pop = GridPop }
 
 	public const int TitleTrack = 0;
 	public const int GeniusLevel = 1;
