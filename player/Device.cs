@@ -42,15 +42,15 @@ public static class Device {
 			break;
 		}
 		case "drag": {
-			// two object paths; a path holds no spaces unless quoted, so split at the last " " that
-			// leaves two findable objects
+			// two object paths, which may hold spaces themselves ("Main Camera"): split at the first
+			// space that leaves two objects there
 			GameObject a = null, b = null;
 			for (int i = args.IndexOf(' '); i >= 0 && (a == null || b == null); i = args.IndexOf(' ', i + 1)) {
 				a = Find(args.Substring(0, i).Trim());
 				b = Find(args.Substring(i + 1).Trim());
 			}
 			if (a == null || b == null) {
-				error.WriteLine("player: drag needs two objects on screen: " + args);
+				error.WriteLine("player: drag needs two objects: " + args);
 				break;
 			}
 			Drag(ScreenPoint(a), ScreenPoint(b));
