@@ -82,6 +82,12 @@ public static class Scene {
 		// choiceMade 3, which MapScreen answers with the options page (NumbersGameMain.cs:893-896).
 		("StatusBar", new[] { typeof(InfoBar) }),
 		("StatusBar/Options", new[] { typeof(OptionsButton) }),
+		// Under it the training banner (Training.cs:209-236), whose train button sets choiceMade 7
+		// (the calendar, NumbersGameMain MapScreen), and the custom play sign that moves with it
+		// (customPlayPos, WallManager.cs:97-98,1460), which sets 5 (the custom freeplay page).
+		("StatusBar/TrainingBanner", new Type[0]),
+		("StatusBar/TrainingBanner/ButtonTrain", new[] { typeof(LetsTrainButton) }),
+		("StatusBar/CustomPlay", new[] { typeof(CustomPlayButton) }),
 
 		// The options page's three panels, found by name in OptionsPage.Start (OptionsPage.cs:49-51).
 		// OptionsConnect/Sounds/Music get the labels and textures that ToggleFacebook/ToggleSounds/
@@ -228,7 +234,9 @@ public static class Scene {
 
 		// Store (StoreManager.cs:82-131): each item's ButtonWide buys (:590,621), its Info button
 		// (guess: StoreInfoButton; the Info child is shown and hidden at :580-602); the coin box's
-		// tiers buy (:130) and any other choice closes it (:701-708).
+		// tiers buy (:130) and any other choice closes it (:701-708). The coin box only opens in a
+		// running level (PowerOpManager.cs:913, the purchase box's Stash), where choiceMade 2 opens
+		// the redo offer instead (LevelPlayer.cs:409), so its close sets 1 as a bought pack does (StoreManager.cs:754).
 		("STORE/ShopItem", "ButtonWide", new[] { typeof(BuyItem) }),
 		("STORE/ShopItem", "Info", new[] { typeof(StoreInfoButton) }),
 		("STORE/CoinBox", "CoinTier0/ButtonWide", new[] { typeof(BuyItem) }),
@@ -237,7 +245,7 @@ public static class Scene {
 		("STORE/CoinBox", "CoinTier3/ButtonWide", new[] { typeof(BuyItem) }),
 		("STORE/CoinBox", "CoinTier4/ButtonWide", new[] { typeof(BuyItem) }),
 		("STORE/CoinBox", "CoinTier5/ButtonWide", new[] { typeof(BuyItem) }),
-		("STORE/CoinBox", "ButtonClose", new[] { typeof(ChooseNo) }),
+		("STORE/CoinBox", "ButtonClose", new[] { typeof(ChooseYes) }),
 
 		// Wall (WallManager.cs:318-566): level and genius tiles, the section's sneak peak button;
 		// tabs (TabManager.cs:73-77).
@@ -259,9 +267,12 @@ public static class Scene {
 		("FRIENDS/Friend", "Frame", new[] { typeof(FriendPicController) }),
 		("FRIENDS/Connect", "", new[] { typeof(FBConnect) }),
 		("FRIENDS/FriendInvite", "", new[] { typeof(FriendInvite) }),
+		// The friends page's rows: no script, only the row shape below (FriendsPage.cs:68-73, 192).
+		("FRIENDS/FriendEntry", "", new Type[0]),
 
-		// Custom free play page (CustomFreeplay.cs:118-161, 286-305); only CancelStatsButton reaches
-		// it (DisplayCustomPlayPage). Stats and close buttons are not named in the code.
+		// Custom free play page (CustomFreeplay.cs:118-161, 286-305), shown from the custom play sign
+		// (NumbersGameMain ShowCustomFreeplay: close 6, new/buy 7, replay 8). Stats and close buttons
+		// are not named in the code.
 		("CUSTOM/CustomFreePlay", "TickBoxEasy", new[] { typeof(DifficultyButton) }),
 		("CUSTOM/CustomFreePlay", "TickBoxMedium", new[] { typeof(DifficultyButton) }),
 		("CUSTOM/CustomFreePlay", "TickBoxHard", new[] { typeof(DifficultyButton) }),
@@ -290,23 +301,26 @@ public static class Scene {
 		("CUSTOM/CustomPerformance", "Recent", new[] { typeof(Tab2Select) }),
 		("CUSTOM/CustomPerformance", "ButtonClose", new[] { typeof(CancelStatsButton) }),
 
-		// Training (Training.cs:183,200): never shown by the current code (initTraining has no
-		// caller). The slider knob sits on its bar (SliderControl.cs:41-45); the buttons are guesses.
+		// Training (Training.cs:183,200), shown from the banner (NumbersGameMain ShowTraining and
+		// ShowTrainingDifficulty): the calendar's session button asks for a session (5), the
+		// difficulty box's starts it (7), either close goes back (6). The slider knob sits on its
+		// bar (SliderControl.cs:41-45).
 		("TRAINING/TrainingDifficulty", "Bar/Knob", new[] { typeof(SliderControl) }),
 		("TRAINING/TrainingDifficulty", "ButtonPlay", new[] { typeof(LetsTrainButton) }),
-		("TRAINING/TrainingCalendar", "Bottom/ButtonPlay", new[] { typeof(LetsTrainButton) }),
+		("TRAINING/TrainingDifficulty", "ButtonClose", new[] { typeof(TrainingExitButton) }),
+		("TRAINING/TrainingCalendar", "Bottom/ButtonPlay", new[] { typeof(TrainNowButton) }),
 		("TRAINING/TrainingCalendar", "ButtonClose", new[] { typeof(TrainingExitButton) }),
 
 		// The other prefab paths carry no game script: texts, logos, intro pictures, ScreenWipe,
 		// HighlightSquareA, ValueTextMesh, the score board, friend bar and entries, labels and
 		// BOXES/MessageBox (Messenger.cs:148 adds its buttons' script itself).
 		// Not placed anywhere, as nothing in the code reaches them: HelpButton, WatchVideo,
-		// TrainNowButton, MoveControl, ScrollController, GradeListManager, TEST, TestObjCount,
+		// MoveControl, ScrollController, GradeListManager, TEST, TestObjCount,
 		// ExampleBehaviourScript, iTweenInit.
 	};
 
 	// ---- local positions (and sizes) where two tap targets would otherwise lie on top of each
-	// other: (scene object path or prefab path + "/" + child, local position, local scale) ----
+	// other: (scene object path, prefab path or prefab path + "/" + child, local position, local scale) ----
 	// A box's children are placed in the box's own units: the code scales the box root
 	// (e.g. OptionsPage.cs:56-58) and centres some boxes on their Middle child (OptionsPage.cs:66,
 	// PauseMenu.cs:525, ChallengeManager.cs:122).
@@ -331,6 +345,10 @@ public static class Scene {
 		("TutorialBox/OptionsTutorial8", new Vector3(0f, -2f, 0), new Vector3(1.3f, 0.8f, 1)),
 		("TutorialBox/OptionsTutorial9", new Vector3(1.4f, -2f, 0), new Vector3(1.3f, 0.8f, 1)),
 		("TutorialBox/TutorialsBack", new Vector3(0, -3.5f, 0), new Vector3(3.5f, 0.8f, 1)),
+		// wall section: the sneak peak sign sits in the header gap above the section's top row, not
+		// over its middle row of level tiles (the section's own place, WallManager.cs:424-431): 1.875
+		// tile heights up, in units of the section's width (tile height = width / 6 * 1.75, :294-296)
+		("WALL/WallSection/SneakPeak", new Vector3(0, 0.55f, 0), new Vector3(0.4f, 0.1f, 1)),
 
 		// two-button boxes: yes on one side, no on the other
 		("OPERATORS/OfferRedo/ButtonYes", new Vector3(0.25f, -0.3f, 0), new Vector3(0.4f, 0.25f, 1)),
@@ -372,7 +390,9 @@ public static class Scene {
 		("POWER OPS/ToolPurchase/Buy7", new Vector3(0, -0.2f, 0), new Vector3(0.5f, 0.1f, 1)),
 		("POWER OPS/ToolPurchase/ButtonClose", new Vector3(0.25f, -0.38f, 0), new Vector3(0.3f, 0.08f, 1)),
 		("POWER OPS/ToolPurchase/Stash", new Vector3(-0.25f, -0.38f, 0), new Vector3(0.3f, 0.08f, 1)),
-		// store item: buy button and info
+		// store item: a strip across the page, which StoreManager scales to the page width and
+		// stacks by its height (StoreManager.cs:83, 502-533); buy button and info on it
+		("STORE/ShopItem", Vector3.zero, new Vector3(1f, 0.2f, 1)),
 		("STORE/ShopItem/ButtonWide", new Vector3(0.25f, -0.2f, 0), new Vector3(0.4f, 0.25f, 1)),
 		("STORE/ShopItem/Info", new Vector3(-0.35f, 0.3f, 0), new Vector3(0.15f, 0.15f, 1)),
 		// coin box: six tiers in a column, close below
@@ -423,10 +443,18 @@ public static class Scene {
 		("CUSTOM/CustomPerformance/Lifetime", new Vector3(-0.2f, 0.4f, 0), new Vector3(0.3f, 0.08f, 1)),
 		("CUSTOM/CustomPerformance/Recent", new Vector3(0.2f, 0.4f, 0), new Vector3(0.3f, 0.08f, 1)),
 		("CUSTOM/CustomPerformance/ButtonClose", new Vector3(0, -0.42f, 0), new Vector3(0.3f, 0.06f, 1)),
-		// training (unreachable): the slider above its button, the calendar's close in the corner
+		// friends page row: a strip across the page, which FriendsPage scales to the page width and
+		// stacks by its height (FriendsPage.cs:69-73, 192-226)
+		("FRIENDS/FriendEntry", Vector3.zero, new Vector3(1f, 0.18f, 1)),
+		// training: the banner a bar's height under the status bar with its button on the right, the
+		// custom play sign beside it; the slider above its button, the closes in the corner
+		("StatusBar/TrainingBanner", new Vector3(-0.15f, -1f, 0), new Vector3(0.7f, 1f, 1)),
+		("StatusBar/TrainingBanner/ButtonTrain", new Vector3(0.3f, 0, 0), new Vector3(0.3f, 0.6f, 1)),
+		("StatusBar/CustomPlay", new Vector3(0.35f, -1f, 0), new Vector3(0.25f, 0.6f, 1)),
 		("TRAINING/TrainingDifficulty/Bar", new Vector3(0, 0.1f, 0), new Vector3(0.8f, 0.05f, 1)),
 		("TRAINING/TrainingDifficulty/Bar/Knob", Vector3.zero, new Vector3(0.1f, 2f, 1)),
 		("TRAINING/TrainingDifficulty/ButtonPlay", new Vector3(0, -0.3f, 0), new Vector3(0.4f, 0.1f, 1)),
+		("TRAINING/TrainingDifficulty/ButtonClose", new Vector3(0.42f, 0.42f, 0), new Vector3(0.1f, 0.1f, 1)),
 		("TRAINING/TrainingCalendar/Bottom/ButtonPlay", new Vector3(0, -0.4f, 0), new Vector3(0.4f, 0.1f, 1)),
 		("TRAINING/TrainingCalendar/ButtonClose", new Vector3(0.42f, 0.42f, 0), new Vector3(0.1f, 0.1f, 1)),
 	};
@@ -503,6 +531,7 @@ public static class Scene {
 			if (row.prefab != prefab) continue;
 			AddComponents(row.child == "" ? root : root.transform.Find(row.child).gameObject, row.components);
 		}
+		Place(root.transform, prefab);
 		foreach (var row in Layout)
 			if (row.path.StartsWith(prefab + "/")) Place(root.transform.Find(row.path.Substring(prefab.Length + 1)), row.path);
 		foreach (string path in StartInactive)

@@ -929,8 +929,8 @@ public class ChallengeManager : MonoBehaviour {
 			// Create next due times if not set (on install or reset of prefs
 			for (int i = 0; i <= 2; i++) {
 				// MaxValue marks a due time that was never set, as on first install or after prefs
-				// are cleared.
-				if (dueTime[i] == DateTime.MaxValue) {
+				// are cleared. Saved as text it comes back without its fraction of a second.
+				if (dueTime[i] >= DateTime.MaxValue.AddSeconds(-1)) {
  					SetDueTime(i);
 				}
 			}

@@ -72,6 +72,8 @@ public class CustomFreeplay : MonoBehaviour
 		customFreeplayIcon = (Texture2D)Resources.Load ("CUSTOM/CustomFreeplay", typeof(Texture2D));
 
 		challengeNum = new int[3, 2];
+		// Read here, not in Start: CustomPerformance reads it in its Awake
+		isBought = PlayerPrefsX.GetBool ("customIsBought", false);
 	}
 
 	// Use this for initialization
@@ -164,7 +166,6 @@ public class CustomFreeplay : MonoBehaviour
 		availableAtLevel = 26;
 
 		isAvailable = PlayerPrefsX.GetBool ("customIsAvailable", false);
-		isBought = PlayerPrefsX.GetBool ("customIsBought", false);
 		seenCustom = PlayerPrefsX.GetBool ("customSeenCustom", false);
 
 		LoadCustomLevel ();
@@ -189,7 +190,7 @@ public class CustomFreeplay : MonoBehaviour
 						}
 
 						//restore arrays etc.
-						int[] levelMapArray = PlayerPrefsX.GetIntArray ("customMap", levelWidth * levelHeight, 5);
+						int[] levelMapArray = PlayerPrefsX.GetIntArray ("customMap", 5, levelWidth * levelHeight);
 						if (levelMapArray [0] == 5) {
 								challengeTypeChosen = -1;
 								return;

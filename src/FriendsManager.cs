@@ -110,7 +110,7 @@ public class FriendsManager : MonoBehaviour {
 
 		friendLevelReached[0] = pS.levelReached;
 		if(pS.levelReached > 150) {
-			for(int i=0; i<150; i++) {
+			for(int i=0; i<151; i++) {
 				friendScores[0,i] = pS.scoresPerLevel[i];
 			}
 		} else {
@@ -258,7 +258,7 @@ public class FriendsManager : MonoBehaviour {
 
 		friendLevelReached[0] = pS.levelReached;
 		if(pS.levelReached > 150) {
-			for(int i=0; i<150; i++) {
+			for(int i=0; i<151; i++) {
 				friendScores[0,i] = pS.scoresPerLevel[i];
 			}
 		} else {
@@ -266,7 +266,7 @@ public class FriendsManager : MonoBehaviour {
 				friendScores[0,i] = pS.scoresPerLevel[i];
 		}
 		}
-		for(int i=0; i<30; i++) {
+		for(int i=0; i<31; i++) {
 			friendExamScores[0,i] = pS.scoresPerExam[i];
 		}	
 

@@ -182,6 +182,9 @@ public class LevelManager : MonoBehaviour {
 			for (int y = 0; y < levelHeight; y++){
 				levelTarget[x, y, 0] = levelTarget[x, y, 1] = levelTarget[x, y, 2] = -1;
 				if (levelMap[x, y] < (int)level.CAPTURE){
+					// Not in play: it holds -1 like a gap, and LevelPlayer.Cascade captures any
+					// square whose value is one of its targets, so its targets are -2
+					levelTarget[x, y, 0] = levelTarget[x, y, 1] = levelTarget[x, y, 2] = -2;
 					continue;
 				}
 				if (bigNumbers){

@@ -2057,7 +2057,7 @@ Debug.Log("C");
 			return false;
 		}
 Debug.Log("D");
-		doneNum = PlayerPrefsX.GetIntArray("doneNum", 3, -1);
+		doneNum = PlayerPrefsX.GetIntArray("doneNum", -1, 3);
 		if (doneNum[0] == -1){
 			return false;
 		}

@@ -37,6 +37,8 @@ public class NumbersGameMain : MonoBehaviour
 	private Diploma dP;
 	private CustomFreeplay cF;
 	private CustomPerformance cP;
+	private Training tR;
+	private bool playingTraining;		// what a currentLevel of 100000 is: a training session, else a custom level
 	private Purchaser pU;
 	private Economy eC;
 	private StoreManager sTM;
@@ -121,6 +123,7 @@ public class NumbersGameMain : MonoBehaviour
 		dP = (Diploma)FindObjectOfType (typeof(Diploma));
 		cF = (CustomFreeplay)FindObjectOfType (typeof(CustomFreeplay));
 		cP = (CustomPerformance)FindObjectOfType (typeof(CustomPerformance));
+		tR = (Training)FindObjectOfType (typeof(Training));
 		pU = (Purchaser)FindObjectOfType (typeof(Purchaser));
 		eC = (Economy)FindObjectOfType (typeof(Economy));
 		sTM = (StoreManager)FindObjectOfType (typeof(StoreManager));
@@ -237,6 +240,7 @@ public class NumbersGameMain : MonoBehaviour
 		lM.InitLevelManager ();
 		rC.InitRewardClaimer ();
 		pOM.InitPowerOpManager ();
+		tR.initTraining ();
 		
 		// Create rate the game object
 		ratedGame = PlayerPrefsX.GetBool ("ratedGame", false);
@@ -335,9 +339,10 @@ public class NumbersGameMain : MonoBehaviour
 		// Start page flip animation
 		atM.DisplayAttractMode ();
 		
-		// Wait until one of the start options is chosen	
+		// Wait until one of the start options is chosen. The back key's quit dialog answers on
+		// choiceMade too, so while it is up its answers are left to it.
 		choiceMade = 0;
-		while (choiceMade == 0) {
+		while (choiceMade == 0 || quitBoxVisible) {
 			yield return null;
 		}
 		choiceMade = 0;
@@ -760,9 +765,14 @@ public class NumbersGameMain : MonoBehaviour
 			
 			mapDisplayed = true;
 			
-			if (levelSelected != 200000 && currentLevel != 200000) {
+			if (levelSelected != 200000 && currentLevel != 200000 && currentLevel != 100000) {
 				yield return StartCoroutine (RequestRating ());	
 				yield return StartCoroutine (((InfoBar)FindObjectOfType (typeof(InfoBar))).PerformHUDTips ());
+			}
+
+			// Back from a training session or a custom level: its page comes up again
+			if (currentLevel == 100000) {
+				choiceMade = playingTraining ? 7 : 5;
 			}
 		}
 		
@@ -902,8 +912,138 @@ public class NumbersGameMain : MonoBehaviour
 			sE.LightenScreen ();
 			((OptionsPage)FindObjectOfType (typeof(OptionsPage))).RemoveOptionsPage ();
 		}
+
+		// The custom play sign - show the custom freeplay page
+		if (choiceMade == 5) {
+			choiceMade = 0;
+			inputHandledBy = 0;
+			cF.DisplayCustomPlayPage ();
+			state = "ShowCustomFreeplay";
+		}
+
+		// The training banner - show the calendar and how the last session went
+		if (choiceMade == 7) {
+			choiceMade = 0;
+			inputHandledBy = 0;
+			tR.DisplayCalendar ();
+			yield return StartCoroutine (tR.AnnounceResult ());
+			state = "ShowTraining";
+		}
 		runState = true;
 		yield return null;
+	}
+
+	/// <summary>
+	/// The custom freeplay page is up. 6 (or the back key's 2) closes it, 7 buys custom freeplay or
+	/// makes a new level, 8 plays the level made last.
+	/// </summary>
+	IEnumerator ShowCustomFreeplay ()
+	{
+		runState = false;
+		if (choiceMade == 6 || choiceMade == 2) {
+			choiceMade = 0;
+			cF.RemoveCustomFreePlayPage ();
+			sE.LightenScreen ();
+			levelSelected = 0;
+			inputHandledBy = 1;
+			state = "MapScreen";
+		}
+		if (choiceMade == 7) {
+			choiceMade = 0;
+			if (!cF.isBought) {
+				pU.BuyProduct (Purchaser.snProductIDCustomFreeplay);
+				while (pU.purchaseState == 1) {
+					yield return null;
+				}
+				// Redraw the page as bought
+				if (pU.purchaseState == 3) {
+					cF.DisplayCustomPlayPage ();
+				}
+			} else {
+				yield return StartCoroutine (cF.CreateCustomLevel ());
+				// A level the player said no to is not played
+				if (cF.challengeTypeChosen != -1) {
+					choiceMade = 8;
+				}
+			}
+		}
+		if (choiceMade == 8) {
+			choiceMade = 0;
+			sE.LightenScreen ();
+			cF.RemoveCustomFreePlayPage ();
+			yield return new WaitForSeconds (0.3f);
+
+			sE.WipeScreen (Wall);
+			yield return new WaitForSeconds (0.5f);
+			gN.StopGhostNumbers ();
+			UnloadWall ();
+			mapDisplayed = false;
+
+			// Load the custom level and play it
+			currentLevel = 100000;
+			playingTraining = false;
+			cF.RestoreCustomLevel ();
+			state = "PrepareCurrentLevel";
+		}
+		runState = true;
+	}
+
+	/// <summary>
+	/// The training calendar is up. 5 asks for today's next session (a finished day just closes
+	/// the calendar), 6 (or the back key's 2) closes it.
+	/// </summary>
+	IEnumerator ShowTraining ()
+	{
+		runState = false;
+		if (choiceMade == 5) {
+			choiceMade = 0;
+			if (tR.TrainingAvailable ()) {
+				tR.DisplayDifficulty ();
+				state = "ShowTrainingDifficulty";
+			} else {
+				choiceMade = 6;
+			}
+		}
+		if (choiceMade == 6 || choiceMade == 2) {
+			choiceMade = 0;
+			tR.RemoveCalendar ();
+			levelSelected = 0;
+			inputHandledBy = 1;
+			state = "MapScreen";
+		}
+		runState = true;
+		yield return null;
+	}
+
+	/// <summary>
+	/// The difficulty box is up over the calendar. 7 builds today's session for the level reached
+	/// at the slider's difficulty and shows its challenge box, 6 (or 2) goes back to the calendar.
+	/// </summary>
+	IEnumerator ShowTrainingDifficulty ()
+	{
+		runState = false;
+		if (choiceMade == 6 || choiceMade == 2) {
+			choiceMade = 0;
+			tR.RemoveDifficulty ();
+			state = "ShowTraining";
+		}
+		if (choiceMade == 7) {
+			choiceMade = 0;
+			tR.RemoveDifficulty ();
+			yield return new WaitForSeconds (0.35f);
+			tR.RemoveCalendar ();
+			yield return new WaitForSeconds (0.35f);
+
+			// Set the level and state as a wall level does
+			wM.DisAllowScrolling ();
+			sE.DarkenScreen ();
+			currentLevel = 100000;
+			playingTraining = true;
+			tR.CreateTrainingForLevel (pS.levelReached > 150 ? 150 : pS.levelReached);
+			gM.ShowChallenge ();
+			state = "ShowLevelChallenge";
+		}
+		runState = true;
 	}
 
 	/// <summary>
@@ -1120,7 +1260,11 @@ public class NumbersGameMain : MonoBehaviour
 			yield return StartCoroutine (tU.RunTutorialForCurrentLevel ());
 			
 			// Wipe the screen back in, unlock input and activate current level
-			lM.LoadLevel (currentLevel);
+			if (currentLevel == 100000) {
+				tR.RestoreTrainingLevel ();
+			} else {
+				lM.LoadLevel (currentLevel);
+			}
 			state = "PrepareCurrentLevel";
 		} else if (choiceMade == 3) {	
 			// Display the setting
@@ -1197,6 +1341,8 @@ public class NumbersGameMain : MonoBehaviour
 		
 		if (currentLevel == 200000) {
 			state = "PlayingChallenge";
+		} else if (currentLevel == 100000) {
+			state = "PlayingCustom";
 		} else {
 			state = "PlayingLevel";
 		}
@@ -1633,6 +1779,135 @@ public class NumbersGameMain : MonoBehaviour
 	}
 	
 	/// <summary>
+	/// A training session or a custom level (currentLevel 100000): the result codes of
+	/// PlayingChallenge, free like a challenge. A win or a loss goes to the training calendar or
+	/// to the custom stats.
+	/// </summary>
+	IEnumerator PlayingCustom ()
+	{
+		runState = false;
+		
+		// If the game has been won....
+		if (lP.gameState == 2) {
+			if (lP.gameResult == 1) {
+				// Update game state
+				lP.gameState = 0;
+				// Stop the music
+				sM.KillCurrentTrack ();
+
+				// Record
+				if (playingTraining) {
+					tR.RegisterWin ();
+				} else {
+					cP.RegisterWin (cF.difficultyChosen, lP.usedPowerOp);
+				}
+				
+				// Let gameplay settle - in case multiple is very last action
+				yield return new WaitForSeconds (0.25f);
+
+				// Stop the highlights				
+				hL.RemoveHighlighter ();
+				
+				// Show you won cups animation
+				gM.ShowLevelWon ("");
+				yield return new WaitForSeconds (2.25f);
+
+				// Explode the level
+				yield return StartCoroutine (lD.ExplodeLevel ());
+				yield return new WaitForSeconds (0.75f);
+
+				// Destroy all the objects
+				lD.HideGoalObjects ();
+				lD.HideOperators ();
+				lD.HidePowerOp ();
+				if (lM.timer == 0) {
+					lD.HideRedo ();
+				}
+				lD.HidePauseButton ();
+				lD.HideScore ();
+				lD.HideMoveObjects ();
+
+				yield return new WaitForSeconds (0.75f);				
+				sM.PlayTrack (3);
+				lD.ResetLevelDisplayObjects ();
+				state = "LoadingScreen";
+			} else if (lP.gameResult == 2) {
+				lP.gameState = 0;
+				sE.DarkenScreen ();
+
+				// Record
+				if (playingTraining) {
+					tR.RegisterLoss ();
+				} else {
+					cP.RegisterLoss (cF.difficultyChosen);
+				}
+				
+				sM.PlayEffect (20);
+				sM.KillCurrentTrack ();
+				sM.PlayTrack (3);
+				gM.ShowLose ();
+				state = "QuitRetry";
+			} else if (lP.gameResult == 3) {
+				// Do the exit animation for current level
+				if (hL.RemoveHighlighter ()) {
+					yield return new WaitForSeconds (0.2f);
+				}
+				float delay = lD.RemoveLevel ();
+				lD.HideOperators ();
+				lD.HidePowerOp ();
+				if (lM.timer > 0) {
+					lD.HideTimerObjects ();
+				} else {
+					lD.HideRedo ();
+					lD.HideMoveObjects ();
+				}
+				lD.HideGoalObjects ();
+				lD.HidePauseButton ();
+				lD.HideScore ();
+				
+				yield return new WaitForSeconds (delay);
+				
+				// Destroys all objects used by the level
+				lD.ResetLevelDisplayObjects ();
+				yield return StartCoroutine (pOM.AssignPowerOps ());
+		
+				// Wipe the screen back in, unlock input and activate the same level again
+				sE.LightenScreen ();
+				if (playingTraining) {
+					tR.RestoreTrainingLevel ();
+				} else {
+					cF.RestoreCustomLevel ();
+				}
+				state = "PrepareCurrentLevel";
+			} else if (lP.gameResult == 4) {
+				lP.gameState = 0;
+				
+				// Do the exit animation for current level
+				lD.HideGoalObjects ();
+				lD.HideOperators ();
+				lD.HidePowerOp ();
+				lD.HidePauseButton ();
+				if (lM.timer > 0) {
+					lD.HideTimerObjects ();
+				} else {
+					lD.HideRedo ();
+					lD.HideMoveObjects ();
+				}
+				lD.HideScore ();
+				hL.RemoveHighlighter ();
+				yield return new WaitForSeconds (0.3f);
+				yield return new WaitForSeconds (lD.FallLevel ());
+				sM.PlayTrack (3);
+				lD.ResetLevelDisplayObjects ();
+				state = "LoadingScreen";
+			}
+		}	
+		
+		runState = true;
+		yield return null;
+	}
+	
+	/// <summary>
 	/// Waits for the report card to be dismissed. Both buttons lead to the friend progress screen,
 	/// where the choice is made again.
 	/// </summary>
@@ -1711,7 +1986,7 @@ public class NumbersGameMain : MonoBehaviour
 		if (choiceMade > 0) {
 		
 			
-			if (choiceMade == 1 && dP.numDiplomas == 0 && currentLevel != 200000) {
+			if (choiceMade == 1 && dP.numDiplomas == 0 && currentLevel != 200000 && currentLevel != 100000) {
 				pU.BuyProduct (Purchaser.snProductIDRefillDiplomas);
 				while (pU.purchaseState == 1) {
 					yield return null;
@@ -1728,7 +2003,7 @@ public class NumbersGameMain : MonoBehaviour
 			sE.LightenScreen ();
 			
 			// Remove the card
-			if (currentLevel != 200000) {
+			if (currentLevel != 200000 && currentLevel != 100000) {
 				gM.RemoveLoseDiploma ();
 			} else {
 				gM.RemoveLose ();
@@ -1770,6 +2045,10 @@ public class NumbersGameMain : MonoBehaviour
 				// Re-load the current level
 				if (currentLevel == 200000) {
 					lM.LoadChallenge ();
+				} else if (currentLevel == 100000 && playingTraining) {
+					tR.RestoreTrainingLevel ();
+				} else if (currentLevel == 100000) {
+					cF.RestoreCustomLevel ();
 				} else {
 					lM.LoadLevel (currentLevel);
 				}

@@ -11,6 +11,7 @@ public class PlayerStats : MonoBehaviour {
 	private GoalManager gM;
 	private NumbersGameMain nG;
 	private Economy eC;
+	private FriendsManager fM;
 
 	// Levels are 1 to 150 and genius levels 1 to 30, so index 0 of each array is unused.
 	// A score of -1 is not played, and an empty grade is not reached.
@@ -53,6 +54,7 @@ public class PlayerStats : MonoBehaviour {
 		gM = (GoalManager)FindObjectOfType(typeof(GoalManager));
 		nG = (NumbersGameMain)FindObjectOfType(typeof(NumbersGameMain));
 		eC = (Economy)FindObjectOfType(typeof(Economy));
+		fM = (FriendsManager)FindObjectOfType(typeof(FriendsManager));
 
 		// Level 0 is the tutorial, so a new player has reached nothing yet
 		reached = PlayerPrefs.GetInt("levelReached", 0);
@@ -90,12 +92,15 @@ public class PlayerStats : MonoBehaviour {
 		if (level > 0) {
 			if (score > scoresPerLevel[level]) scoresPerLevel[level] = score;
 			ratingPerLevel[level] = rating;
+			// The friend bar after the level places the player by this score
+			fM.friendScores[0, level] = scoresPerLevel[level];
 			PlayerPrefsX.SetIntArray("scoresPerLevel", scoresPerLevel);
 			PlayerPrefsX.SetStringArray("ratingPerLevel", ratingPerLevel);
 		}
 		else {
 			if (score > scoresPerExam[-level]) scoresPerExam[-level] = score;
 			ratingPerExam[-level] = rating;
+			fM.friendExamScores[0, -level] = scoresPerExam[-level];
 			PlayerPrefsX.SetIntArray("scoresPerExam", scoresPerExam);
 			PlayerPrefsX.SetStringArray("ratingPerExam", ratingPerExam);
 		}

@@ -1129,7 +1129,7 @@ public class PowerOpManager : MonoBehaviour
 		
 		while (!chosenValidNumber && (status == WaitingForChosenSquare))
 		{
-			if ((chosenX != -1) && (lM.levelMap[chosenX, chosenY] >= 0) && (!lM.levelDone[chosenX, chosenY]))
+			if ((chosenX != -1) && (lM.levelMap[chosenX, chosenY] >= 0) && (!lM.levelDone[chosenX, chosenY]) && ((lM.levelTarget[chosenX, chosenY, 0] != -1) || (lM.levelTarget[chosenX, chosenY, 1] != -1) || (lM.levelTarget[chosenX, chosenY, 2] != -1)))
 			{
 				chosenValidNumber = true;
 				sM.PlayEffect((int)SoundManager.SoundFx.BoosterPress);
@@ -1250,8 +1250,8 @@ public class PowerOpManager : MonoBehaviour
 					}
 				}
 				// If every target digit is already satisfied, fall back to all three target slots;
-				// the do/while below then rerolls past any -1 slot, so at least one target must be
-				// non-negative or it never ends.
+				// the do/while below then rerolls past any -1 slot; DoSpin only takes a square with
+				// a target, so it ends.
 				if(numValidNumbers == 0)
 				{
 					numValidNumbers = 3;

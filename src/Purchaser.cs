@@ -28,6 +28,8 @@ public class Purchaser : MonoBehaviour, IStoreListener {
 	public static string snProductIDRefillDiplomas = "RefillDiplomas";
 	
 	public static string snProductIDPowerOpSlot = "PowerOpSlot";
+	
+	public static string snProductIDCustomFreeplay = "CustomFreeplay";
 
 	private static string snCoinPack0StoreName = "sn_coinpack_000";
 	private static string snCoinPack1StoreName = "sn_coinpack_00";
@@ -42,6 +44,8 @@ public class Purchaser : MonoBehaviour, IStoreListener {
 	private static string snRefillDiplomasStoreName = "sn_refill_diplomas";
 	
 	private static string snPowerOpSlotStoreName = "sn_powerup_slot";
+	
+	private static string snCustomFreeplayStoreName = "sn_custom_freeplay";
 	
 
 	public int purchaseState;
@@ -78,6 +82,7 @@ public class Purchaser : MonoBehaviour, IStoreListener {
 		builder.AddProduct(snProductIDExtraTime,         ProductType.Consumable, new IDs { { snExtraTimeStoreName, xstore } } );
 		
 		builder.AddProduct(snProductIDRefillDiplomas,         ProductType.Consumable, new IDs { { snRefillDiplomasStoreName, xstore } } );
+		builder.AddProduct(snProductIDCustomFreeplay,         ProductType.NonConsumable, new IDs { { snCustomFreeplayStoreName, xstore } } );
 		
 		builder.Configure<IGooglePlayConfiguration> ().SetPublicKey ("YOUR_GOOGLE_PLAY_PUBLIC_KEY");
 
@@ -269,6 +274,12 @@ public class Purchaser : MonoBehaviour, IStoreListener {
 				((PowerOpManager) FindObjectOfType(typeof (PowerOpManager))).AddThirdSlot();
 				StartCoroutine(TellPlayerPurchaseSucceeded("CONGRATULATIONS!\n\nYou can now take\n3 Helpers into\nevery level\n\nTop Strategist!\n", pOM.powerOpIcon[7,1]));
 			}
+		} else if (String.Equals(args.purchasedProduct.definition.id, snProductIDCustomFreeplay, StringComparison.Ordinal)) {
+			// Bought: the stats drop their example figures
+			cF.isBought = true;
+			PlayerPrefsX.SetBool ("customIsBought", true);
+			((CustomPerformance) FindObjectOfType(typeof (CustomPerformance))).ClearStats();
+			StartCoroutine(TellPlayerPurchaseSucceeded("CONGRATULATIONS!\n\nYou have\nCustom Freeplay\n\nEnjoy!\n", cF.customFreeplayIcon));
 		}
 
 		return PurchaseProcessingResult.Complete;

@@ -94,11 +94,6 @@ public class Training : MonoBehaviour
         resultPerDay = new int[7,3];
               
 
-        // These assignments overwrite the values just read from PlayerPrefs, so the stored days
-        // have no effect while they remain.
-        firstDayTrained = 6;
-        lastDayTrained = 7;
-
         int     today;
         int     start;
         int     end;
@@ -156,14 +151,6 @@ public class Training : MonoBehaviour
 
         // Cleared here so AnnounceResult does nothing until a session is actually registered.
         sessionJustTrained = -1;
-
-
-        // Add some fake results for testing
-
-        resultPerDay[0,0] = 1;
-        resultPerDay[0,1] = 1;
-        resultPerDay[0,2] = -1;
-        sessionJustTrained = 1;
     }
 
 
@@ -765,6 +752,8 @@ public class Training : MonoBehaviour
         {
             lastDayTrained = System.DateTime.Today.DayOfYear;
             PlayerPrefs.SetInt("lastDayTrained",lastDayTrained);
+            if (firstDayTrained == -1) firstDayTrained = lastDayTrained;     // first day of the streak
+            PlayerPrefs.SetInt("firstDayTrained",firstDayTrained);
 
             Messenger m = new Messenger();
             float origDepth = sE.GetDarkDepth();

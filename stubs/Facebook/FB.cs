@@ -4,7 +4,9 @@
 // FB.API answers the graph queries the game sends from it ("/me" or a friend's id, with the fields
 // id, first_name, name, picture and friends), LogOut signs out, and app invites answer cancelled.
 // Every callback is called synchronously, before the call returns. With the device offline
-// (Engine.online false) login and graph requests answer with an error.
+// (Engine.online false) login and graph requests answer with an error. As the SDK keeps the
+// sign-in on the device, the account stays signed in from one run to the next (FB.Init brings it
+// back) until LogOut; the device's store here is the PlayerPrefs file, key "FacebookSdk.UserId".
 //
 // Stand-in only (not in the SDK), for the start's services file and for tests:
 //   FB.SetAccount(string id, string name, IEnumerable<(string id, string name)> friends)
@@ -58,6 +60,7 @@ namespace Facebook.Unity {
 	public static class FB {
 
 		const string NoNetwork = "Network unavailable";
+		const string SavedUserId = "FacebookSdk.UserId";
 
 		static string accountId;
 		static string accountName;
@@ -88,6 +91,7 @@ namespace Facebook.Unity {
 
 		public static void Init(InitDelegate onInitComplete, HideUnityDelegate onHideUnity) {
 			IsInitialized = true;
+			if (PlayerPrefs.GetString(SavedUserId, "") == accountId) AccessToken.CurrentAccessToken = new AccessToken(accountId);
 			if (onInitComplete != null) onInitComplete();
 		}
 
@@ -100,6 +104,7 @@ namespace Facebook.Unity {
 			Result r = new Result();
 			if (Engine.online) {
 				AccessToken.CurrentAccessToken = new AccessToken(accountId);
+				PlayerPrefs.SetString(SavedUserId, accountId);
 			} else {
 				r.Error = NoNetwork;
 			}
@@ -109,6 +114,7 @@ namespace Facebook.Unity {
 		public static void LogOut() {
 			CheckInit();
 			AccessToken.CurrentAccessToken = null;
+			PlayerPrefs.DeleteKey(SavedUserId);
 		}
 
 		public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback) {

@@ -194,9 +194,11 @@ public static class LeanTween {
 
 	static void Clear(){ tweens.Clear(); }
 
-	// One frame: every tween moves on by the frame's scaled time.
+	// One frame: every tween moves on by the frame's scaled time. As in LeanTween's update, the
+	// completions of the tweens that finished run after every tween of the frame has moved.
 	static void Update(){
 		float frameDt = Time.deltaTime;
+		List<LTDescr> finished = new List<LTDescr>();
 		foreach (LTDescr d in tweens.ToArray()) {
 			if (d.dead) continue;
 			if (d.go == null) { d.dead = true; continue; }	// its object was destroyed
@@ -226,6 +228,9 @@ public static class LeanTween {
 			}
 			d.dead = true;
 			tweens.Remove(d);
+			finished.Add(d);
+		}
+		foreach (LTDescr d in finished) {
 			if (d.onComplete != null) Call(d.onComplete, d.go);
 			if (d.onCompleteObject != null) Call(() => d.onCompleteObject(d.onCompleteParam), d.go);
 		}

@@ -23,6 +23,10 @@ public class PlayerStatsTests {
 		GoalManager gM = new GameObject().AddComponent<GoalManager>();
 		typeof(GoalManager).GetField("gradePercentage", BindingFlags.NonPublic | BindingFlags.Instance)
 			.SetValue(gM, new int[] {30, 50, 65, 75, 85, 95});
+		// The player's own row of the friends' scores, which InitFriendManager makes from the scene
+		FriendsManager fM = new GameObject().AddComponent<FriendsManager>();
+		fM.friendScores = new int[1, 151];
+		fM.friendExamScores = new int[1, 31];
 		PlayerStats pS = new GameObject().AddComponent<PlayerStats>();
 		pS.InitPlayerStats();
 		return pS;
@@ -39,6 +43,7 @@ public class PlayerStatsTests {
 		pS.UpdatePlayerScore(3, 1500);
 		Assert.Equal(2950, pS.scoresPerLevel[3]);
 		Assert.Equal("A", pS.ratingPerLevel[3]);
+		Assert.Equal(2950, UnityEngine.Object.FindObjectOfType<FriendsManager>().friendScores[0, 3]);
 
 		// Genius levels are negative; the wall unlocks them with a score of -1
 		pS.UpdatePlayerScore(-4, -1, "UNLOCKED");
