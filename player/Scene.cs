@@ -310,8 +310,11 @@ public static class Scene {
 		("TRAINING/TrainingDifficulty", "ButtonClose", new[] { typeof(TrainingExitButton) }),
 		("TRAINING/TrainingCalendar", "Bottom/ButtonPlay", new[] { typeof(TrainNowButton) }),
 		("TRAINING/TrainingCalendar", "ButtonClose", new[] { typeof(TrainingExitButton) }),
+		// The screen wipe covers the wall while a tutorial replays over it, so taps stop at it
+		// (ScreenEffects.cs:19; a quad carries its collider)
+		("ScreenWipe", "", new[] { typeof(BoxCollider) }),
 
-		// The other prefab paths carry no game script: texts, logos, intro pictures, ScreenWipe,
+		// The other prefab paths carry no game script: texts, logos, intro pictures,
 		// HighlightSquareA, ValueTextMesh, the score board, friend bar and entries, labels and
 		// BOXES/MessageBox (Messenger.cs:148 adds its buttons' script itself).
 		// Not placed anywhere, as nothing in the code reaches them: HelpButton, WatchVideo,
@@ -349,6 +352,8 @@ public static class Scene {
 		// over its middle row of level tiles (the section's own place, WallManager.cs:424-431): 1.875
 		// tile heights up, in units of the section's width (tile height = width / 6 * 1.75, :294-296)
 		("WALL/WallSection/SneakPeak", new Vector3(0, 0.55f, 0), new Vector3(0.4f, 0.1f, 1)),
+		// the screen wipe: at least a screen tall
+		("ScreenWipe", Vector3.zero, new Vector3(1f, 2f, 1)),
 
 		// two-button boxes: yes on one side, no on the other
 		("OPERATORS/OfferRedo/ButtonYes", new Vector3(0.25f, -0.3f, 0), new Vector3(0.4f, 0.25f, 1)),
