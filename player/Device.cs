@@ -220,10 +220,12 @@ public static class Device {
 			&& s.x >= 0 && s.x <= UnityEngine.Screen.width && s.y >= 0 && s.y <= UnityEngine.Screen.height;
 	}
 
-	// False only when the object has a renderer that is switched off.
+	// False when the object has a renderer that is switched off, or is shrunk to nothing (the
+	// displays hide buttons by scaling them to zero).
 	static bool RendererShown(GameObject g){
 		foreach (Renderer r in g.GetComponents<Renderer>()) if (!r.enabled) return false;
-		return true;
+		Vector3 size = g.transform.lossyScale;
+		return size.x != 0f && size.y != 0f;
 	}
 
 	// The object's own colour alpha (its TextMesh's, else its renderer's), 1 with neither.

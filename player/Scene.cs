@@ -224,6 +224,8 @@ public static class Scene {
 		("POWER OPS/ToolBox", "PowerOp6", new[] { typeof(PowerOpSelector) }),
 		("POWER OPS/ToolBox", "ButtonDone", new[] { typeof(ChooseYes) }),
 		("POWER OPS/ToolBox", "ButtonInfo", new[] { typeof(PowerOpInfoButton) }),
+		// The extra slot offer, shown while the third slot is not bought (PowerOpManager.cs:609-615, 357)
+		("POWER OPS/ToolBox", "ExtraTool", new[] { typeof(ExtraToolButton) }),
 		("POWER OPS/ToolInfo", "ButtonClose", new[] { typeof(ChooseNo) }),
 		("POWER OPS/HelperInstruction", "", new[] { typeof(CancelHelper) }),
 		("POWER OPS/ToolPurchase", "Buy1", new[] { typeof(BuyToolTier1) }),
@@ -389,6 +391,7 @@ public static class Scene {
 		("POWER OPS/ToolBox/PowerOp6", new Vector3(0.2f, -0.1f, 0), new Vector3(0.15f, 0.15f, 1)),
 		("POWER OPS/ToolBox/ButtonDone", new Vector3(0.2f, -0.38f, 0), new Vector3(0.3f, 0.08f, 1)),
 		("POWER OPS/ToolBox/ButtonInfo", new Vector3(-0.2f, -0.38f, 0), new Vector3(0.3f, 0.08f, 1)),
+		("POWER OPS/ToolBox/ExtraTool", new Vector3(0.4f, -0.1f, 0), new Vector3(0.15f, 0.15f, 1)),
 		// helper purchase: the three tiers, close and the coin stash below
 		("POWER OPS/ToolPurchase/Buy1", new Vector3(0, 0.1f, 0), new Vector3(0.5f, 0.1f, 1)),
 		("POWER OPS/ToolPurchase/Buy3", new Vector3(0, -0.05f, 0), new Vector3(0.5f, 0.1f, 1)),

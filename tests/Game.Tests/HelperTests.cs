@@ -229,6 +229,35 @@ public class HelperTests {
 	}
 
 	[Fact]
+	public void TheExtraSlotIsOfferedUnpaidThenBoughtForThreeHelpers(){
+		Play.ToWall(12, () => Progress(12));
+		OpenToolBox(12);
+		Play.Do("tap ToolBox(Clone)/ExtraTool");
+		Play.Until(() => Play.Shows("EXTRA SLOT!"), 5f);
+		Engine.Run(0.5f);
+		Play.Do("tap MessageBox(Clone)/ButtonOne");
+		Play.Until(() => Play.Shows("PURCHASE FAILED"), 5f);
+		Engine.Run(0.5f);
+		Play.Do("tap MessageBox(Clone)/ButtonOne");
+		Play.Until(() => Play.Shows("Extra slot\\nis not available"), 5f);
+		Engine.Run(0.5f);
+		Play.Do("tap MessageBox(Clone)/ButtonOne");
+		Engine.Run(1f);
+		Assert.False(pOM.thirdSlotBought);
+
+		UnityEngine.Purchasing.UnityPurchasing.testPays = true;
+		Play.Do("tap ToolBox(Clone)/ExtraTool");
+		Play.Until(() => Play.Shows("EXTRA SLOT!"), 5f);
+		Engine.Run(0.5f);
+		Play.Do("tap MessageBox(Clone)/ButtonOne");
+		Play.Until(() => Play.Shows("CONGRATULATIONS"), 5f);
+		Engine.Run(0.5f);
+		Play.Do("tap MessageBox(Clone)/ButtonOne");
+		Play.Until(() => Play.Shows("Choose 3 Helpers"), 5f);
+		Assert.True(pOM.thirdSlotBought);
+	}
+
+	[Fact]
 	public void CancellingTheHelperInstructionUsesNothing(){
 		PickAndTap(Snipe);
 		BuyOne();
