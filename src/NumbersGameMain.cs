@@ -1645,6 +1645,30 @@ public class NumbersGameMain : MonoBehaviour
 	}
 	
 	/// <summary>
+	/// A training session or a custom level (currentLevel 100000) is played as a challenge is, but
+	/// free: its result goes to the training calendar or the custom stats.
+	/// </summary>
+	IEnumerator PlayingCustom ()
+	{
+		return PlayingChallenge ();
+	}
+
+	void RecordCustom (bool won)
+	{
+		if (playingTraining) {
+			if (won) {
+				tR.RegisterWin ();
+			} else {
+				tR.RegisterLoss ();
+			}
+		} else if (won) {
+			cP.RegisterWin (cF.difficultyChosen, lP.usedPowerOp);
+		} else {
+			cP.RegisterLoss (cF.difficultyChosen);
+		}
+	}
+
+	/// <summary>
 	/// Same result codes as PlayingLevel, but challenges never cost diplomas. Every path that
 	/// returns to the loading screen restores the player's saved helpers.
 	/// </summary>
@@ -1661,9 +1685,13 @@ public class NumbersGameMain : MonoBehaviour
 				sM.KillCurrentTrack ();
 
 				// Record
+				if (currentLevel == 100000) {
+					RecordCustom (true);
+				} else {
 				Analytics.CustomEvent ("Challenge" + cM.currentPrizeChallenge.ToString (), new Dictionary<string, object> {
 					{ "Result", 1 }
 				});
+				}
 				
 				// Let gameplay settle - in case multiple is very last action
 				yield return new WaitForSeconds (0.25f);
@@ -1675,11 +1703,13 @@ public class NumbersGameMain : MonoBehaviour
 				string messageToShow = "";
 				gM.ShowLevelWon (messageToShow);
 				yield return new WaitForSeconds (2.25f);
+				if (currentLevel != 100000) {
 				sE.DarkenScreen ();
 
 				// Add to essential metrics
 				yield return StartCoroutine (cM.WonChallenge ());
 				sE.LightenScreen ();
+				}
 
 				// Explode the level - notice cup number used - do this after score counting
 				yield return StartCoroutine (lD.ExplodeLevel ());
@@ -1698,14 +1728,20 @@ public class NumbersGameMain : MonoBehaviour
 				yield return new WaitForSeconds (0.75f);				
 				sM.PlayTrack (3);
 				lD.ResetLevelDisplayObjects ();
-				pOM.RestorePlayerPowerOps ();
+				if (currentLevel != 100000) {
+					pOM.RestorePlayerPowerOps ();
+				}
 				state = "LoadingScreen";
 			} else if (lP.gameResult == 2) {
 				lP.gameState = 0;
 				sE.DarkenScreen ();
+				if (currentLevel == 100000) {
+					RecordCustom (false);
+				} else {
 				Analytics.CustomEvent ("Challenge" + cM.currentPrizeChallenge.ToString (), new Dictionary<string, object> {
 					{ "Result", 0 }
 				});
+				}
 				
 				sM.PlayEffect (20);
 				sM.KillCurrentTrack ();
@@ -1714,9 +1750,11 @@ public class NumbersGameMain : MonoBehaviour
 				state = "QuitRetry";
 			} else if (lP.gameResult == 3) {
 				// Track progress	
+				if (currentLevel != 100000) {
 				Analytics.CustomEvent ("Challenge" + cM.currentPrizeChallenge.ToString (), new Dictionary<string, object> {
 					{ "Result", 0 }					
 				});
+				}
 				
 				// Do the exit animation for current level
 				if (hL.RemoveHighlighter ()) {
@@ -1739,6 +1777,20 @@ public class NumbersGameMain : MonoBehaviour
 				
 				// Destroys all objects used by the level
 				lD.ResetLevelDisplayObjects ();
+				
+				// A training session or custom level is built again, with the player's own helpers
+				if (currentLevel == 100000) {
+					yield return StartCoroutine (pOM.AssignPowerOps ());
+					sE.LightenScreen ();
+					if (playingTraining) {
+						tR.RestoreTrainingLevel ();
+					} else {
+						cF.RestoreCustomLevel ();
+					}
+					state = "PrepareCurrentLevel";
+					runState = true;
+					yield break;
+				}
 				
 				// Toggle off temporay challenge power ops
 				yield return StartCoroutine (cM.OfferHelpers ());
@@ -1762,143 +1814,18 @@ public class NumbersGameMain : MonoBehaviour
 				}
 				lD.HideScore ();
 				hL.RemoveHighlighter ();
+				if (currentLevel != 100000) {
 				Analytics.CustomEvent ("Challenge" + cM.currentPrizeChallenge.ToString (), new Dictionary<string, object> {
 					{ "Result", 0 }
 				});
+				}
 				yield return new WaitForSeconds (0.3f);
 				yield return new WaitForSeconds (lD.FallLevel ());
 				sM.PlayTrack (3);
 				lD.ResetLevelDisplayObjects ();
-				pOM.RestorePlayerPowerOps ();
-				state = "LoadingScreen";
-			}
-		}	
-		
-		runState = true;
-		yield return null;
-	}
-	
-	/// <summary>
-	/// A training session or a custom level (currentLevel 100000): the result codes of
-	/// PlayingChallenge, free like a challenge. A win or a loss goes to the training calendar or
-	/// to the custom stats.
-	/// </summary>
-	IEnumerator PlayingCustom ()
-	{
-		runState = false;
-		
-		// If the game has been won....
-		if (lP.gameState == 2) {
-			if (lP.gameResult == 1) {
-				// Update game state
-				lP.gameState = 0;
-				// Stop the music
-				sM.KillCurrentTrack ();
-
-				// Record
-				if (playingTraining) {
-					tR.RegisterWin ();
-				} else {
-					cP.RegisterWin (cF.difficultyChosen, lP.usedPowerOp);
+				if (currentLevel != 100000) {
+					pOM.RestorePlayerPowerOps ();
 				}
-				
-				// Let gameplay settle - in case multiple is very last action
-				yield return new WaitForSeconds (0.25f);
-
-				// Stop the highlights				
-				hL.RemoveHighlighter ();
-				
-				// Show you won cups animation
-				gM.ShowLevelWon ("");
-				yield return new WaitForSeconds (2.25f);
-
-				// Explode the level
-				yield return StartCoroutine (lD.ExplodeLevel ());
-				yield return new WaitForSeconds (0.75f);
-
-				// Destroy all the objects
-				lD.HideGoalObjects ();
-				lD.HideOperators ();
-				lD.HidePowerOp ();
-				if (lM.timer == 0) {
-					lD.HideRedo ();
-				}
-				lD.HidePauseButton ();
-				lD.HideScore ();
-				lD.HideMoveObjects ();
-
-				yield return new WaitForSeconds (0.75f);				
-				sM.PlayTrack (3);
-				lD.ResetLevelDisplayObjects ();
-				state = "LoadingScreen";
-			} else if (lP.gameResult == 2) {
-				lP.gameState = 0;
-				sE.DarkenScreen ();
-
-				// Record
-				if (playingTraining) {
-					tR.RegisterLoss ();
-				} else {
-					cP.RegisterLoss (cF.difficultyChosen);
-				}
-				
-				sM.PlayEffect (20);
-				sM.KillCurrentTrack ();
-				sM.PlayTrack (3);
-				gM.ShowLose ();
-				state = "QuitRetry";
-			} else if (lP.gameResult == 3) {
-				// Do the exit animation for current level
-				if (hL.RemoveHighlighter ()) {
-					yield return new WaitForSeconds (0.2f);
-				}
-				float delay = lD.RemoveLevel ();
-				lD.HideOperators ();
-				lD.HidePowerOp ();
-				if (lM.timer > 0) {
-					lD.HideTimerObjects ();
-				} else {
-					lD.HideRedo ();
-					lD.HideMoveObjects ();
-				}
-				lD.HideGoalObjects ();
-				lD.HidePauseButton ();
-				lD.HideScore ();
-				
-				yield return new WaitForSeconds (delay);
-				
-				// Destroys all objects used by the level
-				lD.ResetLevelDisplayObjects ();
-				yield return StartCoroutine (pOM.AssignPowerOps ());
-		
-				// Wipe the screen back in, unlock input and activate the same level again
-				sE.LightenScreen ();
-				if (playingTraining) {
-					tR.RestoreTrainingLevel ();
-				} else {
-					cF.RestoreCustomLevel ();
-				}
-				state = "PrepareCurrentLevel";
-			} else if (lP.gameResult == 4) {
-				lP.gameState = 0;
-				
-				// Do the exit animation for current level
-				lD.HideGoalObjects ();
-				lD.HideOperators ();
-				lD.HidePowerOp ();
-				lD.HidePauseButton ();
-				if (lM.timer > 0) {
-					lD.HideTimerObjects ();
-				} else {
-					lD.HideRedo ();
-					lD.HideMoveObjects ();
-				}
-				lD.HideScore ();
-				hL.RemoveHighlighter ();
-				yield return new WaitForSeconds (0.3f);
-				yield return new WaitForSeconds (lD.FallLevel ());
-				sM.PlayTrack (3);
-				lD.ResetLevelDisplayObjects ();
 				state = "LoadingScreen";
 			}
 		}	
