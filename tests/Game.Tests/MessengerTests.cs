@@ -5,26 +5,11 @@ using Xunit;
 
 public class MessengerTests {
 
-	// Taps reach the box's buttons only through NumbersGameMain.Update's ray (and the back key
-	// through its HandleBackButton), so the scene is the camera with NumbersGameMain and what its
-	// Update and the buttons use: WorldCoords, SoundManager with its speakers, RewardClaimer.
-	// (A minimal scene: NumbersGameMain.Start stops early here, which these taps don't need.)
+	// Taps reach the box's buttons only through NumbersGameMain.Update's ray, and the back key
+	// through its HandleBackButton: the game is started and left on its title screen.
 	static void Load() {
-		Engine.Reset();
-		PlayerPrefs.UseFile(Path.Combine(Path.GetTempPath(), "messenger-" + Guid.NewGuid().ToString("N") + ".txt"));
-		Engine.RegisterScene("Test", () => {
-			GameObject cam = new GameObject("Main Camera");
-			cam.AddComponent<Camera>();
-			cam.transform.position = new Vector3(0, 0, -10);
-			cam.AddComponent<NumbersGameMain>();
-			GameObject world = new GameObject("World");
-			world.AddComponent<WorldCoords>();
-			for (int i = 0; i < 3; i++) world.AddComponent<AudioSource>();
-			world.AddComponent<SoundManager>();
-			world.AddComponent<RewardClaimer>();
-		});
-		Engine.LoadScene("Test");
-		Engine.Frame();
+		Play.Start();
+		Engine.Run(1f);
 	}
 
 	static void Tap(Messenger m, string button) {
