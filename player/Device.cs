@@ -13,9 +13,9 @@ using UnityEngine;
 public static class Device {
 
 	// Frames run after a tap, drag or back key, so that the game sees it and answers it.
-	public const int FramesAfterInput = 5;
+	const int FramesAfterInput = 5;
 	// Moves of a drag between its two ends (one frame each).
-	public const int DragSteps = 5;
+	const int DragSteps = 5;
 
 	// When set (the program does), frames keep pace with the real clock, 60 a second, as on a
 	// device: some scripts time things by the real clock (DateTime.Now), e.g. the tutorial's steps
@@ -149,7 +149,7 @@ public static class Device {
 	/// objects have that path, "#n" after it picks the n-th (as the screen listing numbers them).
 	/// </summary>
 	public static GameObject Find(string path){
-		int n = 1;
+		int n;
 		int hash = path.LastIndexOf('#');
 		if (hash > 0 && int.TryParse(path.Substring(hash + 1), out n)) path = path.Substring(0, hash);
 		else n = 1;
@@ -164,7 +164,7 @@ public static class Device {
 		return found;
 	}
 
-	public static string PathOf(Transform t){
+	static string PathOf(Transform t){
 		string p = t.gameObject.name;
 		for (Transform a = t.parent; a != null; a = a.parent) p = a.gameObject.name + "/" + p;
 		return p;
@@ -178,6 +178,8 @@ public static class Device {
 	/// </summary>
 	public static List<string> Screen(){
 		Camera cam = Camera.main;
+		List<string> lines = new List<string>();
+		if (cam == null) return lines;
 		List<(float y, float x, string line)> items = new List<(float, float, string)>();
 		Dictionary<string, int> seen = new Dictionary<string, int>();
 		Dictionary<string, int> count = new Dictionary<string, int>();
@@ -194,7 +196,6 @@ public static class Device {
 			seen.TryGetValue(path, out k);
 			seen[path] = ++k;
 			if (count[path] > 1) path += "#" + k;
-			if (cam == null) continue;
 
 			foreach (TextMesh tm in g.GetComponents<TextMesh>()) {
 				if (string.IsNullOrEmpty(tm.text) || tm.color.a <= 0.01f || !RendererShown(g)) continue;
@@ -210,7 +211,6 @@ public static class Device {
 			}
 		}
 		items.Sort((a, b) => a.y != b.y ? b.y.CompareTo(a.y) : a.x.CompareTo(b.x));
-		List<string> lines = new List<string>();
 		foreach (var item in items) lines.Add(item.line);
 		return lines;
 	}

@@ -49,7 +49,7 @@ public static class Program {
 	/// The services file: {"account": {"id", "name", "friends": [{"id", "name"}, ...]},
 	/// "database": {the cloud database's starting JSON tree}}. Both parts are optional.
 	/// </summary>
-	public static void LoadServices(string json){
+	static void LoadServices(string json){
 		using (JsonDocument doc = JsonDocument.Parse(json)) {
 			JsonElement root = doc.RootElement;
 			JsonElement account, database;

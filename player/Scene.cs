@@ -96,7 +96,6 @@ public static class Scene {
 		// TutorialToggle.cs:23), RestorePurchases too (RestorePurchases.cs:23); OptionsQuitButton sets
 		// choiceMade 4, which MapScreen answers by removing the page (NumbersGameMain.cs:900-903).
 		// Middle is the child the panels are centred on (OptionsPage.cs:66).
-		("OptionsBoxAndroid", new Type[0]),
 		("OptionsBoxAndroid/Middle", new Type[0]),
 		("OptionsBoxAndroid/OptionsConnect", new[] { typeof(ToggleFacebook) }),
 		("OptionsBoxAndroid/OptionsSounds", new[] { typeof(ToggleSounds) }),
@@ -108,7 +107,6 @@ public static class Scene {
 		// OptionsTutorial1..9 are the tutorial buttons i (OptionsPage.cs:158-169); RunTutorial replays
 		// its tutorialType (set below). The back button goes back to the options panel as the back key
 		// does (NumbersGameMain.cs:1906): AboutBoxOK's ShowOptions (guess for the tutorials panel).
-		("TutorialBox", new Type[0]),
 		("TutorialBox/OptionsTutorial1", new[] { typeof(RunTutorial) }),
 		("TutorialBox/OptionsTutorial2", new[] { typeof(RunTutorial) }),
 		("TutorialBox/OptionsTutorial3", new[] { typeof(RunTutorial) }),
@@ -121,7 +119,6 @@ public static class Scene {
 		("TutorialBox/TutorialsBack", new[] { typeof(AboutBoxOK) }),
 		// The about panel: its Version text (OptionsPage.cs:67) and OK ("closes the about panel",
 		// AboutBoxOK.cs:4-6).
-		("AboutBox", new Type[0]),
 		("AboutBox/AboutBoxOK", new[] { typeof(AboutBoxOK) }),
 
 		// Plain objects of the front end that the pages find by name (no scripts), so that they go
@@ -479,13 +476,6 @@ public static class Scene {
 	// in front of it. Tagged as Unity's main camera.
 	static readonly Vector3 CameraPosition = new Vector3(0, 0, -10);
 
-	// Script fields the scene sets: each tutorial button replays its own tutorial (OptionsPage.cs:158-169).
-	static readonly (string path, int tutorialType)[] TutorialButtons = {
-		("TutorialBox/OptionsTutorial1", 1), ("TutorialBox/OptionsTutorial2", 2), ("TutorialBox/OptionsTutorial3", 3),
-		("TutorialBox/OptionsTutorial4", 4), ("TutorialBox/OptionsTutorial5", 5), ("TutorialBox/OptionsTutorial6", 6),
-		("TutorialBox/OptionsTutorial7", 7), ("TutorialBox/OptionsTutorial8", 8), ("TutorialBox/OptionsTutorial9", 9),
-	};
-
 	/// <summary>
 	/// Registers both scenes and every prefab with the engine stand-in, then loads the main scene,
 	/// as the device does at launch. Call after Engine.Reset() (tests) or at the start (program).
@@ -493,12 +483,7 @@ public static class Scene {
 	public static void Build(){
 		Engine.RegisterScene("Main", BuildMain);
 		Engine.RegisterScene("FrontEndAndroid", BuildFrontEnd);
-		HashSet<string> paths = new HashSet<string>();
-		foreach (var row in Prefabs) paths.Add(row.prefab);
-		foreach (string path in paths) {
-			string p = path;
-			Engine.RegisterPrefab(p, g => SetUpPrefab(p, g));
-		}
+		foreach (var row in Prefabs) Engine.RegisterPrefab(row.prefab, g => SetUpPrefab(row.prefab, g));
 		Engine.LoadScene("Main");
 	}
 
@@ -511,8 +496,9 @@ public static class Scene {
 
 	static void BuildFrontEnd(){
 		Dictionary<string, GameObject> roots = MakeScene(FrontEnd);
-		foreach (var row in TutorialButtons)
-			Child(roots, row.path).GetComponent<RunTutorial>().tutorialType = row.tutorialType;
+		// Each tutorial button replays its own tutorial (OptionsPage.cs:158-169)
+		for (int i = 1; i <= 9; i++)
+			Child(roots, "TutorialBox/OptionsTutorial" + i).GetComponent<RunTutorial>().tutorialType = i;
 	}
 
 	// Makes a scene's objects (parents on the way), their components and places.

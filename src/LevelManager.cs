@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections;
+using System.Collections.Generic;
 
 /// <summary>
 /// Holds the level being played and makes the levels. Numbered levels (0, 1 to 150 and the genius
@@ -119,8 +120,7 @@ public class LevelManager : MonoBehaviour {
 			scoreCGeniusLevel[n] = cGradeScore;
 			scoreAPlusGeniusLevel[n] = aPlusGradeScore;
 		}
-		MakeNumberedLevel(0);
-		ClearPowerOps();
+		LoadLevel(0);
 	}
 
 	/// <summary>
@@ -192,8 +192,8 @@ public class LevelManager : MonoBehaviour {
 						levelTarget[x, y, i] = challengeNum[i, 0];
 					}
 				} else {
-					int row = RowRun(x, y);
-					int column = ColumnRun(x, y);
+					int row = Run(x, y, 1, 0);
+					int column = Run(x, y, 0, 1);
 					if (!valueLevel || IsNumberToMake(row)){
 						levelTarget[x, y, 0] = row;
 					}
@@ -257,19 +257,7 @@ public class LevelManager : MonoBehaviour {
 	}
 
 	public bool HasAdjacentBlockedSquare(int x, int y){
-		if (x > 0 && IsBlocked(x - 1, y)){
-			return true;
-		}
-		if (x < levelWidth - 1 && IsBlocked(x + 1, y)){
-			return true;
-		}
-		if (y > 0 && IsBlocked(x, y - 1)){
-			return true;
-		}
-		if (y < levelHeight - 1 && IsBlocked(x, y + 1)){
-			return true;
-		}
-		return false;
+		return NextTo(x, y, (int)level.BLOCKTARGET, (int)level.BLOCK);
 	}
 
 	public bool isLevelBlocked(){
@@ -294,9 +282,6 @@ public class LevelManager : MonoBehaviour {
 	public int FindDefaultActiveOperator(int current){
 		for (int n = 0; n < numOperators; n++){
 			int i = (current + 1 + n) % numOperators;
-			if (i < 0){
-				i += numOperators;
-			}
 			if (OperatorActive(i)){
 				return i;
 			}
@@ -309,16 +294,10 @@ public class LevelManager : MonoBehaviour {
 	/// none) has.
 	/// </summary>
 	public int OnlyOneActiveRegularOperator(){
-		int found = -1;
-		for (int i = 0; i < numOperators; i++){
-			if (OperatorActive(i)){
-				if (found != -1){
-					return -1;
-				}
-				found = i;
-			}
+		if (GetNumActivePowerOps() != 1){
+			return -1;
 		}
-		return found;
+		return FindDefaultActiveOperator(-1);
 	}
 
 	/// <summary>
@@ -360,12 +339,7 @@ public class LevelManager : MonoBehaviour {
 				return;
 			}
 		}
-		if (numOperators >= 4){
-			return;
-		}
-		operatorInfo[numOperators, 0] = type;
-		operatorInfo[numOperators, 1] = count;
-		numOperators++;
+		AddOperatorSetting(type, count);
 	}
 
 	/// <summary>
@@ -391,10 +365,8 @@ public class LevelManager : MonoBehaviour {
 	public void MakeRandomValueChallenge(int numValues, int difficulty, bool bigNumbers, bool matching){
 		int i;
 
-		ClearLevel();
-		difficulty = ClampDifficulty(difficulty);
+		difficulty = StartRandomLevel((int)challenge.C_CHALLENGE, difficulty);
 		numValues = Clamp(numValues, 1, 3);
-		challengeType = (int)challenge.C_CHALLENGE;
 
 		if (bigNumbers){
 			MakeShape(BoardSide(difficulty), BoardSide(difficulty), false);
@@ -410,11 +382,11 @@ public class LevelManager : MonoBehaviour {
 		} else {
 			if (!matching && numValues <= 2){
 				// Rows as long as one number and columns as long as the other
-				int v1 = Roll(3, System.Math.Min(6 + difficulty, maxSize + 1));
+				int v1 = Roll(3, 6 + difficulty);
 				int v2 = v1;
 				if (numValues == 2){
 					do {
-						v2 = Roll(3, System.Math.Min(6 + difficulty, maxSize + 1));
+						v2 = Roll(3, 6 + difficulty);
 					} while (v2 == v1);
 				}
 				MakeShape(v1, v2, false);
@@ -473,9 +445,7 @@ public class LevelManager : MonoBehaviour {
 	/// A level of capturing a number of squares, anywhere.
 	/// </summary>
 	public void MakeRandomCaptureChallenge(int difficulty){
-		ClearLevel();
-		difficulty = ClampDifficulty(difficulty);
-		challengeType = (int)challenge.C_CAPTURE;
+		difficulty = StartRandomLevel((int)challenge.C_CAPTURE, difficulty);
 		MakeShape(BoardSide(difficulty), BoardSide(difficulty), Roll(0, 2) == 0);
 		numCaptures = System.Math.Max(1, GetNumSquares() * (30 + 10 * difficulty + Roll(0, 10)) / 100);
 		numCaptures = System.Math.Min(numCaptures, mostToMake);
@@ -489,11 +459,8 @@ public class LevelManager : MonoBehaviour {
 	/// capture, and swipeRatio moves (or seconds, on a timed level) for each capture.
 	/// </summary>
 	public void MakeRandomCaptureChallenge(float swipeRatio, float fractionToCapture){
-		if (challengeType != (int)challenge.C_CAPTURE && challengeType != (int)challenge.V_CAPTURE){
-			challengeType = (int)challenge.C_CAPTURE;
-		}
 		int squares = GetNumSquares();
-		numCaptures = Clamp((int)(squares * fractionToCapture + 0.5f), 1, System.Math.Max(1, squares));
+		numCaptures = Clamp((int)(squares * fractionToCapture + 0.5f), 1, squares);
 		int allowed = System.Math.Max(1, (int)(numCaptures * swipeRatio + 0.5f));
 		if (timer > 0){
 			timer = allowed;
@@ -508,9 +475,7 @@ public class LevelManager : MonoBehaviour {
 	/// A level of collecting ribbons: only the ribbon squares are captured.
 	/// </summary>
 	public void MakeRandomCollectChallenge(int difficulty){
-		ClearLevel();
-		difficulty = ClampDifficulty(difficulty);
-		challengeType = (int)challenge.C_COLLECT;
+		difficulty = StartRandomLevel((int)challenge.C_COLLECT, difficulty);
 		MakeShape(BoardSide(difficulty), BoardSide(difficulty), Roll(0, 2) == 0);
 		int ribbons = System.Math.Min(3 + difficulty + Roll(0, 2), GetNumSquares() / 3);
 		numCaptures = MarkSquares((int)level.CAPTURE, (int)level.COLLECT, ribbons);
@@ -530,7 +495,7 @@ public class LevelManager : MonoBehaviour {
 		challengeType = (int)challenge.C_CAPTUREXY;
 		// Covering given squares takes more swipes than capturing any
 		maxMoves = PerCapture(numCaptures, 32 - 3 * difficulty);
-		InitLevelTargetValues();
+		// Numbers and targets stay: an X is captured the same way as any square
 		SetGrades();
 	}
 
@@ -543,15 +508,12 @@ public class LevelManager : MonoBehaviour {
 		difficulty = ClampDifficulty(difficulty);
 		int wanted = 2 + difficulty + Roll(0, 2);
 		int placed = 0;
-		int[] cells = SquaresOfType(-1);
-		int numCells = cells.Length;
+		List<int> cells = SquaresOfType(-1);
 
-		while (placed < wanted && numCells > 0){
-			int pick = Roll(0, numCells);
-			int x = cells[pick] / maxSize;
-			int y = cells[pick] % maxSize;
-			cells[pick] = cells[numCells - 1];
-			numCells--;
+		while (placed < wanted && cells.Count > 0){
+			int cell = TakeRandomSquare(cells);
+			int x = cell / maxSize;
+			int y = cell % maxSize;
 
 			int old = levelMap[x, y];
 			if (old == (int)level.COLLECT){
@@ -611,8 +573,7 @@ public class LevelManager : MonoBehaviour {
 	private void MakeBaseLevel(){
 		ClearLevel();
 		MakeShape(4, 5, false);
-		AddNumberToMake(4);
-		challengeNum[0, 1] = 10;
+		AddNumberToMake(4, 10);
 		maxMoves = 30;
 		operatorAdd = operatorSub = unlimitedOperatorCount;
 		BuildOperators();
@@ -1008,9 +969,7 @@ public class LevelManager : MonoBehaviour {
 		for (int n = 0; n < pOM.powerOpChosen.Length && numPowerOps < 3; n++){
 			if (pOM.powerOpChosen[n]){
 				powerOpInfo[numPowerOps, 0] = n;
-				if (pOM.powerOpOwned != null && n < pOM.powerOpOwned.Length){
-					powerOpInfo[numPowerOps, 1] = pOM.powerOpOwned[n];
-				}
+				powerOpInfo[numPowerOps, 1] = pOM.powerOpOwned[n];
 				numPowerOps++;
 			}
 		}
@@ -1043,6 +1002,13 @@ public class LevelManager : MonoBehaviour {
 		BuildOperators();
 		AllowOnly(1, 9);
 		chanceOfMultiplier = 0;
+	}
+
+	// Starts a generated level of a kind; returns the difficulty kept to easy, medium or hard
+	private int StartRandomLevel(int kind, int difficulty){
+		ClearLevel();
+		challengeType = kind;
+		return ClampDifficulty(difficulty);
 	}
 
 	/// <summary>
@@ -1180,28 +1146,18 @@ public class LevelManager : MonoBehaviour {
 		}
 	}
 
+	// 4 to 6 squares on easy levels, up to 6 to 8 on hard ones
 	private int BoardSide(int difficulty){
-		return System.Math.Min(Roll(4 + difficulty, 7 + difficulty), maxSize);
+		return Roll(4 + difficulty, 7 + difficulty);
 	}
 
-	// Length of the run of squares in play along the row through (x,y)
-	private int RowRun(int x, int y){
+	// Length of the run of squares in play through (x,y): along its row for dx 1, its column for dy 1
+	private int Run(int x, int y, int dx, int dy){
 		int n = 1;
-		for (int i = x - 1; i >= 0 && levelMap[i, y] >= (int)level.CAPTURE; i--){
+		for (int i = 1; HasCode(x - i * dx, y - i * dy, (int)level.CAPTURE, (int)level.TARGET); i++){
 			n++;
 		}
-		for (int i = x + 1; i < levelWidth && levelMap[i, y] >= (int)level.CAPTURE; i++){
-			n++;
-		}
-		return n;
-	}
-
-	private int ColumnRun(int x, int y){
-		int n = 1;
-		for (int j = y - 1; j >= 0 && levelMap[x, j] >= (int)level.CAPTURE; j--){
-			n++;
-		}
-		for (int j = y + 1; j < levelHeight && levelMap[x, j] >= (int)level.CAPTURE; j++){
+		for (int i = 1; HasCode(x + i * dx, y + i * dy, (int)level.CAPTURE, (int)level.TARGET); i++){
 			n++;
 		}
 		return n;
@@ -1217,8 +1173,8 @@ public class LevelManager : MonoBehaviour {
 		for (int x = 0; x < levelWidth; x++){
 			for (int y = 0; y < levelHeight; y++){
 				if (levelMap[x, y] >= (int)level.CAPTURE){
-					int row = RowRun(x, y);
-					int column = ColumnRun(x, y);
+					int row = Run(x, y, 1, 0);
+					int column = Run(x, y, 0, 1);
 					squaresIn[row]++;
 					if (column != row){
 						squaresIn[column]++;
@@ -1344,37 +1300,50 @@ public class LevelManager : MonoBehaviour {
 	/// Marks up to count squares of type from as type to, at random; returns how many.
 	/// </summary>
 	private int MarkSquares(int from, int to, int count){
-		int[] cells = SquaresOfType(from);
-		int numCells = cells.Length;
+		List<int> cells = SquaresOfType(from);
 		int marked = 0;
-		while (marked < count && numCells > 0){
-			int pick = Roll(0, numCells);
-			levelMap[cells[pick] / maxSize, cells[pick] % maxSize] = to;
-			cells[pick] = cells[numCells - 1];
-			numCells--;
+		while (marked < count && cells.Count > 0){
+			int cell = TakeRandomSquare(cells);
+			levelMap[cell / maxSize, cell % maxSize] = to;
 			marked++;
 		}
 		return marked;
 	}
 
 	// Squares of a map type as x * 9 + y; type -1 lists every square in play
-	private int[] SquaresOfType(int type){
-		int n = 0;
-		int[] cells = new int[maxSize * maxSize];
+	private List<int> SquaresOfType(int type){
+		List<int> cells = new List<int>();
 		for (int x = 0; x < levelWidth; x++){
 			for (int y = 0; y < levelHeight; y++){
 				if ((type == -1 && levelMap[x, y] >= (int)level.CAPTURE) || (type != -1 && levelMap[x, y] == type)){
-					cells[n++] = x * maxSize + y;
+					cells.Add(x * maxSize + y);
 				}
 			}
 		}
-		int[] result = new int[n];
-		System.Array.Copy(cells, result, n);
-		return result;
+		return cells;
+	}
+
+	// Takes one of the listed squares out at random
+	private int TakeRandomSquare(List<int> cells){
+		int pick = Roll(0, cells.Count);
+		int cell = cells[pick];
+		cells[pick] = cells[cells.Count - 1];
+		cells.RemoveAt(cells.Count - 1);
+		return cell;
 	}
 
 	private bool IsBlocked(int x, int y){
-		return levelMap[x, y] <= (int)level.BLOCK && levelMap[x, y] >= (int)level.BLOCKTARGET;
+		return HasCode(x, y, (int)level.BLOCKTARGET, (int)level.BLOCK);
+	}
+
+	// Whether (x,y) is on the board with a map code from low to high
+	private bool HasCode(int x, int y, int low, int high){
+		return x >= 0 && x < levelWidth && y >= 0 && y < levelHeight && levelMap[x, y] >= low && levelMap[x, y] <= high;
+	}
+
+	// Whether a square beside (x,y) has a map code from low to high
+	private bool NextTo(int x, int y, int low, int high){
+		return HasCode(x - 1, y, low, high) || HasCode(x + 1, y, low, high) || HasCode(x, y - 1, low, high) || HasCode(x, y + 1, low, high);
 	}
 
 	/// <summary>
@@ -1382,11 +1351,7 @@ public class LevelManager : MonoBehaviour {
 	/// and on value levels leave enough squares for each number to be made as often as asked.
 	/// </summary>
 	private bool BlockFits(int x, int y){
-		bool nextToPlay = (x > 0 && levelMap[x - 1, y] >= (int)level.CAPTURE)
-			|| (x < levelWidth - 1 && levelMap[x + 1, y] >= (int)level.CAPTURE)
-			|| (y > 0 && levelMap[x, y - 1] >= (int)level.CAPTURE)
-			|| (y < levelHeight - 1 && levelMap[x, y + 1] >= (int)level.CAPTURE);
-		if (!nextToPlay || SquaresOfType(-1).Length < 4){
+		if (!NextTo(x, y, (int)level.CAPTURE, (int)level.TARGET) || SquaresOfType(-1).Count < 4){
 			return false;
 		}
 		if (challengeType == (int)challenge.C_CHALLENGE || challengeType == (int)challenge.V_CHALLENGE){

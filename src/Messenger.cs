@@ -46,11 +46,8 @@ public class Messenger {
 	}
 
 	public void Alert(string title, string text, Texture2D image) {
-		Message message = new Message();
-		message.title = title;
-		message.text = text;
-		message.image = image;
-		Show(message);
+		// No first button label: the box has just an OK button
+		Choice(title, text, null, image);
 	}
 
 	public void Choice(string title, string text, string buttonOneLabel) {
@@ -89,7 +86,7 @@ public class Messenger {
 		isOpen = false;
 		changingMessage = false;
 		openMessengers.Remove(this);
-		SlideOut();
+		SlideOut(BoxGone);
 	}
 
 	/// <summary>
@@ -104,15 +101,14 @@ public class Messenger {
 		if (waitingMessages.Count > 0) {
 			changingMessage = true;
 			waitingToShow = waitingMessages.Dequeue();
-			LeanTween.cancel(messageBox);
-			LeanTween.moveX(messageBox, wC.worldWidth, SlideTime).setEase(LeanTweenType.easeInBack).setOnComplete(ShowNextMessage);
+			SlideOut(ShowNextMessage);
 			return;
 		}
 
 		isOpen = false;
 		openMessengers.Remove(this);
 		response = button;
-		SlideOut();
+		SlideOut(BoxGone);
 	}
 
 	public bool IsOpen() {
@@ -178,9 +174,9 @@ public class Messenger {
 		LeanTween.moveX(messageBox, 0f, 0.3f).setEase(LeanTweenType.easeOutBack);
 	}
 
-	void SlideOut() {
+	void SlideOut(System.Action whenOut) {
 		LeanTween.cancel(messageBox);
-		LeanTween.moveX(messageBox, wC.worldWidth, SlideTime).setEase(LeanTweenType.easeInBack).setOnComplete(BoxGone);
+		LeanTween.moveX(messageBox, wC.worldWidth, SlideTime).setEase(LeanTweenType.easeInBack).setOnComplete(whenOut);
 	}
 
 	void BoxGone() {

@@ -1261,7 +1261,7 @@ public class NumbersGameMain : MonoBehaviour
 			
 			// Wipe the screen back in, unlock input and activate current level
 			if (currentLevel == 100000) {
-				tR.RestoreTrainingLevel ();
+				ReloadCustom ();
 			} else {
 				lM.LoadLevel (currentLevel);
 			}
@@ -1668,6 +1668,16 @@ public class NumbersGameMain : MonoBehaviour
 		}
 	}
 
+	// Builds the training session or the custom level being played again
+	void ReloadCustom ()
+	{
+		if (playingTraining) {
+			tR.RestoreTrainingLevel ();
+		} else {
+			cF.RestoreCustomLevel ();
+		}
+	}
+
 	/// <summary>
 	/// Same result codes as PlayingLevel, but challenges never cost diplomas. Every path that
 	/// returns to the loading screen restores the player's saved helpers.
@@ -1782,11 +1792,7 @@ public class NumbersGameMain : MonoBehaviour
 				if (currentLevel == 100000) {
 					yield return StartCoroutine (pOM.AssignPowerOps ());
 					sE.LightenScreen ();
-					if (playingTraining) {
-						tR.RestoreTrainingLevel ();
-					} else {
-						cF.RestoreCustomLevel ();
-					}
+					ReloadCustom ();
 					state = "PrepareCurrentLevel";
 					runState = true;
 					yield break;
@@ -1972,10 +1978,8 @@ public class NumbersGameMain : MonoBehaviour
 				// Re-load the current level
 				if (currentLevel == 200000) {
 					lM.LoadChallenge ();
-				} else if (currentLevel == 100000 && playingTraining) {
-					tR.RestoreTrainingLevel ();
 				} else if (currentLevel == 100000) {
-					cF.RestoreCustomLevel ();
+					ReloadCustom ();
 				} else {
 					lM.LoadLevel (currentLevel);
 				}

@@ -144,21 +144,11 @@ public class PlayerStats : MonoBehaviour {
 	}
 
 	public int numAPlus() {
-		int noAPlus = 0;
-
-		for (int i = 1; i <= 150; i++) {
-			if (ratingPerLevel[i] == "A+") noAPlus++;
-		}
-		return noAPlus;
+		return CountAPlus(ratingPerLevel);
 	}
 
 	public int numSpecialAPlus() {
-		int noAPlus = 0;
-
-		for (int i = 1; i <= 30; i++) {
-			if (ratingPerExam[i] == "A+") noAPlus++;
-		}
-		return noAPlus;
+		return CountAPlus(ratingPerExam);
 	}
 
 	/// <summary>
@@ -166,19 +156,27 @@ public class PlayerStats : MonoBehaviour {
 	/// rank, so the wall can compare before and after to announce a promotion.
 	/// </summary>
 	public void UpdateStatus() {
+		playerTitle = StatusFor(AplusForTitle, numAPlus());
+		playerRank = StatusFor(AplusForRank, numSpecialAPlus());
+	}
+
+	private int CountAPlus(string[] ratings) {
+		int noAPlus = 0;
+
+		// Index 0 is unused
+		for (int i = 1; i < ratings.Length; i++) {
+			if (ratings[i] == "A+") noAPlus++;
+		}
+		return noAPlus;
+	}
+
+	// The highest title or rank that count A+ grades reach
+	private int StatusFor(int[] aPlusNeeded, int count) {
 		int index;
-		int count;
 
-		count = numAPlus();
-		for (index = 0; AplusForTitle[index] <= count; index++) {
+		for (index = 0; aPlusNeeded[index] <= count; index++) {
 		}
-		if (index > 0) playerTitle = index - 1;
-		else playerTitle = 0;
-
-		count = numSpecialAPlus();
-		for (index = 0; AplusForRank[index] <= count; index++) {
-		}
-		if (index > 0) playerRank = index - 1;
-		else playerRank = 0;
+		if (index > 0) return index - 1;
+		return 0;
 	}
 }

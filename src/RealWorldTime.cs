@@ -11,9 +11,9 @@ using UnityEngine;
 /// game tells the player.
 /// </summary>
 public static class RealWorldTime {
-	public const int Validated = 0;
-	public const int WrongDateTime = 1;
-	public const int NoInternet = 2;
+	const int Validated = 0;
+	const int WrongDateTime = 1;
+	const int NoInternet = 2;
 
 	// Not validated until the first check
 	public static int validationState = NoInternet;

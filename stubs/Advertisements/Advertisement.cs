@@ -3,6 +3,7 @@
 // of frames, counted whatever Time.timeScale is) and then reports ShowResult.Finished to the
 // ShowOptions' resultCallback. A Show while a video is playing reports Failed at once.
 // Engine.Reset stops a video that is playing, without calling its callback.
+// isShowing (true while a video plays) is read by the tests, not by the scripts.
 using System;
 
 namespace UnityEngine.Advertisements {

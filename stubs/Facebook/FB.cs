@@ -2,7 +2,7 @@
 // No network is reached. The stand-in holds one local account (an id, a name and its friends):
 // FB.Init completes at once, LogInWithReadPermissions signs in as that account without a dialog,
 // FB.API answers the graph queries the game sends from it ("/me" or a friend's id, with the fields
-// id, first_name, name, picture and friends), LogOut signs out, and app invites answer cancelled.
+// id, first_name, picture and friends), LogOut signs out, and app invites answer cancelled.
 // Every callback is called synchronously, before the call returns. With the device offline
 // (Engine.online false) login and graph requests answer with an error. As the SDK keeps the
 // sign-in on the device, the account stays signed in from one run to the next (FB.Init brings it
@@ -12,7 +12,7 @@
 //   FB.SetAccount(string id, string name, IEnumerable<(string id, string name)> friends)
 //     sets the account that signs in; friends may be null (none). Default: id "local-player",
 //     name "Player", no friends.
-//   FB.Reset()  signed out, not initialized, default account (Engine.Reset calls it).
+// Engine.Reset brings back the default account, signed out and not initialized.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -78,7 +78,7 @@ namespace Facebook.Unity {
 			AccessToken.CurrentAccessToken = null;
 		}
 
-		public static void Reset() {
+		static void Reset() {
 			IsInitialized = false;
 			SetAccount("local-player", "Player", null);
 		}
@@ -145,15 +145,9 @@ namespace Facebook.Unity {
 		// "/who?fields=a,b.limit(n).fields(c,d),picture.width(w).height(h)"
 		static Dictionary<string, object> Answer(string query, out string error) {
 			error = null;
-			string who = query.TrimStart('/');
-			string fields = "id,name";
-			int q = who.IndexOf('?');
-			if (q >= 0) {
-				foreach (string part in who.Substring(q + 1).Split('&')) {
-					if (part.StartsWith("fields=")) fields = part.Substring(7);
-				}
-				who = who.Substring(0, q);
-			}
+			string[] parts = query.TrimStart('/').Split(new[] { "?fields=" }, 2, StringSplitOptions.None);
+			string who = parts[0];
+			string fields = parts.Length > 1 ? parts[1] : "";
 			if (who == "me" || who == accountId) {
 				return Person(accountId, accountName, fields, true);
 			}
@@ -176,34 +170,24 @@ namespace Facebook.Unity {
 				case "id":
 					d["id"] = id;
 					break;
-				case "name":
-					d["name"] = name;
-					break;
 				case "first_name":
 					d["first_name"] = name.Split(' ')[0];
 					break;
 				case "picture":
-					string w = mods.ContainsKey("width") ? mods["width"] : "50";
-					string h = mods.ContainsKey("height") ? mods["height"] : "50";
 					d["picture"] = new Dictionary<string, object> {
 						{ "data", new Dictionary<string, object> {
-							{ "url", "https://graph.example/" + id + "/picture?width=" + w + "&height=" + h },
-							{ "is_silhouette", true } } } };
+							{ "url", "https://graph.example/" + id + "/picture?width=" + mods.GetValueOrDefault("width", "50") + "&height=" + mods.GetValueOrDefault("height", "50") } } } };
 					break;
 				case "friends":
-					int limit = mods.ContainsKey("limit") ? int.Parse(mods["limit"]) : 25;
-					string sub = mods.ContainsKey("fields") ? mods["fields"] : "id,name";
 					List<object> data = new List<object>();
 					if (isAccount) {
-						foreach (var f in accountFriends.Take(limit)) data.Add(Person(f.id, f.name, sub, false));
+						int limit = int.Parse(mods.GetValueOrDefault("limit", "25"));
+						foreach (var f in accountFriends.Take(limit)) data.Add(Person(f.id, f.name, mods.GetValueOrDefault("fields", "id"), false));
 					}
-					d["friends"] = new Dictionary<string, object> {
-						{ "data", data },
-						{ "summary", new Dictionary<string, object> { { "total_count", isAccount ? accountFriends.Count : 0 } } } };
+					d["friends"] = new Dictionary<string, object> { { "data", data } };
 					break;
 				}
 			}
-			if (!d.ContainsKey("id")) d["id"] = id;
 			return d;
 		}
 

@@ -10,7 +10,7 @@
 // Stand-in only (not in the client), for the start's services file and for tests:
 //   Firebase.Seed(string json)        replaces the whole tree with the given JSON.
 //   Firebase.Peek(string path)        the node at "a/b/c" as JSON ("null" if nothing is there).
-//   Firebase.Reset()                  empties the tree (Engine.Reset calls it).
+// Engine.Reset empties the tree.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -56,40 +56,41 @@ namespace FirebaseCSharp {
 		}
 
 		public void GetValue(string param = "") {
-			if (!Engine.online) {
-				answers++;
-				if (OnFetchFailed != null) OnFetchFailed(this, Offline());
-				return;
-			}
-			JsonNode node = Find(path);
-			answers++;
-			if (OnFetchSuccess != null) OnFetchSuccess(this, new DataSnapshot(Json(node)));
+			Answer(() => Find(path), OnFetchSuccess, OnFetchFailed);
 		}
 
 		public void SetValue(object val, string param = "") {
+			Answer(() => {
+				JsonNode node = Prune(val == null ? null : JsonSerializer.SerializeToNode(val, val.GetType()));
+				Store(node);
+				return node;
+			}, OnUpdateSuccess, OnUpdateFailed);
+		}
+
+		// Online, does the work and raises success with the node it gives; offline, raises failure.
+		void Answer(Func<JsonNode> work, Action<Firebase, DataSnapshot> success, Action<Firebase, FirebaseError> failed) {
 			if (!Engine.online) {
 				answers++;
-				if (OnUpdateFailed != null) OnUpdateFailed(this, Offline());
+				if (failed != null) failed(this, new FirebaseError((HttpStatusCode)0, "No network connection"));
 				return;
 			}
-			JsonNode node = Prune(val == null ? null : JsonSerializer.SerializeToNode(val, val.GetType()));
-			Store(node);
+			JsonNode node = work();
 			answers++;
-			if (OnUpdateSuccess != null) OnUpdateSuccess(this, new DataSnapshot(Json(node)));
+			if (success != null) success(this, new DataSnapshot(Json(node)));
 		}
 
 		// Performs the call, then waits until this node has raised one of its events.
 		public static IEnumerator ToCoroutine(Action<string> action, string param = "") {
-			Firebase f = action.Target as Firebase;
-			int before = f != null ? f.answers : 0;
-			action(param);
-			while (f != null && f.answers == before) yield return null;
+			return Answered(action.Target as Firebase, () => action(param));
 		}
 
 		public static IEnumerator ToCoroutine(Action<object, string> action, object obj, string param = "") {
-			Firebase f = action.Target as Firebase;
+			return Answered(action.Target as Firebase, () => action(obj, param));
+		}
+
+		static IEnumerator Answered(Firebase f, Action call) {
 			int before = f != null ? f.answers : 0;
-			action(obj, param);
+			call();
 			while (f != null && f.answers == before) yield return null;
 		}
 
@@ -101,12 +102,8 @@ namespace FirebaseCSharp {
 			return Json(Find((path ?? "").Split('/', StringSplitOptions.RemoveEmptyEntries)));
 		}
 
-		public static void Reset() {
+		static void Reset() {
 			root = null;
-		}
-
-		static FirebaseError Offline() {
-			return new FirebaseError((HttpStatusCode)0, "No network connection");
 		}
 
 		static string Json(JsonNode node) {
@@ -201,14 +198,11 @@ namespace FirebaseCSharp {
 		}
 
 		// Objects come as Dictionary<string, object>, arrays as List<object>, whole numbers as long,
-		// other numbers as double.
+		// other numbers as double (the scripts ask for objects).
 		public T Value<T>() {
 			using (JsonDocument doc = JsonDocument.Parse(RawJson)) {
-				object v = Plain(doc.RootElement);
-				if (v == null) return default(T);
-				if (v is T t) return t;
+				return (T)Plain(doc.RootElement);
 			}
-			return JsonSerializer.Deserialize<T>(RawJson);
 		}
 
 		static object Plain(JsonElement e) {

@@ -3,7 +3,8 @@
 // rotateZ, alpha and color, chained with setEase, setDelay, setRepeat, setLoopPingPong,
 // setLoopClamp, setLoopCount, setOnComplete, setOnCompleteParam and setOnUpdate; plus cancel,
 // isTweening and init. The engine's frame loop advances the tweens (Engine.AddFrameHook) over
-// scaled game time, and Engine.Reset clears them (Engine.AddResetHook).
+// scaled game time, and Engine.Reset clears them (Engine.AddResetHook); Tweening.cs holds what
+// this shares with the iTween stand-in.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -23,20 +24,15 @@ public enum LeanTweenType {
 }
 
 // One running tween; the set... calls change it and return it for chaining.
-public class LTDescr {
+public class LTDescr : Tweening {
 	internal enum Kind { MoveX, MoveY, MoveZ, Move, MoveLocalX, MoveLocalY, MoveLocalZ, MoveLocal, Scale, ScaleY, RotateZ, Alpha, Color }
-	internal enum Loop { Once, Clamp, PingPong }
 
-	internal GameObject go;
 	internal Kind kind;
 	internal Vector3 from, to;		// scalar tweens use x
 	internal Color fromColor, toColor;
 	internal Quaternion startRotation;
-	internal float time, delay, elapsed;
 	internal LeanTweenType ease = LeanTweenType.linear;
-	internal Loop loop = Loop.Once;
-	internal int loops = 1;			// legs (ping-pong) or cycles (clamp) still to run, this one included; -1 = for ever
-	internal bool loopsSet, started, backwards, dead;
+	internal bool loopsSet;
 	internal Action onComplete;
 	internal Action<object> onCompleteObject;
 	internal object onCompleteParam;
@@ -49,24 +45,18 @@ public class LTDescr {
 	public LTDescr setRepeat(int repeat){
 		loops = repeat;
 		loopsSet = true;
-		if (loop == Loop.Once && (repeat > 1 || repeat < 0)) loop = Loop.Clamp;
 		return this;
 	}
+	public LTDescr setLoopCount(int count){ return setRepeat(count); }
 	// Each leg (there, or back) counts as one loop; without a count it goes on until cancelled.
 	public LTDescr setLoopPingPong(){
-		loop = Loop.PingPong;
+		pingPong = true;
 		if (!loopsSet) loops = -1;
 		return this;
 	}
 	public LTDescr setLoopClamp(){
-		loop = Loop.Clamp;
+		pingPong = false;
 		if (!loopsSet) loops = -1;
-		return this;
-	}
-	public LTDescr setLoopCount(int count){
-		loops = count;
-		loopsSet = true;
-		if (loop == Loop.Once && (count > 1 || count < 0)) loop = Loop.Clamp;
 		return this;
 	}
 
@@ -77,7 +67,7 @@ public class LTDescr {
 	public LTDescr setOnUpdate(Action<float> callback){ onUpdate = callback; return this; }
 
 	// Reads the starting value, once the delay is over.
-	internal void Begin(){
+	internal override void Begin(){
 		Transform t = go.transform;
 		switch (kind) {
 		case Kind.MoveX: from.x = t.position.x; break;
@@ -94,14 +84,14 @@ public class LTDescr {
 			startRotation = t.localRotation;
 			from.x = startRotation.eulerAngles.z;
 			break;
-		case Kind.Alpha: from.x = LeanTween.GetColor(go).a; break;
-		case Kind.Color: fromColor = LeanTween.GetColor(go); break;
+		case Kind.Alpha: from.x = GetColor(go).a; break;
+		case Kind.Color: fromColor = GetColor(go); break;
 		}
-		started = true;
 	}
 
-	// Sets the object to the value at eased progress v (v may overshoot 0..1 with the Back eases).
-	internal void Apply(float v){
+	// Sets the object to the value at the eased progress v of r (v may overshoot 0..1 with the Back eases).
+	internal override void Apply(float r){
+		float v = Ease(ease.ToString(), r);
 		Transform t = go.transform;
 		float s = from.x + (to.x - from.x) * v;
 		Vector3 p;
@@ -109,31 +99,24 @@ public class LTDescr {
 		case Kind.MoveX: p = t.position; p.x = s; t.position = p; break;
 		case Kind.MoveY: p = t.position; p.y = s; t.position = p; break;
 		case Kind.MoveZ: p = t.position; p.z = s; t.position = p; break;
-		case Kind.Move: t.position = Lerp(from, to, v); break;
+		case Kind.Move: t.position = Vector3.LerpUnclamped(from, to, v); break;
 		case Kind.MoveLocalX: p = t.localPosition; p.x = s; t.localPosition = p; break;
 		case Kind.MoveLocalY: p = t.localPosition; p.y = s; t.localPosition = p; break;
 		case Kind.MoveLocalZ: p = t.localPosition; p.z = s; t.localPosition = p; break;
-		case Kind.MoveLocal: t.localPosition = Lerp(from, to, v); break;
-		case Kind.Scale: t.localScale = Lerp(from, to, v); break;
+		case Kind.MoveLocal: t.localPosition = Vector3.LerpUnclamped(from, to, v); break;
+		case Kind.Scale: t.localScale = Vector3.LerpUnclamped(from, to, v); break;
 		case Kind.ScaleY: p = t.localScale; p.y = s; t.localScale = p; break;
 		case Kind.RotateZ: t.localRotation = startRotation * Quaternion.Euler(0, 0, s - from.x); break;
 		case Kind.Alpha:
-			Color c = LeanTween.GetColor(go);
+			Color c = GetColor(go);
 			c.a = s;
-			LeanTween.SetColor(go, c);
+			SetColor(go, c);
 			break;
 		case Kind.Color:
-			LeanTween.SetColor(go, new Color(
-				fromColor.r + (toColor.r - fromColor.r) * v,
-				fromColor.g + (toColor.g - fromColor.g) * v,
-				fromColor.b + (toColor.b - fromColor.b) * v,
-				fromColor.a + (toColor.a - fromColor.a) * v));
+			SetColor(go, Color.Lerp(fromColor, toColor, v));		// the scripts' colour tweens are linear: v stays in 0..1
 			break;
 		}
-	}
-
-	static Vector3 Lerp(Vector3 a, Vector3 b, float v){
-		return new Vector3(a.x + (b.x - a.x) * v, a.y + (b.y - a.y) * v, a.z + (b.z - a.z) * v);
+		if (onUpdate != null) LeanTween.Call(() => onUpdate(v), go);
 	}
 }
 
@@ -168,18 +151,10 @@ public static class LeanTween {
 	}
 
 	// Stops every tween on the object where it is, without their completions.
-	public static void cancel(GameObject go){
-		foreach (LTDescr d in tweens)
-			if (ReferenceEquals(d.go, go)) d.dead = true;
-		tweens.RemoveAll(d => d.dead);
-	}
+	public static void cancel(GameObject go){ Tweening.Stop(tweens, d => ReferenceEquals(d.go, go)); }
 
 	// True while the object has a tween, delayed ones included.
-	public static bool isTweening(GameObject go){
-		foreach (LTDescr d in tweens)
-			if (!d.dead && ReferenceEquals(d.go, go)) return true;
-		return false;
-	}
+	public static bool isTweening(GameObject go){ return Tweening.Count(tweens, go) > 0; }
 
 	static LTDescr Add(GameObject go, LTDescr.Kind kind, Vector3 to, float time){
 		LTDescr d = new LTDescr();
@@ -197,86 +172,16 @@ public static class LeanTween {
 	// One frame: every tween moves on by the frame's scaled time. As in LeanTween's update, the
 	// completions of the tweens that finished run after every tween of the frame has moved.
 	static void Update(){
-		float frameDt = Time.deltaTime;
 		List<LTDescr> finished = new List<LTDescr>();
-		foreach (LTDescr d in tweens.ToArray()) {
-			if (d.dead) continue;
-			if (d.go == null) { d.dead = true; continue; }	// its object was destroyed
-			float dt = frameDt;
-			if (!d.started) {
-				if (d.delay > 0) {
-					d.delay -= dt;
-					if (d.delay > 0) continue;
-					dt = -d.delay;
-					d.delay = 0;
-				}
-				d.Begin();
-			}
-			d.elapsed += dt;
-			bool legDone = d.elapsed >= d.time;
-			float r = legDone || d.time <= 0 ? 1f : d.elapsed / d.time;
-			float v = Ease(d.ease, d.backwards ? 1f - r : r);
-			d.Apply(v);
-			if (d.onUpdate != null) Call(() => d.onUpdate(v), d.go);
-			if (!legDone || d.dead) continue;
-
-			if (d.loops < 0 || d.loops > 1) {
-				if (d.loops > 0) d.loops--;
-				d.elapsed = d.time > 0 ? (d.elapsed - d.time) % d.time : 0;
-				if (d.loop == LTDescr.Loop.PingPong) d.backwards = !d.backwards;
-				continue;
-			}
-			d.dead = true;
-			tweens.Remove(d);
-			finished.Add(d);
-		}
+		Tweening.StepAll(tweens, finished.Add);
 		foreach (LTDescr d in finished) {
 			if (d.onComplete != null) Call(d.onComplete, d.go);
 			if (d.onCompleteObject != null) Call(() => d.onCompleteObject(d.onCompleteParam), d.go);
 		}
-		tweens.RemoveAll(d => d.dead);
 	}
 
 	// A script's callback that throws is reported, and the other tweens go on.
-	static void Call(Action a, GameObject go){
+	internal static void Call(Action a, GameObject go){
 		try { a(); } catch (Exception e) { Engine.Report(e, go); }
-	}
-
-	// The usual easing curves: progress 0..1 in, eased progress out.
-	internal static float Ease(LeanTweenType type, float t){
-		if (t <= 0f) return 0f;
-		if (t >= 1f) return 1f;
-		const float s = 1.70158f;
-		float u;
-		switch (type) {
-		case LeanTweenType.easeInQuad: return t * t;
-		case LeanTweenType.easeOutQuad: return t * (2f - t);
-		case LeanTweenType.easeInOutQuad: return t < 0.5f ? 2f * t * t : 1f - 2f * (1f - t) * (1f - t);
-		case LeanTweenType.easeInSine: return 1f - (float)Math.Cos(t * Math.PI / 2);
-		case LeanTweenType.easeOutSine: return (float)Math.Sin(t * Math.PI / 2);
-		case LeanTweenType.easeInBack: return t * t * ((s + 1f) * t - s);
-		case LeanTweenType.easeOutBack: u = t - 1f; return 1f + u * u * ((s + 1f) * u + s);
-		case LeanTweenType.easeOutQuint: u = 1f - t; return 1f - u * u * u * u * u;
-		case LeanTweenType.easeInOutQuint:
-			if (t < 0.5f) return 16f * t * t * t * t * t;
-			u = 1f - t;
-			return 1f - 16f * u * u * u * u * u;
-		default: return t;
-		}
-	}
-
-	// The colour a fade or colour tween works on: the TextMesh's colour when the object has a
-	// TextMesh, else its Renderer's material colour.
-	internal static Color GetColor(GameObject go){
-		TextMesh[] texts = go.GetComponents<TextMesh>();
-		if (texts.Length > 0) return texts[0].color;
-		Renderer r = go.GetComponent<Renderer>();
-		return r == null || r.material == null ? Color.white : r.material.color;
-	}
-	internal static void SetColor(GameObject go, Color c){
-		TextMesh[] texts = go.GetComponents<TextMesh>();
-		if (texts.Length > 0) { texts[0].color = c; return; }
-		Renderer r = go.GetComponent<Renderer>();
-		if (r != null && r.material != null) r.material.color = c;
 	}
 }

@@ -6,6 +6,7 @@
 // find arrays saved by an older version), and when nothing is stored an array of the requested
 // size (none if the size is below 0) filled with the default.
 using System;
+using System.Linq;
 using UnityEngine;
 
 public static class PlayerPrefsX {
@@ -20,37 +21,14 @@ public static class PlayerPrefsX {
 		PlayerPrefs.SetString(key, string.Join(",", values));
 	}
 	public static int[] GetIntArray(string key, int defaultValue, int defaultSize){
-		string[] parts = Parts(key);
-		if (parts != null) {
-			int[] stored = new int[parts.Length];
-			bool ok = true;
-			for (int i = 0; i < parts.Length && ok; i++) ok = int.TryParse(parts[i], out stored[i]);
-			if (ok) return stored;
-		}
-		int[] r = new int[Math.Max(0, defaultSize)];
-		for (int i = 0; i < r.Length; i++) r[i] = defaultValue;
-		return r;
+		return Stored<int>(key, int.TryParse) ?? Filled(defaultValue, defaultSize);
 	}
 
 	public static void SetBoolArray(string key, bool[] values){
-		string[] parts = new string[values.Length];
-		for (int i = 0; i < values.Length; i++) parts[i] = values[i] ? "1" : "0";
-		PlayerPrefs.SetString(key, string.Join(",", parts));
+		PlayerPrefs.SetString(key, string.Join(",", values.Select(v => v ? "1" : "0")));
 	}
 	public static bool[] GetBoolArray(string key, bool defaultValue, int defaultSize){
-		string[] parts = Parts(key);
-		if (parts != null) {
-			bool[] stored = new bool[parts.Length];
-			bool ok = true;
-			for (int i = 0; i < parts.Length && ok; i++) {
-				ok = parts[i] == "1" || parts[i] == "0";
-				stored[i] = parts[i] == "1";
-			}
-			if (ok) return stored;
-		}
-		bool[] r = new bool[Math.Max(0, defaultSize)];
-		for (int i = 0; i < r.Length; i++) r[i] = defaultValue;
-		return r;
+		return Stored(key, (string part, out bool b) => { b = part == "1"; return b || part == "0"; }) ?? Filled(defaultValue, defaultSize);
 	}
 
 	public static void SetStringArray(string key, string[] values){
@@ -63,21 +41,25 @@ public static class PlayerPrefsX {
 		if (s != Missing) {
 			string[] parts = s.Split('|');
 			int n;
-			if (int.TryParse(parts[0], out n) && n == parts.Length - 1) {
-				string[] stored = new string[n];
-				for (int i = 0; i < n; i++) stored[i] = Uri.UnescapeDataString(parts[i + 1]);
-				return stored;
-			}
+			if (int.TryParse(parts[0], out n) && n == parts.Length - 1) return parts.Skip(1).Select(p => Uri.UnescapeDataString(p)).ToArray();
 		}
-		string[] r = new string[Math.Max(0, defaultSize)];
-		for (int i = 0; i < r.Length; i++) r[i] = defaultValue;
-		return r;
+		return Filled(defaultValue, defaultSize);
 	}
 
-	// The comma-separated parts stored under the key, none for an empty array, null if nothing is stored.
-	static string[] Parts(string key){
+	delegate bool Parse<T>(string part, out T value);
+
+	// The comma-separated array stored under the key (none for an empty one), null if nothing is
+	// stored or a part does not read.
+	static T[] Stored<T>(string key, Parse<T> parse){
 		string s = PlayerPrefs.GetString(key, Missing);
 		if (s == Missing) return null;
-		return s.Length == 0 ? new string[0] : s.Split(',');
+		string[] parts = s.Length == 0 ? new string[0] : s.Split(',');
+		T[] stored = new T[parts.Length];
+		for (int i = 0; i < parts.Length; i++)
+			if (!parse(parts[i], out stored[i])) return null;
+		return stored;
 	}
+
+	// An array of the requested size (none if the size is below 0) filled with the default.
+	static T[] Filled<T>(T value, int size){ return Enumerable.Repeat(value, Math.Max(0, size)).ToArray(); }
 }

@@ -9,7 +9,6 @@
 // Stand-in only (not in Unity IAP), for tests alone (the start never sets it):
 //   UnityPurchasing.testPays   bool, default false; true makes purchases pay (Engine.Reset clears it).
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine.Purchasing.Extension;
@@ -100,21 +99,8 @@ namespace UnityEngine.Purchasing {
 		}
 	}
 
-	// Store-specific ids of one product: new IDs { { "store_product_id", "GooglePlay" } }.
-	public class IDs : IEnumerable<KeyValuePair<string, string>> {
-		readonly List<KeyValuePair<string, string>> ids = new List<KeyValuePair<string, string>>();
-
-		public void Add(string id, string store) {
-			ids.Add(new KeyValuePair<string, string>(store, id));
-		}
-
-		public IEnumerator<KeyValuePair<string, string>> GetEnumerator() {
-			return ids.GetEnumerator();
-		}
-
-		IEnumerator IEnumerable.GetEnumerator() {
-			return GetEnumerator();
-		}
+	// Store-specific ids of one product, each with its store: new IDs { { "store_product_id", "GooglePlay" } }.
+	public class IDs : Dictionary<string, string> {
 	}
 
 	public class StandardPurchasingModule : IPurchasingModule {
@@ -131,9 +117,7 @@ namespace UnityEngine.Purchasing {
 		}
 
 		public ConfigurationBuilder AddProduct(string id, ProductType type, IDs storeIDs) {
-			string storeId = id;
-			if (storeIDs != null && storeIDs.Any()) storeId = storeIDs.First().Value;
-			products.Add(new ProductDefinition(id, storeId));
+			products.Add(new ProductDefinition(id, storeIDs.Keys.FirstOrDefault() ?? id));
 			return this;
 		}
 
@@ -161,7 +145,6 @@ namespace UnityEngine.Purchasing {
 	// The store: controller, extension provider, Apple extensions and Google Play configuration in one.
 	class Store : IStoreController, IExtensionProvider, IAppleExtensions, IGooglePlayConfiguration {
 		internal IStoreListener listener;
-		int receipts;
 
 		public ProductCollection products { get; internal set; }
 
@@ -171,8 +154,7 @@ namespace UnityEngine.Purchasing {
 			} else if (!UnityPurchasing.testPays) {
 				listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
 			} else {
-				receipts++;
-				product.receipt = "{\"Store\":\"StandIn\",\"TransactionID\":\"stand-in-" + receipts + "\",\"Payload\":\"\"}";
+				product.receipt = "{\"Store\":\"StandIn\",\"Payload\":\"\"}";
 				listener.ProcessPurchase(new PurchaseEventArgs(product));
 			}
 		}

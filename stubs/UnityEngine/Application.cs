@@ -4,19 +4,15 @@ using System.IO;
 
 namespace UnityEngine {
 
-	public enum RuntimePlatform { OSXEditor, OSXPlayer, WindowsPlayer, WindowsEditor, IPhonePlayer, Android, LinuxPlayer, WebGLPlayer }
-	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+	public enum RuntimePlatform { OSXPlayer, IPhonePlayer, Android, WebGLPlayer }
+	public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork }
 
 	public static class Application {
 		public static string version { get { return "1.0"; } }
 		public static string bundleIdentifier { get { return "com.example.numbers"; } }
-		public static string productName { get { return "Numbers"; } }
 		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
-		public static bool isMobilePlatform { get { return true; } }
-		public static bool isEditor { get { return false; } }
 		public static int targetFrameRate { get; set; } = -1;
 		public static bool isLoadingLevel { get { return false; } }
-		public static bool runInBackground { get; set; }
 
 		public static NetworkReachability internetReachability {
 			get { return Engine.online ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable; }
@@ -29,7 +25,6 @@ namespace UnityEngine {
 				return p;
 			}
 		}
-		public static string persistentDataPath { get { return temporaryCachePath; } }
 
 		// No browser or store here: the URL is only logged.
 		public static void OpenURL(string url){ Debug.Log("OpenURL " + url); }
@@ -40,7 +35,6 @@ namespace UnityEngine {
 			// everything goes but DontDestroyOnLoad objects
 			foreach (GameObject g in Engine.objects.ToArray())
 				if (!g.destroyed && !g.keep && g.transform.parentRaw == null && !g.template) Object.Destroy(g);
-			Engine.loadedScenes.Clear();
 			Engine.activeScene = name;
 			Engine.LoadScene(name);
 		}
@@ -48,62 +42,44 @@ namespace UnityEngine {
 
 	public static class Time {
 		internal const double Step = 1.0 / 60.0;
-		internal static double timeD, unscaledD;
+		internal static double timeD;
 		static float scale = 1f;
 
 		public static float time { get { return (float)timeD; } }
-		public static float unscaledTime { get { return (float)unscaledD; } }
-		public static float realtimeSinceStartup { get { return (float)unscaledD; } }
-		public static float timeSinceLevelLoad { get { return (float)timeD; } }
 		public static float deltaTime { get { return (float)(Step * scale); } }
-		public static float unscaledDeltaTime { get { return (float)Step; } }
-		public static float smoothDeltaTime { get { return deltaTime; } }
-		public static float fixedDeltaTime { get { return (float)Step; } set { } }
 		public static float timeScale { get { return scale; } set { scale = Math.Max(0f, value); } }
-		public static int frameCount { get { return Engine.frameCount; } }
 
-		internal static void Advance(){ timeD += Step * scale; unscaledD += Step; }
-		internal static void Clear(){ timeD = 0; unscaledD = 0; scale = 1f; }
+		internal static void Advance(){ timeD += Step * scale; }
+		internal static void Clear(){ timeD = 0; scale = 1f; }
 	}
 
 	public static class Screen {
 		public static int width { get { return 640; } }
 		public static int height { get { return 1136; } }
-		public static float dpi { get { return 326; } }
-		public static int sleepTimeout { get; set; }
 	}
 
 	public static class SystemInfo {
 		public static string deviceModel { get { return "Stand-in Phone"; } }
-		public static string deviceUniqueIdentifier { get { return "standin-device"; } }
-		public static string operatingSystem { get { return "Android OS"; } }
 	}
 
 	public static class Random {
 		static System.Random rng = new System.Random();
 		public static void InitState(int seed){ rng = new System.Random(seed); }
-		public static int seed { set { InitState(value); } }
 		// max exclusive
 		public static int Range(int min, int max){ return max <= min ? min : rng.Next(min, max); }
 		// max inclusive
 		public static float Range(float min, float max){ return min + (float)rng.NextDouble() * (max - min); }
-		public static float value { get { return (float)rng.NextDouble(); } }
 	}
 
 	// Writes to standard error, so that standard output stays the player's screen.
 	public static class Debug {
 		public static void Log(object message){ Console.Error.WriteLine(message == null ? "Null" : message.ToString()); }
-		public static void Log(object message, Object context){ Log(message); }
-		public static void LogWarning(object message){ Log(message); }
-		public static void LogError(object message){ Log(message); }
-		public static void LogException(Exception e){ Log(e); }
 	}
 }
 
 namespace UnityEngine.SceneManagement {
 	public static class SceneManager {
 		public static void UnloadScene(string sceneName){ Engine.UnloadScene(sceneName); }
-		public static void LoadScene(string sceneName){ Application.LoadLevel(sceneName); }
 	}
 }
 

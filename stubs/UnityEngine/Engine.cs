@@ -16,8 +16,6 @@ namespace UnityEngine {
 		// Exceptions thrown by scripts during engine calls (logged and collected, as the engine does).
 		public static readonly List<Exception> exceptions = new List<Exception>();
 
-		public static int frameCount { get; internal set; }
-
 		// Destroys everything and clears scenes, prefab table, input, time and the hooks' state.
 		public static void Reset(){
 			foreach (Coroutine c in coroutines) c.done = true;
@@ -25,11 +23,9 @@ namespace UnityEngine {
 			foreach (GameObject g in objects.ToArray()) Kill(g);
 			objects.Clear();
 			components.Clear();
-			coroutines.Clear();
 			pendingDestroy.Clear();
 			startQueue.Clear();
 			scenes.Clear();
-			loadedScenes.Clear();
 			prefabs.Clear();
 			Resources.Clear();
 			Input.Clear();
@@ -53,7 +49,7 @@ namespace UnityEngine {
 				RunStarts();
 				foreach (Component c in components.ToArray()) {
 					MonoBehaviour mb = c as MonoBehaviour;
-					if (mb == null || mb.destroyed || !mb.started || !mb.enabledFlag || !mb.go.activeInHierarchy) continue;
+					if (mb == null || mb.destroyed || !mb.started || !mb.go.activeInHierarchy) continue;
 					Call(mb, "Update");
 				}
 				foreach (Coroutine co in coroutines.ToArray())
@@ -98,16 +94,14 @@ namespace UnityEngine {
 				deferWake--;
 				currentScene = outer;
 			}
-			if (!loadedScenes.Contains(name)) loadedScenes.Add(name);
 			foreach (GameObject g in objects.ToArray())
 				if (!g.destroyed && g.transform.parentRaw == null) Wake(g);
 		}
 
 		// Destroys the objects that scene created (at the end of the frame).
-		public static void UnloadScene(string name){
+		internal static void UnloadScene(string name){
 			foreach (GameObject g in objects.ToArray())
 				if (!g.destroyed && g.scene == name && g.transform.parentRaw == null) Object.Destroy(g);
-			loadedScenes.Remove(name);
 		}
 
 		// The game scripts a Resources.Load placeholder carries (setup adds them, on the root or on children).
@@ -135,13 +129,13 @@ namespace UnityEngine {
 		internal static readonly List<GameObject> objects = new List<GameObject>();
 		internal static readonly List<Component> components = new List<Component>();
 		internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
-		internal static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
-		internal static readonly List<string> loadedScenes = new List<string>();
+		static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
 		internal static readonly Dictionary<string, Action<GameObject>> prefabs = new Dictionary<string, Action<GameObject>>();
 		static readonly List<Object> pendingDestroy = new List<Object>();
 		static readonly List<MonoBehaviour> startQueue = new List<MonoBehaviour>();
 		static readonly List<Action> frameHooks = new List<Action>();
 		static readonly List<Action> resetHooks = new List<Action>();
+		internal static int frameCount;
 		internal static bool inFrame;
 		internal static string currentScene;	// the scene being built
 		internal static string activeScene;		// the first scene loaded: objects made at run time belong to it
@@ -150,7 +144,7 @@ namespace UnityEngine {
 		static bool DefaultOnline(){ return Environment.GetEnvironmentVariable("DEVICE_ONLINE") != "0"; }
 
 		static readonly HashSet<Type> engineComponents = new HashSet<Type> {
-			typeof(Renderer), typeof(MeshRenderer), typeof(TextMesh), typeof(BoxCollider), typeof(AudioSource), typeof(ParticleSystem), typeof(Camera)
+			typeof(Renderer), typeof(TextMesh), typeof(BoxCollider), typeof(AudioSource), typeof(ParticleSystem), typeof(Camera)
 		};
 		internal static bool IsEngineComponent(Type t){ return engineComponents.Contains(t); }
 
@@ -175,13 +169,13 @@ namespace UnityEngine {
 				startQueue.Clear();
 				foreach (MonoBehaviour mb in batch) {
 					if (mb.destroyed) continue;
-					if (!mb.enabledFlag || !mb.go.activeInHierarchy) { startQueue.Add(mb); continue; }
+					if (!mb.go.activeInHierarchy) { startQueue.Add(mb); continue; }
 					mb.started = true;
 					Call(mb, "Start");
 				}
 				bool progress = false;
 				foreach (MonoBehaviour mb in startQueue)
-					if (!mb.destroyed && mb.enabledFlag && mb.go.activeInHierarchy) { progress = true; break; }
+					if (!mb.destroyed && mb.go.activeInHierarchy) { progress = true; break; }
 				if (!progress) break;
 			}
 		}

@@ -1,7 +1,6 @@
 // Part of the stand-in for the Unity engine: GameObject (components, active flag, Find, SendMessage).
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 
 namespace UnityEngine {
 
@@ -16,11 +15,7 @@ namespace UnityEngine {
 		readonly Transform tr;
 
 		public GameObject() : this("New Game Object") { }
-		public GameObject(string name) : this(name, true) { }
-		public GameObject(string name, params Type[] components) : this(name, true) {
-			foreach (Type t in components) AddComponent(t);
-		}
-		internal GameObject(string name, bool wake){
+		public GameObject(string name){
 			this.name = name;
 			scene = Engine.currentScene ?? Engine.activeScene;
 			tr = new Transform();
@@ -39,9 +34,7 @@ namespace UnityEngine {
 				return p.gameObject.activeInHierarchy;
 			}
 		}
-		public bool isStatic { get; set; }
 		public string tag { get; set; } = "Untagged";
-		public int layer { get; set; }
 
 		public void SetActive(bool value){
 			if (activeSelf_ == value) return;
@@ -75,38 +68,15 @@ namespace UnityEngine {
 			if (Engine.IsEngineComponent(type) && !destroyed) return AddComponent(type);
 			return null;
 		}
-		public Component GetComponent(string type){
-			foreach (Component c in components)
-				if (!c.destroyed && c.GetType().Name == type) return c;
-			return null;
-		}
 		public T[] GetComponents<T>() where T : Component {
 			List<T> r = new List<T>();
 			foreach (Component c in components)
 				if (!c.destroyed && c is T) r.Add((T)c);
 			return r.ToArray();
 		}
-		public Component[] GetComponents(Type type){
-			List<Component> r = new List<Component>();
-			foreach (Component c in components)
-				if (!c.destroyed && type.IsInstanceOfType(c)) r.Add(c);
-			return r.ToArray();
-		}
-		public T GetComponentInChildren<T>() where T : Component {
-			foreach (Component c in components)
-				if (!c.destroyed && c is T) return (T)c;
-			foreach (Transform ch in tr.children) {
-				T r = ch.gameObject.GetComponentInChildren<T>();
-				if (r != null) return r;
-			}
-			return null;
-		}
 
 		// ---- messages ----
 
-		public void SendMessage(string methodName){ SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, object value){ SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, SendMessageOptions options){ SendMessage(methodName, null, options); }
 		// As in Unity, an inactive object gets no message.
 		public void SendMessage(string methodName, object value, SendMessageOptions options){
 			if (!activeInHierarchy) return;
@@ -122,36 +92,11 @@ namespace UnityEngine {
 
 		// ---- find ----
 
-		// Finds an active object by name (or "a/b" path); a root that is not there is created blank.
+		// Finds an active object by name; one that is not there is created blank as a root (missing scene content).
 		public static GameObject Find(string name){
-			if (string.IsNullOrEmpty(name)) return null;
-			string path = name.TrimStart('/');
-			int slash = path.IndexOf('/');
-			string first = slash < 0 ? path : path.Substring(0, slash);
-			foreach (GameObject g in Engine.objects.ToArray()) {
-				if (g.destroyed || !g.activeInHierarchy) continue;
-				if (slash < 0) {
-					if (g.name == first) return g;
-				} else if (g.tr.parentRaw == null && g.name == first) {
-					Transform t = g.tr.FindExisting(path.Substring(slash + 1));
-					if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
-				}
-			}
-			// not there: create it blank as a root (missing scene content)
-			GameObject root = null;
 			foreach (GameObject g in Engine.objects)
-				if (!g.destroyed && g.activeInHierarchy && g.tr.parentRaw == null && g.name == first) { root = g; break; }
-			if (root == null) {
-				root = new GameObject(first, false);
-				Engine.Wake(root);
-			}
-			if (slash < 0) return root;
-			return root.tr.Find(path.Substring(slash + 1)).gameObject;
-		}
-		public static GameObject FindWithTag(string tag){
-			foreach (GameObject g in Engine.objects)
-				if (!g.destroyed && g.activeInHierarchy && g.tag == tag) return g;
-			return null;
+				if (!g.destroyed && g.activeInHierarchy && g.name == name) return g;
+			return new GameObject(name);
 		}
 	}
 }

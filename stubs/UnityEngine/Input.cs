@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine {
 
-	public enum KeyCode { None = 0, Escape = 27, Space = 32, Return = 13 }
+	public enum KeyCode { Escape = 27 }
 
 	public static class Input {
 		static readonly List<Touch> fed = new List<Touch>();
@@ -14,9 +14,6 @@ namespace UnityEngine {
 		static bool fingerDown;
 
 		public static int touchCount { get { return current.Length; } }
-		public static Touch[] touches { get { return (Touch[])current.Clone(); } }
-		public static bool touchSupported { get { return true; } }
-		public static bool multiTouchEnabled { get; set; }
 
 		// With no touch this frame, the last touch is given back as ended.
 		public static Touch GetTouch(int index){
@@ -28,16 +25,10 @@ namespace UnityEngine {
 		}
 
 		public static bool GetKeyDown(KeyCode key){ return key == KeyCode.Escape && backDown; }
-		public static bool GetKey(KeyCode key){ return GetKeyDown(key); }
-		public static bool GetKeyUp(KeyCode key){ return false; }
 		public static float GetAxis(string axisName){ return 0f; }
-		public static bool GetMouseButtonDown(int button){ return false; }
-		public static bool GetMouseButton(int button){ return false; }
-		public static Vector3 mousePosition { get { return Vector3.zero; } }
 
 		internal static void Feed(Vector2 pos, TouchPhase phase){
 			Touch t = new Touch();
-			t.id = 0;
 			t.pos = pos;
 			t.ph = phase;
 			t.dt = (float)Time.Step;

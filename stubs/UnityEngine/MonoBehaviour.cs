@@ -6,17 +6,13 @@ using System.Reflection;
 
 namespace UnityEngine {
 
-	public class YieldInstruction { }
-
-	public sealed class WaitForSeconds : YieldInstruction {
+	public sealed class WaitForSeconds {
 		internal readonly float seconds;
 		public WaitForSeconds(float seconds){ this.seconds = seconds; }
 	}
 
-	public sealed class WaitForEndOfFrame : YieldInstruction { }
-
 	// A running coroutine: steps its IEnumerator, waiting on what it yields.
-	public sealed class Coroutine : YieldInstruction {
+	public sealed class Coroutine {
 		internal MonoBehaviour owner;
 		internal IEnumerator routine;
 		internal string methodName;		// set when started by name (StopCoroutine(string) stops these)
@@ -31,7 +27,6 @@ namespace UnityEngine {
 		}
 
 		internal bool Ready(){
-			if (waitFor == null || waitFor is WaitForEndOfFrame) return Engine.frameCount >= resumeFrame;
 			if (waitFor is WaitForSeconds) return Engine.frameCount >= resumeFrame && Time.timeD >= resumeTime - 1e-7;
 			if (waitFor is Coroutine) return ((Coroutine)waitFor).done;
 			if (waitFor is WWW) return ((WWW)waitFor).isDone;
@@ -78,10 +73,8 @@ namespace UnityEngine {
 		}
 	}
 
-	public class MonoBehaviour : Behaviour {
+	public class MonoBehaviour : Component {
 		internal bool awoken, started;
-
-		public bool useGUILayout { get; set; }
 
 		public Coroutine StartCoroutine(IEnumerator routine){ return Begin(routine, null); }
 
@@ -91,9 +84,7 @@ namespace UnityEngine {
 			MethodInfo m = Engine.FindMethod(GetType(), methodName, value);
 			if (m == null || !typeof(IEnumerator).IsAssignableFrom(m.ReturnType)) {
 				Debug.Log("Coroutine '" + methodName + "' couldn't be started!");
-				Coroutine none = new Coroutine(this, null, methodName);
-				none.done = true;
-				return none;
+				return Begin(null, methodName);
 			}
 			object[] args = m.GetParameters().Length == 0 ? null : new object[] { value };
 			IEnumerator e;
@@ -123,26 +114,9 @@ namespace UnityEngine {
 			foreach (Coroutine c in Engine.coroutines.ToArray())
 				if (ReferenceEquals(c.owner, this) && c.methodName == methodName) c.Stop();
 		}
-		public void StopCoroutine(IEnumerator routine){
-			foreach (Coroutine c in Engine.coroutines.ToArray())
-				if (ReferenceEquals(c.owner, this) && ReferenceEquals(c.routine, routine)) c.Stop();
-		}
-		public void StopCoroutine(Coroutine routine){
-			if (routine != null && ReferenceEquals(routine.owner, this)) routine.Stop();
-		}
 		public void StopAllCoroutines(){
 			foreach (Coroutine c in Engine.coroutines.ToArray())
 				if (ReferenceEquals(c.owner, this)) c.Stop();
 		}
-
-		public void Invoke(string methodName, float time){
-			StartCoroutine(InvokeLater(methodName, time));
-		}
-		IEnumerator InvokeLater(string methodName, float time){
-			yield return new WaitForSeconds(time);
-			Engine.Send(this, methodName, null);
-		}
-
-		public static void print(object message){ Debug.Log(message); }
 	}
 }

@@ -30,39 +30,27 @@ namespace UnityEngine {
 		// ---- find ----
 
 		public static Object FindObjectOfType(Type type){
-			if (type == typeof(GameObject) || type == typeof(Object)) {
-				foreach (GameObject g in Engine.objects)
-					if (!g.destroyed && g.activeInHierarchy) return g;
-				return null;
-			}
 			foreach (Component c in Engine.components)
 				if (!c.destroyed && type.IsInstanceOfType(c) && c.gameObject.activeInHierarchy) return c;
 			return null;
 		}
 		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
 
-		public static Object[] FindObjectsOfType(Type type){
-			List<Object> found = new List<Object>();
-			if (type == typeof(GameObject)) {
+		public static T[] FindObjectsOfType<T>() where T : Object {
+			List<T> found = new List<T>();
+			if (typeof(T) == typeof(GameObject)) {
 				foreach (GameObject g in Engine.objects)
-					if (!g.destroyed && g.activeInHierarchy) found.Add(g);
+					if (!g.destroyed && g.activeInHierarchy) found.Add(g as T);
 			} else {
 				foreach (Component c in Engine.components)
-					if (!c.destroyed && type.IsInstanceOfType(c) && c.gameObject.activeInHierarchy) found.Add(c);
+					if (!c.destroyed && c is T && c.gameObject.activeInHierarchy) found.Add(c as T);
 			}
 			return found.ToArray();
-		}
-		public static T[] FindObjectsOfType<T>() where T : Object {
-			Object[] all = FindObjectsOfType(typeof(T));
-			T[] r = new T[all.Length];
-			for (int i = 0; i < all.Length; i++) r[i] = (T)all[i];
-			return r;
 		}
 
 		// ---- destroy ----
 
-		public static void Destroy(Object obj){ Destroy(obj, 0f); }
-		public static void Destroy(Object obj, float t){
+		public static void Destroy(Object obj){
 			if (IsNull(obj)) return;
 			if (obj is Transform) {
 				Debug.Log("Can't destroy Transform component of '" + ((Transform)obj).gameObject.name + "'.");
@@ -71,10 +59,6 @@ namespace UnityEngine {
 			Engine.QueueDestroy(obj);
 		}
 		public static void DestroyObject(Object obj){ Destroy(obj); }
-		public static void DestroyImmediate(Object obj){
-			if (IsNull(obj)) return;
-			Engine.DestroyNow(obj);
-		}
 		public static void DontDestroyOnLoad(Object obj){
 			GameObject g = obj as GameObject;
 			if (g == null && obj is Component) g = ((Component)obj).gameObject;
@@ -82,19 +66,6 @@ namespace UnityEngine {
 		}
 
 		// ---- instantiate ----
-
-		public static Object Instantiate(Object original){
-			if (original is GameObject) {
-				Transform t = ((GameObject)original).transform;
-				return Instantiate(original, t.position, t.rotation);
-			}
-			if (original is Component) {
-				Transform t = ((Component)original).transform;
-				return Instantiate(original, t.position, t.rotation);
-			}
-			return Instantiate(original, Vector3.zero, Quaternion.identity);
-		}
-		public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
 
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation){
 			if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
@@ -114,22 +85,19 @@ namespace UnityEngine {
 			return copy;
 		}
 
-		// Assets (textures, materials, ...) copy as a fresh placeholder of the same kind.
-		internal virtual Object CloneAsset(){
-			Object o = (Object)MemberwiseClone();
-			return o;
-		}
+		// Assets (textures, materials, ...) copy as a placeholder of the same kind with the same settings.
+		internal Object CloneAsset(){ return (Object)MemberwiseClone(); }
 
 		static GameObject CopyTree(GameObject src, Transform parent, Dictionary<object, object> map){
-			GameObject g = new GameObject(src.name, false);
+			GameObject g = new GameObject(src.name);
 			g.activeSelf_ = src.activeSelf_;
 			map[src] = g;
 			map[src.transform] = g.transform;
 			Transform st = src.transform, gt = g.transform;
 			if (parent != null) gt.AttachTo(parent);
-			gt.localPositionRaw = st.localPositionRaw;
-			gt.localRotationRaw = st.localRotationRaw;
-			gt.localScaleRaw = st.localScaleRaw;
+			gt.localPosition = st.localPosition;
+			gt.localRotation = st.localRotation;
+			gt.localScale = st.localScale;
 			foreach (Component c in src.components) {
 				if (c is Transform || c.destroyed) continue;
 				Component n = (Component)Activator.CreateInstance(c.GetType(), true);
@@ -145,12 +113,11 @@ namespace UnityEngine {
 		// to objects inside the copied hierarchy; arrays and lists are copied by value.
 		static void CopyFields(object src, object dst, Dictionary<object, object> map){
 			for (Type t = src.GetType(); t != null && t != typeof(Component) && t != typeof(Object); t = t.BaseType) {
-				if (t == typeof(MonoBehaviour) || t == typeof(Behaviour)) continue;
+				if (t == typeof(MonoBehaviour)) continue;
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
 					f.SetValue(dst, CopyValue(f.GetValue(src), map));
 				}
 			}
-			if (src is Behaviour) ((Behaviour)dst).enabledFlag = ((Behaviour)src).enabledFlag;
 			if (src is Renderer) ((Renderer)dst).CopyMaterialFrom((Renderer)src);
 		}
 

@@ -38,7 +38,6 @@ namespace UnityEngine {
 			object v;
 			return Values.TryGetValue(key, out v) && v is int ? (int)v : defaultValue;
 		}
-		public static float GetFloat(string key){ return GetFloat(key, 0f); }
 		public static float GetFloat(string key, float defaultValue){
 			object v;
 			return Values.TryGetValue(key, out v) && v is float ? (float)v : defaultValue;
@@ -49,11 +48,9 @@ namespace UnityEngine {
 			return Values.TryGetValue(key, out v) && v is string ? (string)v : defaultValue;
 		}
 
-		public static bool HasKey(string key){ return Values.ContainsKey(key); }
 		public static void DeleteKey(string key){ Values.Remove(key); Save(); }
-		public static void DeleteAll(){ Values.Clear(); Save(); }
 
-		public static void Save(){
+		static void Save(){
 			StringBuilder sb = new StringBuilder();
 			foreach (KeyValuePair<string, object> kv in Values) {
 				string type = kv.Value is int ? "i" : kv.Value is float ? "f" : "s";

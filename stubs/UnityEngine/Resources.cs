@@ -4,34 +4,14 @@ using System.Collections.Generic;
 
 namespace UnityEngine {
 
-	public class Texture : Object {
-		public virtual int width { get { return 1; } set { } }
-		public virtual int height { get { return 1; } set { } }
-	}
+	public class Texture : Object { }
 
-	public class Texture2D : Texture {
-		int w = 1, h = 1;
-		public Texture2D(int width, int height){ w = width; h = height; }
-		internal Texture2D(string name){ this.name = name; }
-		public override int width { get { return w; } set { w = value; } }
-		public override int height { get { return h; } set { h = value; } }
-		public void Apply(){ }
-	}
+	public class Texture2D : Texture { }
 
 	public class Material : Object {
 		public Color color { get; set; } = Color.white;
 		public Texture mainTexture { get; set; }
-		public Vector2 mainTextureScale { get; set; } = new Vector2(1, 1);
-		public Vector2 mainTextureOffset { get; set; }
 		internal Material(){ name = "Default-Material"; }
-		public Material(Material source){
-			name = source.name;
-			color = source.color;
-			mainTexture = source.mainTexture;
-			mainTextureScale = source.mainTextureScale;
-			mainTextureOffset = source.mainTextureOffset;
-		}
-		internal override Object CloneAsset(){ return new Material(this); }
 	}
 
 	public class Font : Object {
@@ -39,9 +19,7 @@ namespace UnityEngine {
 		public Material material { get { if (mat == null) { mat = new Material(); mat.name = name; } return mat; } set { mat = value; } }
 	}
 
-	public class AudioClip : Object {
-		public float length { get { return 1f; } }
-	}
+	public class AudioClip : Object { }
 
 	public static class Resources {
 		static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>();
@@ -54,7 +32,6 @@ namespace UnityEngine {
 		public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
 
 		public static Object Load(string path, Type type){
-			if (type == typeof(Object)) type = Engine.prefabs.ContainsKey(path) ? typeof(GameObject) : typeof(Texture2D);
 			string key = type.FullName + ":" + path;
 			Object o;
 			if (cache.TryGetValue(key, out o) && !o.destroyed) return o;
@@ -67,19 +44,14 @@ namespace UnityEngine {
 			string name = path.Substring(path.LastIndexOf('/') + 1);
 			if (type == typeof(GameObject)) {
 				// a prefab: an inactive template carrying the scripts the prefab table lists
-				GameObject g = new GameObject(name, false);
+				GameObject g = new GameObject(name);
 				g.template = true;
 				g.scene = null;
 				Action<GameObject> setup;
 				if (Engine.prefabs.TryGetValue(path, out setup)) setup(g);
 				return g;
 			}
-			Object o;
-			if (type == typeof(Texture2D) || type == typeof(Texture)) o = new Texture2D(name);
-			else if (type == typeof(Material)) o = new Material();
-			else if (type == typeof(Font)) o = new Font();
-			else if (type == typeof(AudioClip)) o = new AudioClip();
-			else o = (Object)Activator.CreateInstance(type, true);
+			Object o = (Object)Activator.CreateInstance(type, true);
 			o.name = name;
 			return o;
 		}

@@ -1,44 +1,36 @@
 // Part of the stand-in for the Unity engine: Transform (hierarchy, local and world position, rotation, scale, Find).
 using System;
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine {
 
-	public enum Space { World, Self }
-
-	public class Transform : Component, IEnumerable {
+	public class Transform : Component {
 		internal Transform parentRaw;
 		internal readonly List<Transform> children = new List<Transform>();
-		internal Vector3 localPositionRaw = Vector3.zero;
-		internal Quaternion localRotationRaw = Quaternion.identity;
-		internal Vector3 localScaleRaw = Vector3.one;
 
 		internal Transform(){ }
 
 		// ---- hierarchy ----
 
+		// The world position, rotation and scale stay, as in Unity.
 		public Transform parent {
 			get { return parentRaw; }
-			set { SetParent(value, true); }
-		}
-		public void SetParent(Transform p){ SetParent(p, true); }
-		public void SetParent(Transform p, bool worldPositionStays){
-			if ((object)p != null && p.destroyed) p = null;
-			if (ReferenceEquals(p, parentRaw)) return;
-			for (Transform a = p; a != null; a = a.parentRaw)
-				if (ReferenceEquals(a, this)) return;	// would make a loop
-			Vector3 wp = position, ws = lossyScale;
-			Quaternion wr = rotation;
-			Detach();
-			if (p != null) AttachTo(p);
-			if (worldPositionStays) {
+			set {
+				Transform p = value;
+				if ((object)p != null && p.destroyed) p = null;
+				if (ReferenceEquals(p, parentRaw)) return;
+				for (Transform a = p; a != null; a = a.parentRaw)
+					if (ReferenceEquals(a, this)) return;	// would make a loop
+				Vector3 wp = position, ws = lossyScale;
+				Quaternion wr = rotation;
+				Detach();
+				if (p != null) AttachTo(p);
 				rotation = wr;
 				position = wp;
 				Vector3 ps = p == null ? Vector3.one : p.lossyScale;
-				localScaleRaw = new Vector3(Div(ws.x, ps.x), Div(ws.y, ps.y), Div(ws.z, ps.z));
+				localScale = new Vector3(Div(ws.x, ps.x), Div(ws.y, ps.y), Div(ws.z, ps.z));
+				if (go.activeInHierarchy) Engine.Wake(go);
 			}
-			if (go.activeInHierarchy) Engine.Wake(go);
 		}
 		static float Div(float a, float b){ return b == 0 ? a : a / b; }
 
@@ -56,12 +48,10 @@ namespace UnityEngine {
 		}
 		public int childCount { get { return children.Count; } }
 		public Transform GetChild(int index){ return children[index]; }
-		public IEnumerator GetEnumerator(){ return children.ToArray().GetEnumerator(); }
 		public bool IsChildOf(Transform p){
 			for (Transform t = this; t != null; t = t.parentRaw) if (ReferenceEquals(t, p)) return true;
 			return false;
 		}
-		public void DetachChildren(){ foreach (Transform c in children.ToArray()) c.parent = null; }
 
 		// Finds a child by name or "a/b" path (inactive ones too); a missing one is created blank,
 		// standing in for the scene or prefab content that is not written.
@@ -71,11 +61,10 @@ namespace UnityEngine {
 				if (part.Length == 0) continue;
 				Transform next = t.Child(part);
 				if (next == null) {
-					GameObject g = new GameObject(part, false);
+					GameObject g = new GameObject(part);
 					g.scene = t.go.scene;
 					g.transform.AttachTo(t);
 					next = g.transform;
-					if (g.activeInHierarchy) Engine.Wake(g);
 				}
 				t = next;
 			}
@@ -83,16 +72,6 @@ namespace UnityEngine {
 		}
 		public Transform FindChild(string name){ return Find(name); }
 
-		// The child at that path if it is there, without creating anything.
-		internal Transform FindExisting(string name){
-			Transform t = this;
-			foreach (string part in name.Split('/')) {
-				if (part.Length == 0) continue;
-				t = t.Child(part);
-				if (t == null) return null;
-			}
-			return t;
-		}
 		Transform Child(string n){
 			foreach (Transform c in children)
 				if (!c.destroyed && c.go.name == n) return c;
@@ -101,30 +80,26 @@ namespace UnityEngine {
 
 		// ---- local values ----
 
-		public Vector3 localPosition { get { return localPositionRaw; } set { localPositionRaw = value; } }
-		public Quaternion localRotation { get { return localRotationRaw; } set { localRotationRaw = value; } }
-		public Vector3 localScale { get { return localScaleRaw; } set { localScaleRaw = value; } }
-		public Vector3 localEulerAngles {
-			get { return localRotationRaw.eulerAngles; }
-			set { localRotationRaw = Quaternion.Euler(value); }
-		}
+		public Vector3 localPosition { get; set; } = Vector3.zero;
+		public Quaternion localRotation { get; set; } = Quaternion.identity;
+		public Vector3 localScale { get; set; } = Vector3.one;
 
 		// ---- world values ----
 
 		public Vector3 position {
-			get { return parentRaw == null ? localPositionRaw : parentRaw.TransformPoint(localPositionRaw); }
-			set { localPositionRaw = parentRaw == null ? value : parentRaw.InverseTransformPoint(value); }
+			get { return parentRaw == null ? localPosition : parentRaw.TransformPoint(localPosition); }
+			set { localPosition = parentRaw == null ? value : parentRaw.InverseTransformPoint(value); }
 		}
 		public Quaternion rotation {
-			get { return parentRaw == null ? localRotationRaw : parentRaw.rotation * localRotationRaw; }
-			set { localRotationRaw = parentRaw == null ? value : Quaternion.Inverse(parentRaw.rotation) * value; }
+			get { return parentRaw == null ? localRotation : parentRaw.rotation * localRotation; }
+			set { localRotation = parentRaw == null ? value : Quaternion.Inverse(parentRaw.rotation) * value; }
 		}
 		public Vector3 eulerAngles {
 			get { return rotation.eulerAngles; }
 			set { rotation = Quaternion.Euler(value); }
 		}
 		public Vector3 lossyScale {
-			get { return parentRaw == null ? localScaleRaw : Vector3.Scale(parentRaw.lossyScale, localScaleRaw); }
+			get { return parentRaw == null ? localScale : Vector3.Scale(parentRaw.lossyScale, localScale); }
 		}
 
 		public Vector3 TransformPoint(Vector3 p){
@@ -136,13 +111,6 @@ namespace UnityEngine {
 			return new Vector3(Div(d.x, s.x), Div(d.y, s.y), Div(d.z, s.z));
 		}
 
-		public void Rotate(Vector3 eulers){ Rotate(eulers, Space.Self); }
-		public void Rotate(Vector3 eulers, Space relativeTo){
-			Quaternion q = Quaternion.Euler(eulers);
-			if (relativeTo == Space.Self) localRotationRaw = localRotationRaw * q;
-			else rotation = q * rotation;
-		}
-		public void Rotate(float x, float y, float z){ Rotate(new Vector3(x, y, z)); }
-		public void Translate(Vector3 v){ position = position + v; }
+		public void Rotate(Vector3 eulers){ localRotation = localRotation * Quaternion.Euler(eulers); }
 	}
 }

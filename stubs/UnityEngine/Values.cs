@@ -12,7 +12,6 @@ namespace UnityEngine {
 		public static Vector2 operator +(Vector2 a, Vector2 b){ return new Vector2(a.x + b.x, a.y + b.y); }
 		public static Vector2 operator -(Vector2 a, Vector2 b){ return new Vector2(a.x - b.x, a.y - b.y); }
 		public static Vector2 operator *(Vector2 a, float d){ return new Vector2(a.x * d, a.y * d); }
-		public override string ToString(){ return "(" + x.ToString("F1") + ", " + y.ToString("F1") + ")"; }
 	}
 
 	public struct Vector3 {
@@ -21,17 +20,13 @@ namespace UnityEngine {
 		public Vector3(float x, float y){ this.x = x; this.y = y; this.z = 0; }
 		public static Vector3 zero { get { return new Vector3(0, 0, 0); } }
 		public static Vector3 one { get { return new Vector3(1, 1, 1); } }
-		public static Vector3 forward { get { return new Vector3(0, 0, 1); } }
 		public float magnitude { get { return (float)Math.Sqrt(x * x + y * y + z * z); } }
 		public static float Distance(Vector3 a, Vector3 b){ return (a - b).magnitude; }
-		public static Vector3 Lerp(Vector3 a, Vector3 b, float t){ return LerpUnclamped(a, b, Mathf.Clamp01(t)); }
 		public static Vector3 LerpUnclamped(Vector3 a, Vector3 b, float t){ return new Vector3(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t); }
 		public static Vector3 Scale(Vector3 a, Vector3 b){ return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z); }
 		public static Vector3 operator +(Vector3 a, Vector3 b){ return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
 		public static Vector3 operator -(Vector3 a, Vector3 b){ return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z); }
-		public static Vector3 operator -(Vector3 a){ return new Vector3(-a.x, -a.y, -a.z); }
 		public static Vector3 operator *(Vector3 a, float d){ return new Vector3(a.x * d, a.y * d, a.z * d); }
-		public static Vector3 operator *(float d, Vector3 a){ return new Vector3(a.x * d, a.y * d, a.z * d); }
 		public static Vector3 operator /(Vector3 a, float d){ return new Vector3(a.x / d, a.y / d, a.z / d); }
 		public static bool operator ==(Vector3 a, Vector3 b){ return (a - b).magnitude < 1e-5f; }
 		public static bool operator !=(Vector3 a, Vector3 b){ return !(a == b); }
@@ -72,7 +67,6 @@ namespace UnityEngine {
 				}
 				return new Vector3(Deg(ex), Deg(ey), Deg(ez));
 			}
-			set { this = Euler(value); }
 		}
 		static float Deg(double r){
 			double d = r * 180.0 / Math.PI;
@@ -100,7 +94,6 @@ namespace UnityEngine {
 				v.z + q.w * tz + (q.x * ty - q.y * tx));
 		}
 		public static Quaternion Inverse(Quaternion q){ return new Quaternion(-q.x, -q.y, -q.z, q.w); }
-		public override string ToString(){ return "(" + x.ToString("F1") + ", " + y.ToString("F1") + ", " + z.ToString("F1") + ", " + w.ToString("F1") + ")"; }
 	}
 
 	public struct Color {
@@ -110,76 +103,49 @@ namespace UnityEngine {
 		public static Color white { get { return new Color(1, 1, 1, 1); } }
 		public static Color black { get { return new Color(0, 0, 0, 1); } }
 		public static Color gray { get { return new Color(0.5f, 0.5f, 0.5f, 1); } }
-		public static Color grey { get { return gray; } }
-		public static Color clear { get { return new Color(0, 0, 0, 0); } }
-		public static Color red { get { return new Color(1, 0, 0, 1); } }
 		public static Color Lerp(Color a, Color b, float t){
 			t = Mathf.Clamp01(t);
 			return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
 		}
-		public override string ToString(){ return "RGBA(" + r.ToString("F3") + ", " + g.ToString("F3") + ", " + b.ToString("F3") + ", " + a.ToString("F3") + ")"; }
 	}
 
 	public struct Bounds {
 		Vector3 c, e;
 		public Bounds(Vector3 center, Vector3 size){ c = center; e = size * 0.5f; }
-		public Vector3 center { get { return c; } set { c = value; } }
-		public Vector3 size { get { return e * 2f; } set { e = value * 0.5f; } }
-		public Vector3 extents { get { return e; } set { e = value; } }
+		public Vector3 center { get { return c; } }
+		public Vector3 size { get { return e * 2f; } }
 		public Vector3 min { get { return c - e; } }
 		public Vector3 max { get { return c + e; } }
 	}
 
 	public struct Ray {
-		Vector3 o, d;
-		public Ray(Vector3 origin, Vector3 direction){ o = origin; d = direction; }
-		public Vector3 origin { get { return o; } set { o = value; } }
-		public Vector3 direction { get { return d; } set { d = value; } }
+		public Ray(Vector3 origin, Vector3 direction){ this.origin = origin; this.direction = direction; }
+		public Vector3 origin { get; }
+		public Vector3 direction { get; }
 	}
 
 	public struct RaycastHit {
 		internal Collider hitCollider;
-		internal Vector3 hitPoint;
-		internal float hitDistance;
 		public Collider collider { get { return hitCollider; } }
-		public Transform transform { get { return hitCollider == null ? null : hitCollider.transform; } }
-		public Vector3 point { get { return hitPoint; } }
-		public float distance { get { return hitDistance; } }
 	}
 
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+	public enum TouchPhase { Began, Moved, Ended, Canceled }
 
 	public struct Touch {
-		internal int id;
 		internal Vector2 pos, delta;
 		internal float dt;
 		internal TouchPhase ph;
-		public int fingerId { get { return id; } }
 		public Vector2 position { get { return pos; } }
 		public Vector2 deltaPosition { get { return delta; } }
 		public float deltaTime { get { return dt; } }
 		public TouchPhase phase { get { return ph; } }
-		public int tapCount { get { return 1; } }
 	}
 
 	public static class Mathf {
-		public const float PI = (float)Math.PI;
 		public static float Pow(float f, float p){ return (float)Math.Pow(f, p); }
 		public static float Max(float a, float b){ return a > b ? a : b; }
 		public static int Max(int a, int b){ return a > b ? a : b; }
-		public static float Min(float a, float b){ return a < b ? a : b; }
-		public static int Min(int a, int b){ return a < b ? a : b; }
 		public static int Abs(int v){ return Math.Abs(v); }
-		public static float Abs(float v){ return Math.Abs(v); }
-		public static float Sin(float f){ return (float)Math.Sin(f); }
-		public static float Cos(float f){ return (float)Math.Cos(f); }
-		public static float Sqrt(float f){ return (float)Math.Sqrt(f); }
-		public static float Clamp(float v, float lo, float hi){ return v < lo ? lo : (v > hi ? hi : v); }
-		public static int Clamp(int v, int lo, int hi){ return v < lo ? lo : (v > hi ? hi : v); }
-		public static float Clamp01(float v){ return Clamp(v, 0f, 1f); }
-		public static float Lerp(float a, float b, float t){ return a + (b - a) * Clamp01(t); }
-		public static float LerpUnclamped(float a, float b, float t){ return a + (b - a) * t; }
-		public static int RoundToInt(float f){ return (int)Math.Round(f, MidpointRounding.ToEven); }
-		public static int FloorToInt(float f){ return (int)Math.Floor(f); }
+		public static float Clamp01(float v){ return v < 0f ? 0f : (v > 1f ? 1f : v); }
 	}
 }

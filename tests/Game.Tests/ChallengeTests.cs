@@ -23,15 +23,10 @@ public class ChallengeTests {
 	// Plays a level from the wall and wins it, then goes on through what the wall announces until
 	// done holds.
 	static void Win(NumbersGameMain nG, int level, Func<bool> done){
-		Play.Do("tap WallLevel1(Clone)#" + level);
-		Play.Until(() => nG.state == "ShowLevelChallenge", 5f);
-		Play.Do("tap ShowChallengeBox(Clone)/Bottom/ButtonPlay");
+		Play.PlayLevel(nG, level);
 		Play.Until(() => Answer() && nG.state == "PlayingLevel", 20f);		// a player with helpers is shown them first
 		Play.PlayOut(true);
-		Play.Until(() => nG.state == "ResultWin", 20f);
-		Play.Do("tap ReportCardNew(Clone)/ButtonContinue");
-		Play.Until(() => nG.state == "FriendProgress", 10f);
-		Play.Do("tap FriendProgress(Clone)/ButtonContinue");
+		Play.PastReportCard(nG);
 		Play.Until(() => done() || !Answer(), 40f);
 	}
 
@@ -55,8 +50,7 @@ public class ChallengeTests {
 	// Play Now, then the free helper video offer answered OK! or Cancel.
 	static void StartChallenge(NumbersGameMain nG, bool watchVideo){
 		Play.Do("tap " + Page + "Play");
-		Play.Until(() => Play.Shows("FREE HELP"), 5f);
-		Play.Do("tap MessageBox(Clone)/" + (watchVideo ? "ButtonOne" : "ButtonTwo"));
+		Play.Answer("FREE HELP", watchVideo ? 1 : 2);
 		Play.Until(() => nG.state == "PlayingChallenge", 30f);
 	}
 
@@ -109,8 +103,7 @@ public class ChallengeTests {
 		Play.PlayOut(false);
 		Play.Until(() => Play.Shows("FAILED CHALLENGE"), 10f);
 		Play.Do("tap LoseBox(Clone)/TryAgain");
-		Play.Until(() => Play.Shows("FREE HELP"), 10f);
-		Play.Do("tap MessageBox(Clone)/ButtonTwo");
+		Play.Answer("FREE HELP", 2);
 		Play.Until(() => nG.state == "PlayingChallenge", 30f);
 
 		Play.PlayOut(false);
@@ -182,10 +175,7 @@ public class ChallengeTests {
 
 		// the app is left, and started again
 		Engine.ApplicationPause(true);
-		nG = Play.Start(null, Play.PrefsFile);
-		Play.Until(() => Play.Shows("PLAY"), 10f);
-		Engine.Run(1.5f);
-		Play.Do("tap ButtonWide(Clone)");
+		nG = Play.Relaunch();
 		Play.Until(() => nG.state == "PlayingChallenge", 20f);
 		Assert.Equal(ChallengeManager.Easy, CM.currentPrizeChallenge);
 

@@ -27,8 +27,7 @@ public class CustomFreeplayTests {
 		OpenPage(nG);
 		UnityPurchasing.testPays = true;
 		Play.Do("tap " + Page + "ButtonNew");
-		Play.Until(() => Play.Shows("PURCHASE MADE"), 5f);
-		Play.Do("tap MessageBox(Clone)/ButtonOne");
+		Play.Answer("PURCHASE MADE");
 		Play.Until(() => Play.Shows("\"New\""), 5f);
 		Engine.Run(0.5f);
 		return nG;
@@ -71,17 +70,13 @@ public class CustomFreeplayTests {
 		Assert.True(Play.Shows("\"Buy\""));
 
 		Play.Do("tap " + Page + "ButtonNew");
-		Play.Until(() => Play.Shows("PURCHASE FAILED"), 5f);
-		Play.Do("tap MessageBox(Clone)/ButtonOne");
-		Engine.Run(0.5f);
+		Play.Answer("PURCHASE FAILED");
 		Assert.False(CF.isBought);
 		Assert.Equal(0, PlayerPrefs.GetInt("customIsBought"));
 
 		// Info shows what it offers, and no level is made or played
 		Play.Do("tap " + Page + "ButtonRePlay");
-		Play.Until(() => Play.Shows("Custom Freeplay"), 5f);
-		Play.Do("tap MessageBox(Clone)/ButtonOne");
-		Engine.Run(0.5f);
+		Play.Answer("Custom Freeplay");
 		Assert.Equal("ShowCustomFreeplay", nG.state);
 
 		// the stats are an example
@@ -99,8 +94,7 @@ public class CustomFreeplayTests {
 		Play.Do("tap " + Page + "TickBoxValue1");
 		Play.Do("tap " + Page + "TickBoxOp1");		// subtract off: only add is left
 		Play.Do("tap " + Page + "ButtonNew");
-		Play.Until(() => Play.Shows("just\\n\\nADD"), 5f);
-		Play.Do("tap MessageBox(Clone)/" + (no ? "ButtonTwo" : "ButtonOne"));
+		Play.Answer("just\\n\\nADD", no ? 2 : 1);
 		Play.Until(() => nG.state == state, 20f);
 		Assert.Equal(typeChosen, CF.challengeTypeChosen);
 	}

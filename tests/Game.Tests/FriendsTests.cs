@@ -47,8 +47,7 @@ public class FriendsTests {
 
 	// Connects with the options page's button and closes the page again.
 	static void ConnectInOptions(){
-		Play.Do("tap StatusBar/Options");
-		Engine.Run(1f);
+		Play.OpenOptions();
 		Play.Do("tap OptionsBoxAndroid/OptionsConnect");
 		Play.Until(() => Play.Shows("Tap to collect"), 5f);
 		Play.Do("tap RewardDevice(Clone)");
@@ -125,8 +124,7 @@ public class FriendsTests {
 		Engine.Run(1f);
 
 		// Disconnect in options, then connect again on the friends tab: no second reward.
-		Play.Do("tap StatusBar/Options");
-		Engine.Run(1f);
+		Play.OpenOptions();
 		Play.Do("tap OptionsBoxAndroid/OptionsConnect");
 		Engine.Run(1f);
 		Assert.True(Play.Shows("FB Unconnected"));
@@ -151,8 +149,7 @@ public class FriendsTests {
 		ConnectInOptions();
 		Assert.Equal(3, fM.numFBfriends);
 
-		Play.Do("tap StatusBar/Options");
-		Engine.Run(1f);
+		Play.OpenOptions();
 		Play.Do("tap OptionsBoxAndroid/OptionsConnect");
 		Engine.Run(1f);
 		Assert.True(Play.Shows("FB Unconnected"));
@@ -175,8 +172,7 @@ public class FriendsTests {
 		Play.Until(() => Play.Shows("COINS!!"), 3f);	// the coin tip, first seen on this start
 		Play.Do("tap MessageBox(Clone)/ButtonOne");
 		Engine.Run(1f);
-		Play.Do("tap StatusBar/Options");
-		Engine.Run(1f);
+		Play.OpenOptions();
 		Assert.True(Play.Shows("FB Connected"));
 		Play.Do("tap OptionsBoxAndroid/OptionsConnect");
 		Engine.Run(1f);

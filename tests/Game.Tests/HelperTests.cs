@@ -48,8 +48,7 @@ public class HelperTests {
 
 	// None owned yet: the first purchase box tops the coins up to 5000 before it opens.
 	static void TopUp(){
-		Play.Until(() => Play.Shows("GETTING HELPERS"), 5f);
-		Play.Do("tap MessageBox(Clone)/ButtonOne");
+		Play.Answer("GETTING HELPERS");
 		Play.Until(() => Play.Shows("5,000 COINS"), 5f);
 		Play.Do("tap RewardDevice(Clone)");
 		Play.Until(() => pOM.purchaseToolVisible, 5f);
@@ -64,23 +63,18 @@ public class HelperTests {
 		Device.Tap(Device.ScreenPoint(lD.squareDisplayObject[x, y]));
 	}
 
-	static bool Free(int x, int y){
-		return x >= 0 && y >= 0 && x < lM.levelWidth && y < lM.levelHeight && lM.levelMap[x, y] >= 0 && !lM.levelDone[x, y];
-	}
-
 	static bool Capturable(int x, int y){
 		return lM.levelTarget[x, y, 0] != -1 || lM.levelTarget[x, y, 1] != -1 || lM.levelTarget[x, y, 2] != -1;
 	}
 
 	static bool OnTarget(int x, int y){
-		int v = lM.GetValue(x, y);
-		return v == lM.levelTarget[x, y, 0] || v == lM.levelTarget[x, y, 1] || v == lM.levelTarget[x, y, 2];
+		return Play.Hits(lM, x, y, lM.GetValue(x, y));
 	}
 
 	static (int x, int y) First(System.Func<int, int, bool> fits){
 		for (int y = 0; y < lM.levelHeight; y++)
 			for (int x = 0; x < lM.levelWidth; x++)
-				if (Free(x, y) && fits(x, y)) return (x, y);
+				if (Play.Free(lM, x, y) && fits(x, y)) return (x, y);
 		throw new Xunit.Sdk.XunitException("no such square");
 	}
 
@@ -144,8 +138,7 @@ public class HelperTests {
 		UnityEngine.Purchasing.UnityPurchasing.testPays = true;
 
 		Play.Do("tap CoinBox(Clone)/CoinTier0/ButtonWide");			// 5,000 coins
-		Play.Until(() => Play.Shows("PURCHASE MADE"), 5f);
-		Play.Do("tap MessageBox(Clone)/ButtonOne");
+		Play.Answer("PURCHASE MADE");
 		Play.Until(() => Play.Shows("5,000 COINS"), 5f);
 		Play.Do("tap RewardDevice(Clone)");
 		Play.Until(() => !Play.Shows("500,000"), 5f);				// the coin box goes, the purchase box stays
@@ -171,29 +164,8 @@ public class HelperTests {
 		Assert.Equal(2, PlayerPrefs.GetInt("helperVersion"));
 	}
 
-	[Fact]
-	public void WinningLevel6UnlocksSwap(){
-		Play.ToWall(6);
-		Play.Do("tap WallLevel1(Clone)#6");
-		Play.Until(() => Play.Shows("LEVEL 6"), 5f);
-		Play.Do("tap ShowChallengeBox(Clone)/Bottom/ButtonPlay");
-		Play.Until(() => lP.gameState == LevelPlayer.Running, 10f);
-		Play.PlayOut(true);
-		Play.Until(() => Device.Find("ReportCardNew(Clone)/ButtonContinue") != null && Object.FindObjectOfType<NumbersGameMain>().state == "ResultWin", 10f);
-		Engine.Run(2f);
-		Play.Do("tap ReportCardNew(Clone)/ButtonContinue");
-		Play.Until(() => Play.Shows("Great, you won!"), 10f);
-		Play.Do("tap FriendProgress(Clone)/ButtonContinue");
-
-		Play.Until(() => Play.Shows("NEW HELPER") && Play.Shows("'SWAP'"), 10f);
-		Assert.True(pOM.powerOpLocked[Swap]);					// saved only once the player has seen it
-		Play.Do("tap MessageBox(Clone)/ButtonOne");
-		Play.Until(() => Play.Shows("Here's how to SWAP"), 10f);
-		Assert.False(PlayerPrefsX.GetBoolArray("powerOpLocked", true, 7)[Swap]);
-		Assert.True(PlayerPrefsX.GetBoolArray("powerOpLocked", true, 7)[Plus1]);
-	}
-
-	// The level whose win unlocks each helper; once unlocked, winning it again unlocks nothing.
+	// The level whose win unlocks each helper (winning level 6 and the SWAP that follows: TutorialTests);
+	// once unlocked, winning it again unlocks nothing.
 	[Theory]
 	[InlineData(6, Swap)]
 	[InlineData(8, Plus1)]
@@ -233,26 +205,16 @@ public class HelperTests {
 		Play.ToWall(12, () => Progress(12));
 		OpenToolBox(12);
 		Play.Do("tap ToolBox(Clone)/ExtraTool");
-		Play.Until(() => Play.Shows("EXTRA SLOT!"), 5f);
+		Play.Answer("EXTRA SLOT!");
+		Play.Answer("PURCHASE FAILED");
+		Play.Answer("Extra slot\\nis not available");
 		Engine.Run(0.5f);
-		Play.Do("tap MessageBox(Clone)/ButtonOne");
-		Play.Until(() => Play.Shows("PURCHASE FAILED"), 5f);
-		Engine.Run(0.5f);
-		Play.Do("tap MessageBox(Clone)/ButtonOne");
-		Play.Until(() => Play.Shows("Extra slot\\nis not available"), 5f);
-		Engine.Run(0.5f);
-		Play.Do("tap MessageBox(Clone)/ButtonOne");
-		Engine.Run(1f);
 		Assert.False(pOM.thirdSlotBought);
 
 		UnityEngine.Purchasing.UnityPurchasing.testPays = true;
 		Play.Do("tap ToolBox(Clone)/ExtraTool");
-		Play.Until(() => Play.Shows("EXTRA SLOT!"), 5f);
-		Engine.Run(0.5f);
-		Play.Do("tap MessageBox(Clone)/ButtonOne");
-		Play.Until(() => Play.Shows("CONGRATULATIONS"), 5f);
-		Engine.Run(0.5f);
-		Play.Do("tap MessageBox(Clone)/ButtonOne");
+		Play.Answer("EXTRA SLOT!");
+		Play.Answer("CONGRATULATIONS");
 		Play.Until(() => Play.Shows("Choose 3 Helpers"), 5f);
 		Assert.True(pOM.thirdSlotBought);
 	}
@@ -308,11 +270,11 @@ public class HelperTests {
 		int multipliers = Multipliers();
 		bool[,] done = (bool[,])lM.levelDone.Clone();
 		(int x, int y) = First((a, b) => h == Spin ? Capturable(a, b)
-			: h == Snipe ? Free(a, b - 1)
-			: h == Swap ? Free(a + 1, b) && lM.GetValue(a, b) != lM.GetValue(a + 1, b)
+			: h == Snipe ? Play.Free(lM, a, b - 1)
+			: h == Swap ? Play.Free(lM, a + 1, b) && lM.GetValue(a, b) != lM.GetValue(a + 1, b)
 			: true);
 
-		if (h == Swap) Device.Drag(Device.ScreenPoint(lD.squareDisplayObject[x, y]), Device.ScreenPoint(lD.squareDisplayObject[x + 1, y]));
+		if (h == Swap) Play.Swipe(x, y, x + 1, y);
 		else Tap(x, y);
 		Play.Until(() => pOM.status == PowerOpManager.Off && !lP.amCascading, 15f);
 		Engine.Run(1f);

@@ -11,10 +11,6 @@ public class LevelManagerTests {
 		return lM;
 	}
 
-	static bool OnTarget(LevelManager lM, int x, int y, int v) {
-		return v == lM.levelTarget[x, y, 0] || v == lM.levelTarget[x, y, 1] || v == lM.levelTarget[x, y, 2];
-	}
-
 	static int CapturableSquares(LevelManager lM) {
 		int n = 0;
 		for (int x = 0; x < lM.levelWidth; x++)
@@ -48,7 +44,7 @@ public class LevelManagerTests {
 					continue;
 				}
 				Assert.InRange(lM.GetValue(x, y), 0, 99);
-				Assert.False(OnTarget(lM, x, y, lM.GetValue(x, y)), "a square starts on its own target");
+				Assert.False(Play.Hits(lM, x, y, lM.GetValue(x, y)), "a square starts on its own target");
 				for (int s = 0; s < 3; s++) {
 					int t = lM.levelTarget[x, y, s];
 					if (t != -1 && !bigNumbers) Assert.InRange(t, 1, 9);
@@ -138,7 +134,7 @@ public class LevelManagerTests {
 		lM.LoadLevel(300000);
 		Assert.Equal(1, lM.numOperators);
 		Assert.Equal(4, lM.GetValue(1, 0) + lM.GetValue(2, 0));
-		Assert.True(OnTarget(lM, 2, 0, 4));
+		Assert.True(Play.Hits(lM, 2, 0, 4));
 		Assert.Equal(0, lM.numPowerOps);
 		// Steps 38-39: (3,1) holds 2, in a row of 4 and a column of 6
 		lM.LoadLevel(300006);
@@ -149,14 +145,14 @@ public class LevelManagerTests {
 		lM.LoadLevel(300007);
 		Assert.Equal(-1, lM.levelMap[2, 1]);
 		Assert.True(lM.HasAdjacentBlockedSquare(3, 1));
-		Assert.True(OnTarget(lM, 3, 1, lM.GetValue(4, 1) + lM.GetValue(3, 1)));
+		Assert.True(Play.Hits(lM, 3, 1, lM.GetValue(4, 1) + lM.GetValue(3, 1)));
 		// Step 66: multiply is the last operator; step 73: divide is the last of 3
 		lM.LoadLevel(300013);
 		Assert.Equal(2, lM.operatorInfo[lM.numOperators - 1, 0]);
 		lM.LoadLevel(300015);
 		Assert.Equal(3, lM.numOperators);
 		Assert.Equal(3, lM.operatorInfo[2, 0]);
-		Assert.True(OnTarget(lM, 2, 0, lM.GetValue(1, 0) / lM.GetValue(2, 0)));
+		Assert.True(Play.Hits(lM, 2, 0, lM.GetValue(1, 0) / lM.GetValue(2, 0)));
 
 		// Helper tutorials get the helper Tutorial adds before loading
 		pOM.AddTutorialPowerOp(0, 2);
@@ -168,7 +164,7 @@ public class LevelManagerTests {
 		// Step 114: PLUS-1 on the 4 at (2,3) makes a 5 that captures it
 		lM.LoadLevel(300023);
 		Assert.Equal(4, lM.GetValue(2, 3));
-		Assert.True(OnTarget(lM, 2, 3, 5));
+		Assert.True(Play.Hits(lM, 2, 3, 5));
 	}
 
 	[Fact]

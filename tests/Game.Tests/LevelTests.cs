@@ -26,28 +26,9 @@ public class LevelTests {
 
 	// Taps a tile on the wall (level n, or genius level -n), then "Let's Play", and waits for the board.
 	static void StartLevel(NumbersGameMain nG, int n){
-		Play.Do(n > 0 ? "tap WallLevel1(Clone)#" + n : "tap GeniusLevel(Clone)#" + -n);
-		Play.Until(() => nG.state == "ShowLevelChallenge", 5f);
-		Engine.Run(0.5f);
-		Play.Do("tap ShowChallengeBox(Clone)/Bottom/ButtonPlay");
+		Play.PlayLevel(nG, n);
 		Play.Until(() => nG.state == "PlayingLevel", 10f);
 	}
-
-	// What a swipe of a onto b makes with each operator type (0 add, 1 subtract, 2 multiply,
-	// 3 divide), -1 where it is refused.
-	static int Result(int type, int a, int b){
-		if (type == 0) return a + b <= 99 ? a + b : -1;
-		if (type == 1) return Math.Abs(a - b);
-		if (type == 2) return a * b <= 99 ? a * b : -1;
-		if (a == 0 || b == 0) return -1;
-		return a > b ? a / b : b / a;
-	}
-
-	static bool Hits(LevelManager lM, int x, int y, int r){
-		return r >= 0 && (r == lM.levelTarget[x, y, 0] || r == lM.levelTarget[x, y, 1] || r == lM.levelTarget[x, y, 2]);
-	}
-
-	static readonly int[] dx = { 0, 0, 0, -1, 1 }, dy = { 0, -1, 1, 0, 0 };
 
 	// The best swipe by rate(x, y, nx, ny, op, result), or false when none rates at all (below 0).
 	static bool Best(Func<int, int, int, int, int, int, int> rate, out int[] swipe){
@@ -56,13 +37,13 @@ public class LevelTests {
 		swipe = null;
 		for (int op = 0; op < lM.numOperators; op++) {
 			if (lM.operatorInfo[op, 1] == 0) continue;
-			for (int x = 0; x < lM.levelWidth; x++) for (int y = 0; y < lM.levelHeight; y++) for (int d = 1; d <= 4; d++) {
-				int nx = x + dx[d], ny = y + dy[d];
+			for (int x = 0; x < lM.levelWidth; x++) for (int y = 0; y < lM.levelHeight; y++) for (int d = 0; d < 4; d++) {
+				int nx = x + Play.dx[d], ny = y + Play.dy[d];
 				if (nx < 0 || ny < 0 || nx >= lM.levelWidth || ny >= lM.levelHeight) continue;
 				if (lM.levelMap[x, y] < 0 || lM.levelMap[nx, ny] < 0 || lM.levelDone[x, y] || lM.levelDone[nx, ny]) continue;
 				int a = lM.GetValue(x, y), b = lM.GetValue(nx, ny);
 				if (a <= 0 || b < 0) continue;
-				int r = Result(lM.operatorInfo[op, 0], a, b);
+				int r = Play.Result(lM.operatorInfo[op, 0], a, b);
 				if (r < 0) continue;
 				int score = rate(x, y, nx, ny, op, r);
 				if (score > best) { best = score; swipe = new[] { x, y, nx, ny, op }; }
@@ -85,7 +66,7 @@ public class LevelTests {
 		LevelPlayer lP = Find<LevelPlayer>();
 		int[] s;
 		if (!Best((x, y, nx, ny, op, r) => {
-			if (!Hits(lM, nx, ny, r)) return -1;
+			if (!Play.Hits(lM, nx, ny, r)) return -1;
 			int h = Run(lM, nx, ny, r, 1, 0), v = Run(lM, nx, ny, r, 0, 1), score = 30 + (h > 1 ? h : 0) + (v > 1 ? v : 0);
 			for (int i = 0; i < lM.numNums; i++) if (lM.challengeNum[i, 0] == r && lP.doneNum[i] >= lM.challengeNum[i, 1]) score -= 30;
 			return score;
@@ -99,15 +80,15 @@ public class LevelTests {
 		LevelManager lM = Find<LevelManager>();
 		int[] s;
 		if (!Best((x, y, nx, ny, op, r) => {
-			if (Hits(lM, nx, ny, r)) return -1;
+			if (Play.Hits(lM, nx, ny, r)) return -1;
 			int score = r < 10 ? 1 : 0;
-			for (int e = 1; e <= 4; e++) {
-				int mx = nx + dx[e], my = ny + dy[e];
+			for (int e = 0; e < 4; e++) {
+				int mx = nx + Play.dx[e], my = ny + Play.dy[e];
 				if (mx < 0 || my < 0 || mx >= lM.levelWidth || my >= lM.levelHeight || (mx == x && my == y)) continue;
 				if (lM.levelMap[mx, my] < 0 || lM.levelDone[mx, my]) continue;
 				int v = lM.GetValue(mx, my);
 				for (int op2 = 0; op2 < lM.numOperators; op2++)
-					if (lM.operatorInfo[op2, 1] != 0 && (Hits(lM, mx, my, Result(lM.operatorInfo[op2, 0], r, v)) || Hits(lM, nx, ny, Result(lM.operatorInfo[op2, 0], v, r)))) score += 4;
+					if (lM.operatorInfo[op2, 1] != 0 && (Play.Hits(lM, mx, my, Play.Result(lM.operatorInfo[op2, 0], r, v)) || Play.Hits(lM, nx, ny, Play.Result(lM.operatorInfo[op2, 0], v, r)))) score += 4;
 			}
 			return score;
 		}, out s)) return false;
@@ -115,13 +96,10 @@ public class LevelTests {
 		return true;
 	}
 
-	// Taps the operator's button if it is not the chosen one, drags square (x,y) onto (nx,ny) and
-	// lets the move settle.
+	// The swipe (x, y, nx, ny, operator), and lets the move settle.
 	static void Swipe(params int[] s){
-		LevelDisplayer lD = Find<LevelDisplayer>();
 		LevelPlayer lP = Find<LevelPlayer>();
-		if (s.Length > 4 && lP.currentOperator != s[4]) Device.Tap(Device.ScreenPoint(lD.operatorDisplayObjects[s[4]]));
-		Device.Drag(Device.ScreenPoint(lD.squareDisplayObject[s[0], s[1]]), Device.ScreenPoint(lD.squareDisplayObject[s[2], s[3]]));
+		Play.Swipe(s[0], s[1], s[2], s[3], s[4]);
 		Play.Until(() => !lP.amCascading, 5f);
 		// A tip may come up after a swipe: the redo button's the first time past level 2
 		// (LevelPlayer.ExplainRedo), the matching rule's after a near miss (RemindPlayerAboutMatching).
@@ -146,28 +124,8 @@ public class LevelTests {
 		Play.Until(() => nG.state == "ResultWin", 20f);
 		Engine.Run(6f);
 		Assert.True(Play.Shows(string.Format("{0:#,##0}", Find<LevelPlayer>().currentScore)));	// the report card's score
-		Play.Do("tap ReportCardNew(Clone)/ButtonContinue");
-		Play.Until(() => nG.state == "FriendProgress", 5f);
-		Engine.Run(1f);
-		Play.Do("tap FriendProgress(Clone)/ButtonContinue");
+		Play.PastReportCard(nG);
 		Play.Until(() => nG.state == "MapScreen", 10f);
-	}
-
-	// Waits for a message box with this title and taps one of its buttons.
-	static void Answer(string title, int button){
-		Play.Until(() => Play.Shows(title), 15f);
-		Engine.Run(0.5f);
-		Play.Do("tap MessageBox(Clone)/Button" + (button == 1 ? "One" : "Two"));
-		Engine.Run(0.5f);
-	}
-
-	// The next start of the app on the saved progress of the last one, up to its tap on PLAY.
-	static NumbersGameMain Relaunch(){
-		NumbersGameMain nG = Play.Start(null, Play.PrefsFile);
-		Play.Until(() => Play.Shows("PLAY"), 10f);
-		Engine.Run(1.5f);
-		Play.Do("tap ButtonWide(Clone)");
-		return nG;
 	}
 
 	// Quits a started level through the pause menu and its "Are you sure?", back to the wall.
@@ -175,7 +133,7 @@ public class LevelTests {
 		Play.Do("tap PauseButton(Clone)");
 		Engine.Run(0.5f);
 		Play.Do("tap PauseBox(Clone)/ButtonQuit");
-		Answer("Are you sure?", 1);
+		Play.Answer("Are you sure?");
 		Play.Until(() => nG.state == "MapScreen", 10f);
 		Engine.Run(2f);
 	}
@@ -205,7 +163,7 @@ public class LevelTests {
 		PlayOut(true);
 		ContinueToWall(nG);
 		// an A+ is announced as a promotion, then the next level is unlocked and offered
-		Answer("PROMOTION", 1);
+		Play.Answer("PROMOTION");
 		Play.Until(() => nG.state == "ShowLevelChallenge", 15f);
 		Assert.True(Play.Shows("LEVEL 2"));
 		Assert.Equal(2, pS.levelReached);
@@ -223,8 +181,8 @@ public class LevelTests {
 
 		// out of swipes: buying more is declined, so the level is lost and a diploma with it
 		PlayOut(false);
-		Answer("OUT OF SWIPES", 1);
-		Answer("PURCHASE FAILED", 1);
+		Play.Answer("OUT OF SWIPES");
+		Play.Answer("PURCHASE FAILED");
 		Play.Until(() => nG.state == "QuitRetry", 5f);
 		Engine.Run(1f);
 		Assert.True(Play.Shows("FAILED LEVEL 1"));
@@ -235,7 +193,7 @@ public class LevelTests {
 		Assert.Equal(0, lP.numMoves);
 
 		PlayOut(false);
-		Answer("OUT OF SWIPES", 2);
+		Play.Answer("OUT OF SWIPES", 2);
 		Play.Until(() => nG.state == "QuitRetry", 5f);
 		Engine.Run(1f);
 		Play.Do("tap LoseDiploma(Clone)/ButtonBack");
@@ -264,7 +222,7 @@ public class LevelTests {
 		Play.Do("tap PauseButton(Clone)");
 		Engine.Run(0.5f);
 		Play.Do("tap PauseBox(Clone)/ButtonRestart");
-		Answer("Are you sure?", 1);
+		Play.Answer("Are you sure?");
 		Play.Until(() => nG.state == "PlayingLevel" && lP.gameState == LevelPlayer.Running, 10f);
 		Assert.Equal(0, lP.numMoves);
 		Assert.Equal(4, dP.numDiplomas);
@@ -288,8 +246,8 @@ public class LevelTests {
 
 		// none left: the level is refused and a refill offered, which is not paid
 		Play.Do("tap WallLevel1(Clone)#1");
-		Answer("No more diplomas!", 1);
-		Answer("PURCHASE FAILED", 1);
+		Play.Answer("No more diplomas!");
+		Play.Answer("PURCHASE FAILED");
 		Engine.Run(1f);
 		Assert.Equal("MapScreen", nG.state);
 		Assert.Equal(0, dP.numDiplomas);
@@ -308,7 +266,7 @@ public class LevelTests {
 
 		// the app goes to the background mid-level, and is started again later
 		Engine.ApplicationPause(true);
-		nG = Relaunch();
+		nG = Play.Relaunch();
 		Play.Until(() => nG.state == "PlayingLevel", 20f);
 		Engine.Run(1f);
 		lM = Find<LevelManager>();
@@ -335,9 +293,9 @@ public class LevelTests {
 		PlayOut(true);
 		ContinueToWall(nG);
 
-		Answer("GENIUS UNLOCKED", 1);				// "Play Next"
-		Answer("PROMOTION", 1);
-		Answer("PRIZE CHALLENGES", 2);
+		Play.Answer("GENIUS UNLOCKED");				// "Play Next"
+		Play.Answer("PROMOTION");
+		Play.Answer("PRIZE CHALLENGES", 2);
 		Play.Until(() => Device.Find("RateGame(Clone)/ButtonLater") != null && Device.Screen().Any(l => l.Contains("RateGame(Clone)/ButtonLater")), 10f);
 		Play.Do("tap RateGame(Clone)/ButtonLater");
 		Play.Until(() => nG.state == "ShowLevelChallenge", 15f);
@@ -365,11 +323,11 @@ public class LevelTests {
 		PlayOut(true);
 		ContinueToWall(nG);
 
-		Answer("PROMOTION", 1);
-		Answer("GENIUS REACHED", 1);
+		Play.Answer("PROMOTION");
+		Play.Answer("GENIUS REACHED");
 		Assert.Equal("NOTWON", pS.ratingPerExam[3]);
 		Play.Until(() => Play.Shows("SECTION REWARD") && Play.Shows("BASICS"), 10f);
-		Answer("SECTION REWARD", 1);
+		Play.Answer("SECTION REWARD");
 		Play.Until(() => Play.Shows("Tap to collect"), 10f);
 		Play.Do("tap RewardDevice(Clone)");
 		Play.Until(() => pS.coins == 5000, 10f);
@@ -516,8 +474,8 @@ public class LevelTests {
 		StartLevel(nG, 1);
 		PlayOut(false);
 		UnityEngine.Purchasing.UnityPurchasing.testPays = true;
-		Answer("OUT OF SWIPES", 1);
-		Answer("PURCHASE MADE", 1);
+		Play.Answer("OUT OF SWIPES");
+		Play.Answer("PURCHASE MADE");
 		Play.Until(() => lP.gameState == LevelPlayer.Running, 5f);
 		Assert.Equal(5, lP.numMoves);
 		Assert.Equal("PlayingLevel", nG.state);
@@ -539,8 +497,8 @@ public class LevelTests {
 		Assert.True(Miss());
 		Assert.True(lP.timerStarted);
 		System.Threading.Thread.Sleep(1100);
-		Answer("OUT OF TIME", 1);
-		Answer("PURCHASE FAILED", 1);
+		Play.Answer("OUT OF TIME");
+		Play.Answer("PURCHASE FAILED");
 		Play.Until(() => nG.state == "QuitRetry", 5f);
 		Assert.Equal(4, Find<Diploma>().numDiplomas);
 	}
@@ -615,8 +573,8 @@ public class LevelTests {
 		Play.Do("tap PauseButton(Clone)");
 		Engine.Run(0.5f);
 		Play.Do("tap PauseBox(Clone)/ButtonRestart");
-		Answer("No more diplomas!", 1);
-		Answer("PURCHASE FAILED", 1);
+		Play.Answer("No more diplomas!");
+		Play.Answer("PURCHASE FAILED");
 		Engine.Run(1f);
 		Assert.True(Play.Shows("Sounds are on"));			// the pause box
 		Assert.Equal(LevelPlayer.Paused, lP.gameState);
@@ -640,7 +598,7 @@ public class LevelTests {
 		}
 		Assert.Equal(3, Find<Diploma>().numDiplomas);
 		PlayerPrefs.SetString("timeForNewDiploma", DateTime.Now.AddMinutes(-minutesPastDue).ToString());
-		nG = Relaunch();
+		nG = Play.Relaunch();
 		Play.Until(() => nG.state == "MapScreen", 20f);
 		Diploma dP = Find<Diploma>();
 		Assert.Equal(diplomas, dP.numDiplomas);
@@ -658,7 +616,7 @@ public class LevelTests {
 		Assert.True(Miss());
 		Engine.ApplicationPause(true);
 		PlayerPrefs.DeleteKey(key);
-		nG = Relaunch();
+		nG = Play.Relaunch();
 		Play.Until(() => nG.state == "MapScreen", 20f);
 		Assert.False(PlayerPrefsX.GetBool("savedGame", true));
 	}

@@ -13,11 +13,7 @@ public class MessengerTests {
 	}
 
 	static void Tap(Messenger m, string button) {
-		Vector3 at = Camera.main.WorldToScreenPoint(m.messageBox.transform.FindChild(button).position);
-		Engine.Touch(new Vector2(at.x, at.y), TouchPhase.Began);
-		Engine.Frame();
-		Engine.Touch(new Vector2(at.x, at.y), TouchPhase.Ended);
-		Engine.Run(0.1f);
+		Device.Tap(Device.ScreenPoint(m.messageBox.transform.FindChild(button).gameObject));
 	}
 
 	static string Text(Messenger m, string child) {

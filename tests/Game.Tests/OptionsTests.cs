@@ -7,11 +7,6 @@ using Xunit;
 // tutorials panels, closing), the status page, and the status bar (InfoBar) with its coin tip.
 public class OptionsTests {
 
-	static void OpenOptions(){
-		Play.Do("tap StatusBar/Options");
-		Engine.Run(1f);
-	}
-
 	// The music channel is the last AudioSource but one (SoundManager.cs:88-89).
 	static AudioSource Music(){
 		AudioSource[] s = Object.FindObjectOfType<SoundManager>().GetComponents<AudioSource>();
@@ -35,7 +30,7 @@ public class OptionsTests {
 	[Fact]
 	public void SoundAndMusicTogglesFlipAndLastAcrossARestart(){
 		Play.ToWall(4);
-		OpenOptions();
+		Play.OpenOptions();
 		Assert.True(Play.Shows("Sounds are on") && Play.Shows("Music is on"));
 		Play.Do("tap OptionsBoxAndroid/OptionsSounds");
 		Play.Do("tap OptionsBoxAndroid/OptionsMusic");
@@ -45,7 +40,7 @@ public class OptionsTests {
 
 		Play.Restart();
 		Assert.False(Music().isPlaying);
-		OpenOptions();
+		Play.OpenOptions();
 		Assert.True(Play.Shows("Sounds are off") && Play.Shows("Music is off"));
 		Play.Do("tap OptionsBoxAndroid/OptionsMusic");
 		Assert.True(Play.Shows("Music is on"));
@@ -55,7 +50,7 @@ public class OptionsTests {
 	[Fact]
 	public void AboutBoxShowsTheVersionAndOkGoesBackToOptions(){
 		Play.ToWall(4);
-		OpenOptions();
+		Play.OpenOptions();
 		Play.Do("tap OptionsBoxAndroid/OptionsAbout");
 		Engine.Run(0.5f);
 		Assert.True(Play.Shows("Vs " + Application.version));
@@ -73,7 +68,7 @@ public class OptionsTests {
 	[InlineData("OptionsBoxAndroid/OptionsTutorials", "Basics")]
 	public void BackKeyGoesBackToOptionsThenClosesThem(string button, string panelText){
 		NumbersGameMain nG = Play.ToWall(4);
-		OpenOptions();
+		Play.OpenOptions();
 		Play.Do("tap " + button);
 		Engine.Run(0.5f);
 		Assert.True(Play.Shows(panelText));
@@ -93,7 +88,7 @@ public class OptionsTests {
 	[Fact]
 	public void CloseButtonClosesOptions(){
 		Play.ToWall(4);
-		OpenOptions();
+		Play.OpenOptions();
 		Play.Do("tap OptionsBoxAndroid/OptionsClose");
 		Engine.Run(0.5f);
 		Assert.False(Play.Shows("Sounds are on"));
@@ -105,7 +100,7 @@ public class OptionsTests {
 	[Fact]
 	public void TutorialsPanelNamesDoneTutorialsAndGivesTheLevelOfOthers(){
 		Play.ToWall(4);
-		OpenOptions();
+		Play.OpenOptions();
 		Play.Do("tap OptionsBoxAndroid/OptionsTutorials");
 		Engine.Run(0.5f);
 		Assert.Equal("Basics", Text("TutorialBox/OptionsTutorial1/ButtonText"));

@@ -38,29 +38,78 @@ public static class Play {
 	/// <summary>Starts at levelReached (more may seed further progress) and taps PLAY, then waits for the level wall.</summary>
 	public static NumbersGameMain ToWall(int levelReached, Action more = null){
 		NumbersGameMain nG = Start(() => { Reached(levelReached); if (more != null) more(); });
-		Until(() => Shows("PLAY"), 10f);
-		Engine.Run(1.5f);			// past level 5 the like button slides in first; PLAY takes taps after it
-		Do("tap ButtonWide(Clone)");
-		Until(() => nG.state == "MapScreen", 20f);
-		Engine.Run(2f);
-		return nG;
+		TapPlay();
+		return OnWall(nG);
 	}
 
 	/// <summary>The PlayerPrefs file of the last start.</summary>
 	public static string PrefsFile;
 
 	/// <summary>
-	/// A new run of the app on the saved progress of the last start, then PLAY to the level wall.
-	/// seed may set the services again (the sign-in account, the cloud), as the start does.
+	/// A new run of the app on the saved progress of the last start, up to its tap on PLAY. seed may
+	/// set the services again (the sign-in account, the cloud), as the start does.
 	/// </summary>
-	public static NumbersGameMain Restart(Action seed = null){
+	public static NumbersGameMain Relaunch(Action seed = null){
 		NumbersGameMain nG = Start(seed, PrefsFile);
+		TapPlay();
+		return nG;
+	}
+
+	/// <summary>Relaunch, then on to the level wall.</summary>
+	public static NumbersGameMain Restart(Action seed = null){
+		return OnWall(Relaunch(seed));
+	}
+
+	/// <summary>Waits for the title's PLAY and taps it.</summary>
+	public static void TapPlay(){
 		Until(() => Shows("PLAY"), 10f);
-		Engine.Run(1.5f);
+		Engine.Run(1.5f);			// past level 5 the like button slides in first; PLAY takes taps after it
 		Do("tap ButtonWide(Clone)");
+	}
+
+	static NumbersGameMain OnWall(NumbersGameMain nG){
 		Until(() => nG.state == "MapScreen", 20f);
 		Engine.Run(2f);
 		return nG;
+	}
+
+	/// <summary>From the wall: taps level n's tile (genius level -n's for n below 0), then its challenge box's play button.</summary>
+	public static void PlayLevel(NumbersGameMain nG, int n){
+		Do(n > 0 ? "tap WallLevel1(Clone)#" + n : "tap GeniusLevel(Clone)#" + -n);
+		Until(() => nG.state == "ShowLevelChallenge", 5f);
+		Do("tap ShowChallengeBox(Clone)/Bottom/ButtonPlay");
+	}
+
+	/// <summary>From the end of a won level: the report card's continue, then the friend progress box's.</summary>
+	public static void PastReportCard(NumbersGameMain nG){
+		Until(() => nG.state == "ResultWin", 20f);
+		Do("tap ReportCardNew(Clone)/ButtonContinue");
+		Until(() => nG.state == "FriendProgress", 10f);
+		Do("tap FriendProgress(Clone)/ButtonContinue");
+	}
+
+	/// <summary>The options page, from the status bar's button.</summary>
+	public static void OpenOptions(){
+		Do("tap StatusBar/Options");
+		Engine.Run(1f);
+	}
+
+	/// <summary>Waits for a message box with this title and taps one of its buttons (1 or 2).</summary>
+	public static void Answer(string title, int button = 1){
+		Until(() => Shows(title), 15f);
+		Engine.Run(0.5f);
+		Do("tap MessageBox(Clone)/Button" + (button == 1 ? "One" : "Two"));
+		Engine.Run(0.5f);
+	}
+
+	/// <summary>
+	/// A swipe: square (x, y) of the board dragged onto (x2, y2), operator op tapped first when it is
+	/// not the chosen one (-1 leaves the operator as it is).
+	/// </summary>
+	public static void Swipe(int x, int y, int x2, int y2, int op = -1){
+		LevelDisplayer lD = UnityEngine.Object.FindObjectOfType<LevelDisplayer>();
+		if (op >= 0 && op != UnityEngine.Object.FindObjectOfType<LevelPlayer>().currentOperator) Device.Tap(Device.ScreenPoint(lD.operatorDisplayObjects[op]));
+		Device.Drag(Device.ScreenPoint(lD.squareDisplayObject[x, y]), Device.ScreenPoint(lD.squareDisplayObject[x2, y2]));
 	}
 
 	/// <summary>One device command; fails the test if the program would stop.</summary>
@@ -89,28 +138,30 @@ public static class Play {
 	public static void PlayOut(bool win){
 		LevelPlayer lP = UnityEngine.Object.FindObjectOfType<LevelPlayer>();
 		for (int i = 0; i < 400 && lP.gameState != LevelPlayer.Finished && lP.gameState != LevelPlayer.Off; i++) {
-			if (lP.gameState == LevelPlayer.Running) Assert.True(Swipe(win), "no swipe to make");
+			if (lP.gameState == LevelPlayer.Running) Assert.True(Move(win), "no swipe to make");
 			else if (Device.Find("MessageBox(Clone)/ButtonOne") != null) Do("tap MessageBox(Clone)/ButtonOne");
 			else Engine.Run(0.25f);
 		}
 		Assert.Empty(Engine.exceptions);
 	}
 
-	static readonly int[] dx = {0, 0, -1, 1}, dy = {-1, 1, 0, 0};
+	/// <summary>The four neighbours' steps: up, down, left, right.</summary>
+	public static readonly int[] dx = {0, 0, -1, 1}, dy = {-1, 1, 0, 0};
 
-	// What an operator (LevelPlayer.CombineNumbers) makes of a and b; -1 when it can't.
-	static int Result(int type, int a, int b){
+	/// <summary>What an operator of this type (LevelPlayer.CombineNumbers: 0 add, 1 subtract, 2 multiply, 3 divide) makes of a and b; -1 when it can't.</summary>
+	public static int Result(int type, int a, int b){
 		if (a < 0 || b < 0) return -1;
 		int r = type == 0 ? a + b : type == 1 ? Math.Abs(a - b) : type == 2 ? a * b : (a == 0 || b == 0 ? -1 : Math.Max(a, b) / Math.Min(a, b));
 		return r > 99 ? -1 : r;
 	}
 
-	static bool Hits(LevelManager lM, int x, int y, int r){
+	/// <summary>True when r is one of square (x, y)'s targets, the numbers that capture it.</summary>
+	public static bool Hits(LevelManager lM, int x, int y, int r){
 		return r >= 0 && (r == lM.levelTarget[x, y, 0] || r == lM.levelTarget[x, y, 1] || r == lM.levelTarget[x, y, 2]);
 	}
 
-	// In play and not captured (swiping from or onto a captured square uncaptures it)
-	static bool Free(LevelManager lM, int x, int y){
+	/// <summary>On the board, in play and not captured (swiping from or onto a captured square uncaptures it).</summary>
+	public static bool Free(LevelManager lM, int x, int y){
 		return x >= 0 && y >= 0 && x < lM.levelWidth && y < lM.levelHeight && lM.levelMap[x, y] >= 0 && !lM.levelDone[x, y];
 	}
 
@@ -143,10 +194,9 @@ public static class Play {
 	// One swipe, the operator chosen first when another one serves better: to win, the one that
 	// brings the goal nearest (then one that sets a capture up); to lose, one that captures
 	// nothing. False when none can be made.
-	static bool Swipe(bool win){
+	static bool Move(bool win){
 		LevelManager lM = UnityEngine.Object.FindObjectOfType<LevelManager>();
 		LevelPlayer lP = UnityEngine.Object.FindObjectOfType<LevelPlayer>();
-		LevelDisplayer lD = UnityEngine.Object.FindObjectOfType<LevelDisplayer>();
 		int[] best = null;
 		int bestScore = int.MinValue;
 		int missing = Missing(lM, lP.doneNum);
@@ -179,8 +229,7 @@ public static class Play {
 			}
 		}
 		if (best == null) return false;
-		if (best[0] != lP.currentOperator) Device.Tap(Device.ScreenPoint(lD.operatorDisplayObjects[best[0]]));
-		Device.Drag(Device.ScreenPoint(lD.squareDisplayObject[best[1], best[2]]), Device.ScreenPoint(lD.squareDisplayObject[best[3], best[4]]));
+		Swipe(best[1], best[2], best[3], best[4], best[0]);
 		Until(() => !lP.amCascading, 10f);
 		return true;
 	}

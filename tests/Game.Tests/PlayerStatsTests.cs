@@ -55,29 +55,25 @@ public class PlayerStatsTests {
 		Assert.Equal("A+", pS.ratingPerExam[4]);
 	}
 
-	[Fact]
-	public void TitleAndRankMoveUpAtTheirThresholds() {
+	// The title counts the levels' A+ grades, the rank the genius levels'.
+	[Theory]
+	[InlineData(true)]
+	[InlineData(false)]
+	public void TitleAndRankMoveUpAtTheirThresholds(bool title) {
 		FreshPrefs();
 		PlayerStats pS = MakeStats(1000, 3000);
+		string[] ratings = title ? pS.ratingPerLevel : pS.ratingPerExam;
+		int[] needed = title ? pS.AplusForTitle : pS.AplusForRank;
 
 		for (int t = 1; t <= 28; t++) {
-			for (int i = 1; i <= 150; i++) pS.ratingPerLevel[i] = i < pS.AplusForTitle[t] ? "A+" : "B";
+			for (int i = 1; i < ratings.Length; i++) ratings[i] = i < needed[t] ? "A+" : "A";
 			pS.UpdateStatus();
-			Assert.Equal(t - 1, pS.playerTitle);
-			pS.ratingPerLevel[pS.AplusForTitle[t]] = "A+";
+			Assert.Equal(t - 1, title ? pS.playerTitle : pS.playerRank);
+			ratings[needed[t]] = "A+";
 			pS.UpdateStatus();
-			Assert.Equal(t, pS.playerTitle);
+			Assert.Equal(t, title ? pS.playerTitle : pS.playerRank);
 		}
-		for (int r = 1; r <= 28; r++) {
-			for (int i = 1; i <= 30; i++) pS.ratingPerExam[i] = i < pS.AplusForRank[r] ? "A+" : "A";
-			pS.UpdateStatus();
-			Assert.Equal(r - 1, pS.playerRank);
-			pS.ratingPerExam[pS.AplusForRank[r]] = "A+";
-			pS.UpdateStatus();
-			Assert.Equal(r, pS.playerRank);
-		}
-		Assert.Equal(150, pS.numAPlus());
-		Assert.Equal(30, pS.numSpecialAPlus());
+		Assert.Equal(title ? 150 : 30, title ? pS.numAPlus() : pS.numSpecialAPlus());
 	}
 
 	[Fact]

@@ -1,4 +1,3 @@
-using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -7,18 +6,16 @@ public class StartTests {
 
 	[Fact]
 	public void FirstStartShowsTitleAndPlayGoesToIntro(){
-		Engine.Reset();
-		PlayerPrefs.UseFile(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName()));
-		Scene.Build();
-		NumbersGameMain nG = Object.FindObjectOfType<NumbersGameMain>();
+		NumbersGameMain nG = Play.Start();
 
 		Engine.Run(3f);
 		Assert.Equal("TitleScreen", nG.state);
 		Assert.Contains(Device.Screen(), line => line.Contains("text \"PLAY\"  ButtonWide(Clone)/ButtonText"));
 
-		Assert.True(Device.Do("tap ButtonWide(Clone)", TextWriter.Null, TextWriter.Null));
+		Play.Do("tap ButtonWide(Clone)");
 		Engine.Run(2f);
 		Assert.Equal("Intro", nG.state);
+		Play.Until(() => Play.Shows("There are no CANDIES"), 20f);
 		Assert.Empty(Engine.exceptions);
 	}
 }

@@ -22,8 +22,7 @@ public class StoreTests {
 		Assert.True(Play.Shows("$0.99"));
 
 		Play.Do("tap " + Pack + "1");
-		Play.Until(() => Play.Shows("PURCHASE FAILED"), 5f);
-		Play.Do("tap MessageBox(Clone)/ButtonOne");
+		Play.Answer("PURCHASE FAILED");
 		Play.Until(() => !Play.Shows("Buying..."), 5f);
 		Assert.Equal(0, pS.coins);
 	}
@@ -69,8 +68,7 @@ public class StoreTests {
 	[Fact]
 	public void RestorePurchasesRestoresNothingAndGivesTheButtonBack(){
 		Play.ToWall(12);
-		Play.Do("tap StatusBar/Options");
-		Engine.Run(1f);
+		Play.OpenOptions();
 
 		Play.Do("tap OptionsBoxAndroid/OptionsRestore");
 		Play.Until(() => Play.Shows("Restore purchases"), 5f);

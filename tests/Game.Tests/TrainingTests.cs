@@ -14,11 +14,13 @@ public class TrainingTests {
 	}
 
 	// Progress of a streak whose one day, daysAgo, was played in full (row 0), and today's row
-	// (row 1) as given.
+	// (row 1) as given. daysAgo 0: those results with no days stored.
 	static void TrainedDaysAgo(int daysAgo, int[] today){
-		int first = DateTime.Today.AddDays(-daysAgo).DayOfYear;
-		PlayerPrefs.SetInt("firstDayTrained", first);
-		PlayerPrefs.SetInt("lastDayTrained", first);
+		if (daysAgo > 0) {
+			int first = DateTime.Today.AddDays(-daysAgo).DayOfYear;
+			PlayerPrefs.SetInt("firstDayTrained", first);
+			PlayerPrefs.SetInt("lastDayTrained", first);
+		}
 		int[] r = new int[21];
 		for (int i = 0; i < 21; i++) r[i] = -1;
 		r[0] = r[7] = r[14] = 1;
@@ -26,13 +28,18 @@ public class TrainingTests {
 		PlayerPrefsX.SetIntArray("resultPerDay", r);
 	}
 
-	// Banner, calendar's session button, difficulty box's button (the slider dragged to the
-	// hard end first when asked), then the session's challenge box.
-	static void StartSession(NumbersGameMain nG, bool hard = false){
+	// Banner, then the calendar's session button: the difficulty box.
+	static void OpenDifficulty(NumbersGameMain nG){
 		Play.Do("tap StatusBar/TrainingBanner/ButtonTrain");
 		Play.Until(() => nG.state == "ShowTraining", 5f);
 		Play.Do("tap TrainingCalendar(Clone)/Bottom/ButtonPlay");
 		Play.Until(() => nG.state == "ShowTrainingDifficulty", 5f);
+	}
+
+	// The difficulty box's button (the slider dragged to the hard end first when asked), then the
+	// session's challenge box.
+	static void StartSession(NumbersGameMain nG, bool hard = false){
+		OpenDifficulty(nG);
 		Engine.Run(0.5f);
 		if (hard) Play.Do("drag TrainingDifficulty(Clone)/Bar/Knob TrainingDifficulty(Clone)/ButtonClose");
 		Play.Do("tap TrainingDifficulty(Clone)/ButtonPlay");
@@ -79,11 +86,15 @@ public class TrainingTests {
 	[Theory]
 	[InlineData(1, "TODAY\\n<size=40>2 FREE Diplomas")]	// trained yesterday: day 2 of the streak
 	[InlineData(2, "TODAY\\n<size=40>1 FREE Diploma\\n")]	// missed a day: the calendar starts again
+	[InlineData(0, "TODAY\\n<size=40>1 FREE Diploma\\n")]	// no days stored: it starts afresh
 	public void TheCalendarKeepsAStreakOnlyFromYesterday(int daysAgo, string todayText){
-		NumbersGameMain nG = Play.ToWall(7, () => TrainedDaysAgo(daysAgo, new[] { -1, -1, -1 }));
+		Play.ToWall(7, () => TrainedDaysAgo(daysAgo, new[] { -1, -1, -1 }));
 		Play.Do("tap StatusBar/TrainingBanner/ButtonTrain");
 		Play.Until(() => Play.Shows(todayText), 5f);
 		Assert.True(Play.Shows("Session 1"));
+		// the day played in full stays only in a streak
+		Assert.Equal(daysAgo == 1 ? 1 : -1, Results()[0]);
+		Assert.Equal(daysAgo == 1 ? 1 : -1, Results()[7]);
 	}
 
 	// Sessions 1 and 2 were played today before the app was closed.
@@ -105,16 +116,6 @@ public class TrainingTests {
 		// a finished day's button just closes the calendar
 		Play.Do("tap TrainingCalendar(Clone)/Bottom/ButtonPlay");
 		Play.Until(() => nG.state == "MapScreen", 5f);
-	}
-
-	[Fact]
-	public void WithNoStoredDaysTheCalendarStartsAfresh(){
-		NumbersGameMain nG = Play.ToWall(7, () => PlayerPrefsX.SetIntArray("resultPerDay", new[] { 1, -1, -1, -1, -1, -1, -1, 1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1, -1 }));
-		Play.Do("tap StatusBar/TrainingBanner/ButtonTrain");
-		Play.Until(() => Play.Shows("TODAY\\n<size=40>1 FREE Diploma\\n"), 5f);
-		Assert.True(Play.Shows("Session 1"));
-		Assert.Equal(-1, Results()[0]);
-		Assert.Equal(-1, Results()[7]);
 	}
 
 	// Lost sessions are free, and the lose box's button plays the next one at once.
@@ -163,10 +164,7 @@ public class TrainingTests {
 	[Fact]
 	public void TheBackKeyClosesTheDifficultyBoxThenTheCalendar(){
 		NumbersGameMain nG = Play.ToWall(7);
-		Play.Do("tap StatusBar/TrainingBanner/ButtonTrain");
-		Play.Until(() => nG.state == "ShowTraining", 5f);
-		Play.Do("tap TrainingCalendar(Clone)/Bottom/ButtonPlay");
-		Play.Until(() => nG.state == "ShowTrainingDifficulty", 5f);
+		OpenDifficulty(nG);
 		Play.Do("back");
 		Play.Until(() => nG.state == "ShowTraining", 5f);
 		Play.Do("back");

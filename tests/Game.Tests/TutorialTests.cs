@@ -36,20 +36,8 @@ public class TutorialTests {
 		RealUntil(() => Play.Shows(nextText), 3f);
 	}
 
-	// A swipe on the board from square (x, y) to square (x2, y2), where the tutorial points.
-	static void Swipe(int x, int y, int x2, int y2){
-		Device.Drag(Device.ScreenPoint(lD.squareDisplayObject[x, y]), Device.ScreenPoint(lD.squareDisplayObject[x2, y2]));
-	}
-
 	static string[] BoardTexts(){
 		return Device.Screen().Where(l => l.Contains("ValueTextMesh")).Select(l => l.Substring(0, 12) + l.Substring(l.IndexOf('"'), 4)).OrderBy(s => s).ToArray();
-	}
-
-	// From the wall: the level's challenge box, then its play button.
-	static void PlayLevel(int level){
-		Play.Do("tap WallLevel1(Clone)#" + level);
-		Play.Until(() => Play.Shows("LEVEL " + level), 5f);
-		Play.Do("tap ShowChallengeBox(Clone)/Bottom/ButtonPlay");
 	}
 
 	// The next section's sign is just above the screen: a short drag down the wall (and its fling)
@@ -60,8 +48,7 @@ public class TutorialTests {
 	}
 
 	static void OpenTutorialsPanel(){
-		Play.Do("tap StatusBar/Options");
-		Engine.Run(1f);
+		Play.OpenOptions();
 		Play.Do("tap OptionsBoxAndroid/OptionsTutorials");
 		Engine.Run(1f);
 	}
@@ -125,25 +112,21 @@ public class TutorialTests {
 		Play.Until(() => nG.state == "Intro", 5f);
 	}
 
-	// PLAY goes on to where the saved progress leads: the intro, the basic tutorial, or (after the
-	// notes of an update) the wall.
+	// PLAY goes on to where the saved progress leads once the intro is seen (before, to the intro:
+	// StartTests): the basic tutorial, or (after the notes of an update) the wall.
 	[Theory]
-	[InlineData(false, false, "", "There are no CANDIES")]
-	[InlineData(true, false, "", "This game is all about")]
-	[InlineData(true, true, "", "BASICS")]
-	[InlineData(true, true, "1.2.8", "THANKS FOR UPDATING")]
-	public void PlayGoesWhereTheProgressLeads(bool seenIntro, bool tutorialDone, string oldVersion, string text){
+	[InlineData(false, "", "This game is all about")]
+	[InlineData(true, "", "BASICS")]
+	[InlineData(true, "1.2.8", "THANKS FOR UPDATING")]
+	public void PlayGoesWhereTheProgressLeads(bool tutorialDone, string oldVersion, string text){
 		Play.Start(() => {
-			if (!seenIntro) return;
 			Play.Reached(1);
 			bool[] done = new bool[50];
 			done[1] = tutorialDone;
 			PlayerPrefsX.SetBoolArray("tutorialDone", done);
 			if (oldVersion != "") PlayerPrefs.SetString("localVersion", oldVersion);
 		});
-		Play.Until(() => Play.Shows("PLAY"), 10f);
-		Engine.Run(1.5f);
-		Play.Do("tap ButtonWide(Clone)");
+		Play.TapPlay();
 		Play.Until(() => Play.Shows(text), 20f);
 		if (oldVersion == "") return;
 
@@ -158,8 +141,7 @@ public class TutorialTests {
 	[Fact]
 	public void IntroThenBasicTutorialTeachesSwipes(){
 		Play.Start();
-		Play.Until(() => Play.Shows("PLAY"), 10f);
-		Play.Do("tap ButtonWide(Clone)");
+		Play.TapPlay();
 		Play.Until(() => Play.Shows("Tap if you can handle that"), 15f);
 		Engine.Run(1f);											// it fades in before it takes the tap
 		Play.Do("tap 320 500");
@@ -173,12 +155,12 @@ public class TutorialTests {
 		Next("Let's make some 4's");
 		Next("Swipe to add");
 		string[] board = BoardTexts();
-		Swipe(0, 1, 0, 2);										// not where the finger points: nothing happens
+		Play.Swipe(0, 1, 0, 2);										// not where the finger points: nothing happens
 		Engine.Run(1f);
 		Assert.True(Play.Shows("Swipe to add"));
 		Assert.Equal(board, BoardTexts());
 
-		Swipe(1, 0, 2, 0);										// 1 + 3 makes the first 4
+		Play.Swipe(1, 0, 2, 0);										// 1 + 3 makes the first 4
 		RealUntil(() => Play.Shows("You can also swipe left"), 3f);
 		Assert.Equal(4, lM.levelValue[2, 0]);
 		Assert.True(lM.levelDone[2, 0]);
@@ -189,8 +171,7 @@ public class TutorialTests {
 
 	[Fact]
 	public void Level2TeachesScoringThenPlaysTheLevel(){
-		Play.ToWall(2);
-		PlayLevel(2);
+		Play.PlayLevel(Play.ToWall(2), 2);
 		Play.Until(() => Play.Shows("A quick word about"), 10f);
 		Next("Score points by");
 		Next("Score BONUS points");
@@ -210,8 +191,7 @@ public class TutorialTests {
 	// The matching tutorial opens with "doing great" when level 16 starts it, and without it from the map (a sneak peak).
 	[Fact]
 	public void MatchingTutorialFromLevel16SaysDoingGreatFirst(){
-		Play.ToWall(16);
-		PlayLevel(16);
+		Play.PlayLevel(Play.ToWall(16), 16);
 		Play.Until(() => Play.Shows("You're doing great."), 10f);
 		Assert.True(tU.tutorialIsRunning);
 		Assert.Empty(Engine.exceptions);
@@ -219,26 +199,24 @@ public class TutorialTests {
 
 	// Winning level 6 unlocks SWAP, whose tutorial follows at once.
 	[Fact]
-	public void SwapTutorialFollowsItsUnlock(){
-		Play.ToWall(6);
-		PlayLevel(6);
+	public void WinningLevel6UnlocksSwapAndItsTutorialFollows(){
+		Play.PlayLevel(Play.ToWall(6), 6);
+		PowerOpManager pOM = UnityEngine.Object.FindObjectOfType<PowerOpManager>();
 		Play.Until(() => lP.gameState == LevelPlayer.Running, 10f);
 		Play.PlayOut(true);
-		Play.Until(() => nG.state == "ResultWin", 20f);
-		Engine.Run(2f);
-		Play.Do("tap ReportCardNew(Clone)/ButtonContinue");
-		Play.Until(() => nG.state == "FriendProgress", 10f);
-		Engine.Run(2f);
-		Play.Do("tap FriendProgress(Clone)/ButtonContinue");
-		Play.Until(() => Play.Shows("NEW HELPER"), 10f);
+		Play.PastReportCard(nG);
+		Play.Until(() => Play.Shows("NEW HELPER") && Play.Shows("'SWAP'"), 10f);
+		Assert.True(pOM.powerOpLocked[PowerOpManager.Swap]);			// saved only once the player has seen it
 		Play.Do("tap MessageBox(Clone)/ButtonOne");
 		Play.Until(() => Play.Shows("Here's how to SWAP"), 10f);
+		Assert.False(PlayerPrefsX.GetBoolArray("powerOpLocked", true, 7)[PowerOpManager.Swap]);
+		Assert.True(PlayerPrefsX.GetBoolArray("powerOpLocked", true, 7)[PowerOpManager.Plus1]);
 
 		Next("Tap the SWAP button");
 		Device.Tap(Device.ScreenPoint(lD.powerOpDisplayObjects[0]));
 		RealUntil(() => Play.Shows("Swipe to SWAP"), 3f);
 		int a = lM.levelValue[1, 0], b = lM.levelValue[2, 0];
-		Swipe(1, 0, 2, 0);
+		Play.Swipe(1, 0, 2, 0);
 		RealUntil(() => Play.Shows("You have another SWAP"), 3f);
 		Assert.Equal(new[] { b, a }, new[] { lM.levelValue[1, 0], lM.levelValue[2, 0] });
 		Assert.Empty(Engine.exceptions);

@@ -15,23 +15,19 @@ public class WorldCoordsTests {
 		return (WorldCoords)Object.FindObjectOfType(typeof(WorldCoords));
 	}
 
-	[Fact]
-	public void AwakeMeasuresTheWorldTheCameraSeesOnePixelShort(){
-		WorldCoords wC = Load(new Vector3(0, 0, -10), 5);
-		float perPixel = 10f / Screen.height;
+	// Awake measures the world the camera sees, one pixel short, from where the camera is and how
+	// much it sees.
+	[Theory]
+	[InlineData(0f, 0f, 5f)]
+	[InlineData(3f, -2f, 10f)]
+	public void AwakeMeasuresTheWorldTheCameraSeesOnePixelShort(float x, float y, float size){
+		WorldCoords wC = Load(new Vector3(x, y, -10), size);
+		float perPixel = 2f * size / Screen.height;
 		Assert.Equal((Screen.height - 1) * perPixel, wC.worldHeight, 3);
 		Assert.Equal((Screen.width - 1) * perPixel, wC.worldWidth, 3);
-		Assert.Equal(-Screen.width / 2f * perPixel, wC.worldBottomLeft.x, 3);
-		Assert.Equal(-5f, wC.worldBottomLeft.y, 3);
+		Assert.Equal(x - Screen.width / 2f * perPixel, wC.worldBottomLeft.x, 3);
+		Assert.Equal(y - size, wC.worldBottomLeft.y, 3);
 		Assert.Equal(-101f, wC.hidden.z);
-	}
-
-	[Fact]
-	public void BoundsFollowTheCameraPositionAndSize(){
-		WorldCoords wC = Load(new Vector3(3, -2, -10), 10);
-		Assert.Equal(3 - Screen.width / 2f * 20f / Screen.height, wC.worldBottomLeft.x, 3);
-		Assert.Equal(-12f, wC.worldBottomLeft.y, 3);
-		Assert.Equal((Screen.height - 1) * 20f / Screen.height, wC.worldHeight, 3);
 		// the points lie at the near clip plane in front of the camera
 		Assert.Equal(-10f + Camera.main.nearClipPlane, wC.worldTopRight.z, 3);
 	}
