@@ -371,6 +371,15 @@ public static class Scene {
 		("SHOW CHALLENGE/ShowChallengeBox/Bottom/ButtonPlay", new Vector3(0, -0.4f, 0), new Vector3(0.5f, 0.12f, 1)),
 		("SHOW CHALLENGE/ShowChallengeBox/ButtonChange", new Vector3(0, -0.22f, 0), new Vector3(0.5f, 0.1f, 1)),
 		("SHOW CHALLENGE/ShowChallengeBox/ButtonCancel", new Vector3(0.42f, 0.42f, 0), new Vector3(0.12f, 0.12f, 1)),
+		// its goal row: three goal slots across the box, left, middle and right, which the code
+		// reads as the design (GoalManager.cs:56-58, measured across at :451); a count label is placed
+		// at its icon's left edge, as the code places it (:543)
+		("SHOW CHALLENGE/ShowChallengeBox/ChallengeNum1", new Vector3(-0.3f, 0, 0), new Vector3(0.12f, 0.12f, 1)),
+		("SHOW CHALLENGE/ShowChallengeBox/ChallengeNum2", new Vector3(0f, 0, 0), new Vector3(0.12f, 0.12f, 1)),
+		("SHOW CHALLENGE/ShowChallengeBox/ChallengeNum3", new Vector3(0.3f, 0, 0), new Vector3(0.12f, 0.12f, 1)),
+		("SHOW CHALLENGE/ShowChallengeBox/ChallengeNum1/Count", new Vector3(-0.5f, 0, 0), Vector3.one),
+		("SHOW CHALLENGE/ShowChallengeBox/ChallengeNum2/Count", new Vector3(-0.5f, 0, 0), Vector3.one),
+		("SHOW CHALLENGE/ShowChallengeBox/ChallengeNum3/Count", new Vector3(-0.5f, 0, 0), Vector3.one),
 		// pause box: a column under its top, Middle in the middle of them
 		("PAUSE/PauseBox/Middle", new Vector3(0, -2.25f, 0), Vector3.one),
 		("PAUSE/PauseBox/ButtonContinue", new Vector3(0, 0f, 0), new Vector3(3.5f, 0.8f, 1)),

@@ -114,9 +114,5 @@ namespace UnityEngine {
 			foreach (Coroutine c in Engine.coroutines.ToArray())
 				if (ReferenceEquals(c.owner, this) && c.methodName == methodName) c.Stop();
 		}
-		public void StopAllCoroutines(){
-			foreach (Coroutine c in Engine.coroutines.ToArray())
-				if (ReferenceEquals(c.owner, this)) c.Stop();
-		}
 	}
 }

@@ -7,7 +7,7 @@ using System.Text;
 
 namespace UnityEngine {
 
-	// File format, one key a line: <type letter> TAB <escaped key> TAB <escaped value>, type i, f or s.
+	// File format, one key a line: <type letter> TAB <escaped key> TAB <escaped value>, type i or s.
 	public static class PlayerPrefs {
 		static string file;
 		static Dictionary<string, object> values;
@@ -30,17 +30,12 @@ namespace UnityEngine {
 		}
 
 		public static void SetInt(string key, int value){ Values[key] = value; Save(); }
-		public static void SetFloat(string key, float value){ Values[key] = value; Save(); }
 		public static void SetString(string key, string value){ Values[key] = value ?? ""; Save(); }
 
 		public static int GetInt(string key){ return GetInt(key, 0); }
 		public static int GetInt(string key, int defaultValue){
 			object v;
 			return Values.TryGetValue(key, out v) && v is int ? (int)v : defaultValue;
-		}
-		public static float GetFloat(string key, float defaultValue){
-			object v;
-			return Values.TryGetValue(key, out v) && v is float ? (float)v : defaultValue;
 		}
 		public static string GetString(string key){ return GetString(key, ""); }
 		public static string GetString(string key, string defaultValue){
@@ -53,8 +48,8 @@ namespace UnityEngine {
 		static void Save(){
 			StringBuilder sb = new StringBuilder();
 			foreach (KeyValuePair<string, object> kv in Values) {
-				string type = kv.Value is int ? "i" : kv.Value is float ? "f" : "s";
-				string val = kv.Value is float ? ((float)kv.Value).ToString("R", CultureInfo.InvariantCulture) : Convert.ToString(kv.Value, CultureInfo.InvariantCulture);
+				string type = kv.Value is int ? "i" : "s";
+				string val = Convert.ToString(kv.Value, CultureInfo.InvariantCulture);
 				sb.Append(type).Append('\t').Append(Escape(kv.Key)).Append('\t').Append(Escape(val)).Append('\n');
 			}
 			string dir = Path.GetDirectoryName(Path.GetFullPath(file));
@@ -70,9 +65,6 @@ namespace UnityEngine {
 				if (p[0] == "i") {
 					int i;
 					if (int.TryParse(val, NumberStyles.Integer, CultureInfo.InvariantCulture, out i)) values[key] = i;
-				} else if (p[0] == "f") {
-					float f;
-					if (float.TryParse(val, NumberStyles.Float, CultureInfo.InvariantCulture, out f)) values[key] = f;
 				} else {
 					values[key] = val;
 				}

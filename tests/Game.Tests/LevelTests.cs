@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -136,6 +137,23 @@ public class LevelTests {
 		Play.Answer("Are you sure?");
 		Play.Until(() => nG.state == "MapScreen", 10f);
 		Engine.Run(2f);
+	}
+
+	// The open challenge box shows each of a level's two or three goals, its count and number,
+	// inside the box and apart from the other goals (GoalManager.SetChallengeInfo).
+	static void GoalsShownApart(){
+		LevelManager lM = Find<LevelManager>();
+		Bounds box = Device.Find("ShowChallengeBox(Clone)").GetComponent<Renderer>().bounds;
+		Vector3 min = Camera.main.WorldToScreenPoint(box.min), max = Camera.main.WorldToScreenPoint(box.max);
+		var goals = Device.Screen().Select(l => Regex.Match(l, @"^ *(\d+) +(\d+)  text ""(.*)""  ShowChallengeBox\(Clone\)/(ChallengeNum\d)/(Count|Number)$"))
+			.Where(m => m.Success).GroupBy(m => m.Groups[4].Value)
+			.Select(g => (text: string.Join(" ", g.OrderBy(m => m.Groups[5].Value).Select(m => m.Groups[3].Value)), xs: g.Select(m => int.Parse(m.Groups[1].Value)).ToList(), ys: g.Select(m => int.Parse(m.Groups[2].Value)).ToList())).ToList();
+		Assert.Equal(Enumerable.Range(0, lM.numNums).Select(i => lM.challengeNum[i, 1] + "x " + lM.challengeNum[i, 0]).OrderBy(t => t), goals.Select(g => g.text).OrderBy(t => t));
+		foreach (var g in goals) {
+			Assert.All(g.xs, x => Assert.InRange(x, min.x, max.x));
+			Assert.All(g.ys, y => Assert.InRange(y, min.y, max.y));
+			Assert.All(goals.Where(o => o.xs != g.xs), o => Assert.True(o.xs.Max() < g.xs.Min() || o.xs.Min() > g.xs.Max(), g.text + " on " + o.text));
+		}
 	}
 
 	// ---- one test per job ----
@@ -289,7 +307,14 @@ public class LevelTests {
 		NumbersGameMain nG = Play.ToWall(10, () => { AllTutorialsDone(); Graded(1, 9, "A+"); });
 		PlayerStats pS = Find<PlayerStats>();
 		Engine.Seed(1);
-		StartLevel(nG, 10);
+		// level 10 has two goals, each shown in its own place in the box
+		Play.Do("tap WallLevel1(Clone)#10");
+		Play.Until(() => nG.state == "ShowLevelChallenge", 5f);
+		Engine.Run(0.5f);
+		Assert.Equal(2, Find<LevelManager>().numNums);
+		GoalsShownApart();
+		Play.Do("tap ShowChallengeBox(Clone)/Bottom/ButtonPlay");
+		Play.Until(() => nG.state == "PlayingLevel", 10f);
 		PlayOut(true);
 		ContinueToWall(nG);
 
