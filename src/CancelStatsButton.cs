@@ -21,7 +21,7 @@ public class CancelStatsButton : MonoBehaviour {
 		// The action runs only on release, after the finger-lift phase is seen, not on the initial
 		// tap.
 		Touch touchinfo = Input.GetTouch(0);
-		while (touchinfo.phase != TouchPhase.Ended) {
+		while (touchinfo.phase != TouchPhase.Ended && touchinfo.phase != TouchPhase.Canceled) {
 			touchinfo = Input.GetTouch(0);
 			yield return null;
 		}
