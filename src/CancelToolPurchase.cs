@@ -22,7 +22,7 @@ public class CancelToolPurchase : MonoBehaviour {
 		// The cancel acts only after the finger lifts, so a press that is still held does nothing
 		// yet.
 		Touch touchinfo = Input.GetTouch(0);
-		while (touchinfo.phase != TouchPhase.Ended) {
+		while (touchinfo.phase != TouchPhase.Ended && touchinfo.phase != TouchPhase.Canceled) {
 			touchinfo = Input.GetTouch(0);
 			yield return null;
 		}
