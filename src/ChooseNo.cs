@@ -32,7 +32,7 @@ public class ChooseNo : MonoBehaviour {
         Touch touchinfo = Input.GetTouch(0);
 
         // Touch is a struct copy, so it must be re-read each frame to see the phase change.
-        while (touchinfo.phase != TouchPhase.Ended)
+        while (touchinfo.phase != TouchPhase.Ended && touchinfo.phase != TouchPhase.Canceled)
         {
             touchinfo = Input.GetTouch(0);
             yield return null;
