@@ -726,6 +726,7 @@ public class CustomPerformance : MonoBehaviour {
 				} else if (recentEasyResults [0] == 2) { // last was a win with powerops
 					numRecentEasyWins--;
 					numRecentEasyWinsWithPowerOps--;
+					PlayerPrefs.SetInt ("numRecentEasyWinsWithPowerOps", numRecentEasyWinsWithPowerOps);
 				}
 				
 				// Shifts every result one slot toward the front, dropping the oldest. The newest
@@ -779,6 +780,7 @@ public class CustomPerformance : MonoBehaviour {
 				} else if (recentMediumResults [0] == 2) { // last was a win with powerops
 					numRecentMediumWins--;
 					numRecentMediumWinsWithPowerOps--;
+					PlayerPrefs.SetInt ("numRecentMediumWinsWithPowerOps", numRecentMediumWinsWithPowerOps);
 				}
 				
 				for (int i = 0; i < (RecentTally - 1); i++) {
@@ -830,6 +832,7 @@ public class CustomPerformance : MonoBehaviour {
 				} else if (recentHardResults [0] == 2) { // last was a win with powerops
 					numRecentHardWins--;
 					numRecentHardWinsWithPowerOps--;
+					PlayerPrefs.SetInt ("numRecentHardWinsWithPowerOps", numRecentHardWinsWithPowerOps);
 				}
 				
 				for (int i = 0; i < (RecentTally - 1); i++) {

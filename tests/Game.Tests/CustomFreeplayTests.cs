@@ -104,6 +104,7 @@ public class CustomFreeplayTests {
 	[InlineData("WWWWWWWWWWL", 10, 1, 9, 1, 0, false)]		// the 11th game pushes the first out of the recent ten
 	[InlineData("PLLLLLLLLLL", 1, 10, 0, 10, 0, false)]		// a win with helpers leaves the recent tally with it
 	[InlineData("LLLLLLLLLLP", 1, 10, 1, 9, 1, true)]
+	[InlineData("PWWWWWWWWWW", 11, 0, 10, 0, 0, true)]		// so does one pushed out by a win without
 	public void TheStatsKeepLifetimeAndTheRecentTenGames(string games, int wins, int losses, int recentWins, int recentLosses, int recentHelped, bool lastWon){
 		BoughtPage();
 		foreach (char g in games) {
