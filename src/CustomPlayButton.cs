@@ -27,10 +27,8 @@ public class CustomPlayButton : MonoBehaviour
 
 	System.Collections.IEnumerator WaitForSelection()
 	{
-		// Assumes a touch is present; GetTouch(0) with no active touch throws, ending the
-		// coroutine with beingTapped left true.
 		Touch touchinfo = Input.GetTouch(0);
-		while (touchinfo.phase != TouchPhase.Ended)
+		while (touchinfo.phase != TouchPhase.Ended && touchinfo.phase != TouchPhase.Canceled)
 		{
 			touchinfo = Input.GetTouch(0);
 			yield return null;
