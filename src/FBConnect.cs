@@ -36,7 +36,7 @@ public class FBConnect : MonoBehaviour
         FacebookCallbacks fC = FindObjectOfType<FacebookCallbacks>();
 
         Touch touchinfo = Input.GetTouch(0);
-        while (touchinfo.phase != TouchPhase.Ended)
+        while (touchinfo.phase != TouchPhase.Ended && touchinfo.phase != TouchPhase.Canceled)
         {
             touchinfo = Input.GetTouch(0);
             yield return null;
