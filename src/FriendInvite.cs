@@ -21,7 +21,7 @@ public class FriendInvite : MonoBehaviour {
 	IEnumerator WaitForSelection()
     {
 		Touch touchinfo = Input.GetTouch (0);
-        while (touchinfo.phase != TouchPhase.Ended)
+        while (touchinfo.phase != TouchPhase.Ended && touchinfo.phase != TouchPhase.Canceled)
         {
 			touchinfo = Input.GetTouch (0);
             yield return null;
