@@ -55,6 +55,7 @@ public class FriendsManager : MonoBehaviour {
 	private DateTime timeToUploadPlayerData;
 
 	private int cloudRetrievalState; // 0 = wait, 1 = success, 2 = fail;
+	private int cloudUploadState; // 0 = wait, 1 = success, 2 = fail;
 	DataSnapshot retrievedData;
 
 	private Dictionary<string, bool> friendRewardStatus;
@@ -156,12 +157,12 @@ public class FriendsManager : MonoBehaviour {
 
 	public void SetCloudDataOKHandler(Firebase sender, DataSnapshot snapshot) {
 		Debug.Log("Set worked OK");
-		cloudRetrievalState = 1;
+		cloudUploadState = 1;
 	}
 
 	public void SetCloudDataFailHandler(Firebase sender, FirebaseError err) {
 		Debug.Log("[ERR] Set from key: <" + sender.FullKey + ">, " + err.Message + " (" + (int)err.Status + ")");
-		cloudRetrievalState = 2;
+		cloudUploadState = 2;
 	}
 
 	public void LoadFakeFriendData(int numFake) {
@@ -418,7 +419,7 @@ public class FriendsManager : MonoBehaviour {
 		var firebase = Firebase.CreateNew("game-scores.example", string.Empty);
 		var usersFirebase = firebase.Child("AllScores");
 
-		cloudRetrievalState = 0;
+		cloudUploadState = 0;
 
 		Dictionary<string, object> dataToSave = new Dictionary<string, object>();
 		dataToSave.Add("levelScores", pS.scoresPerLevel);
@@ -432,8 +433,8 @@ public class FriendsManager : MonoBehaviour {
 
 		StartCoroutine(Firebase.ToCoroutine(keyToSet.SetValue, dataToSave));
 
-		while(cloudRetrievalState == 0)  yield return null;
-		if(cloudRetrievalState == 2) {
+		while(cloudUploadState == 0)  yield return null;
+		if(cloudUploadState == 2) {
 			// fail so do nothing
 
 		} else {
