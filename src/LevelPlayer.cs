@@ -111,7 +111,7 @@ public class LevelPlayer : MonoBehaviour {
 
 	private int numNewCaptures;
 	public int[] doneNum = new int[3];
-	private int[,] newCaptures = new int[10,2];
+	private int[,] newCaptures = new int[9 * 9 + 1,2];
 	private int[,] squareScores = new int[9,9];
 	private bool[] changedChallenge = new bool[3];
 	private int numFalling;
@@ -873,7 +873,7 @@ public class LevelPlayer : MonoBehaviour {
 	/// AddScores stop at the first -1 entry.
 	/// </summary>
 	private void PrepForMove(){
-		for (int i = 0; i < 10; i++){
+		for (int i = 0; i < newCaptures.GetLength(0); i++){
 			newCaptures[i,0] = newCaptures[i,1] = -1;
 		}
 		numNewCaptures = 0;
@@ -1107,7 +1107,7 @@ public class LevelPlayer : MonoBehaviour {
 			currentScore += i;
 			scoreThisMove += i;
 		}
-		// newCaptures holds 10 entries. Each capture this move adds one entry, in order.
+		// newCaptures holds one entry per grid square plus an end marker. Each capture this move adds one entry, in order.
 		newCaptures[numNewCaptures, 0] = x;
 		newCaptures[numNewCaptures, 1] = y;
 		numNewCaptures++;
@@ -1602,7 +1602,7 @@ public class LevelPlayer : MonoBehaviour {
 			}		
 			// All pending captures are dropped after the blocked neighbours are handled. Captures
 			// from the falls below are recorded fresh.
-			for (int i = 0; i < 10; i++){
+			for (int i = 0; i < newCaptures.GetLength(0); i++){
 				newCaptures[i, 0] = newCaptures[i, 1] = -1;
 			}
 			numNewCaptures = 0;
