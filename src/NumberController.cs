@@ -102,6 +102,10 @@ public class NumberController : MonoBehaviour {
 				}
 			}
 
+			if (t.phase == TouchPhase.Canceled) {
+				thisSquareIsTouched = false;
+			}
+
 			if (t.phase == TouchPhase.Ended) {
 				thisSquareIsTouched = false;
 
