@@ -171,8 +171,8 @@ public class OptionsPage : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Options leaves to the left while tutorials come from the right; the about branch moves
-	/// optionsBox, not aboutBox.
+	/// Options leaves to the left while tutorials come from the right; the about box also
+	/// leaves to the left.
 	/// </summary>
 	public void ShowTutorialsPage(){
 		if (pageStatus == NotDisplayed) return;
@@ -183,7 +183,7 @@ public class OptionsPage : MonoBehaviour {
 			LeanTween.moveLocalX(optionsBox, -wC.worldWidth, 0.3f).setEase(LeanTweenType.easeOutSine);
 		}else if (pageStatus == ShowingAbout){
 			pageStatus = 0;
-			LeanTween.moveLocalX(optionsBox, -wC.worldWidth, 0.3f).setEase(LeanTweenType.easeOutSine);
+			LeanTween.moveLocalX(aboutBox, -wC.worldWidth, 0.3f).setEase(LeanTweenType.easeOutSine);
 		}
 	}
 
