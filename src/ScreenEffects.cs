@@ -42,6 +42,8 @@ public class ScreenEffects : MonoBehaviour {
 		if (screenWiped)
 			return;
 		
+		LeanTween.cancel(screenWipeDisplayObject);
+		
 		// Start position is one wipe height above the camera, so the slide comes in from the top.
 		screenWipeDisplayObject.transform.position = new Vector3(Camera.main.transform.position.x,
 		                                                         screenWipeDisplayObject.transform.localScale.y + Camera.main.transform.localPosition.y, 
