@@ -76,6 +76,8 @@ public class ScrollController : MonoBehaviour {
 						hit.collider.SendMessage("OnTap", SendMessageOptions.DontRequireReceiver);
 					}
 				}
+				if (touchinfo.phase == TouchPhase.Ended)
+					amDragging = false;
 				return; 
 			}
 			
