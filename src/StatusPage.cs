@@ -221,7 +221,7 @@ public class StatusPage : MonoBehaviour {
 		
 		// Target numbers.
 		if ( pS.playerTitle == 28 ) {
-			GameObject.Find("AbilityTarget2").SetActive(false);
+			scrollHandle.transform.Find("AbilityTarget2").gameObject.SetActive(false);
 		} else {
 			GameObject.Find("AbilityTarget2").GetComponent<TextMesh>().text = (pS.AplusForTitle[pS.playerTitle + 1] - pS.numAPlus()).ToString() + " more for next Title";
 		}
@@ -237,7 +237,7 @@ public class StatusPage : MonoBehaviour {
 		lookTemp.transform.position = new Vector3(abilityX + (numWidth + targetWidth) / 2 - targetWidth / 2, lookTemp.transform.position.y, lookTemp.transform.position.z);
 		
 		if ( pS.playerRank == 28 ) {
-			GameObject.Find("RankTarget2").SetActive(false);
+			scrollHandle.transform.Find("RankTarget2").gameObject.SetActive(false);
 		} else {
 			GameObject.Find("RankTarget2").GetComponent<TextMesh>().text = (pS.AplusForRank[pS.playerRank + 1] - pS.numSpecialAPlus()).ToString() + " more for next Rank";
 		}
