@@ -265,11 +265,15 @@ public class TabManager : MonoBehaviour {
 						else {
 							TurnOff(TabStoreSelected);
 							currentTabConfig = -1;
+							NumbersGameMain nG = (NumbersGameMain) FindObjectOfType (typeof (NumbersGameMain));
+							nG.inputHandledBy = 1;
 						}
 					}
 					else {
 						TurnOff(TabStoreSelected);
 						currentTabConfig = -1;
+						NumbersGameMain nG = (NumbersGameMain) FindObjectOfType (typeof (NumbersGameMain));
+						nG.inputHandledBy = 1;
 						StartCoroutine(sM.StoreUnavailableAlert());
 					}
 				}));

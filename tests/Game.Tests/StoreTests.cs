@@ -65,6 +65,22 @@ public class StoreTests {
 		Assert.Equal(TabManager.Unselected, Object.FindObjectOfType<TabManager>().currentTabConfig);
 	}
 
+	// Closed from another page's tab, the store hands the taps back to the wall.
+	[Fact]
+	public void OfflineTheStoreTabFromTheStatusPageGivesTheWallBack(){
+		NumbersGameMain nG = Play.ToWall(12);
+		Play.Do("tap Tab(Clone)#3");
+		Engine.Run(1f);
+		Engine.online = false;
+
+		Play.Do("tap Tab(Clone)#1");
+		Play.Until(() => Play.Shows("STORE CLOSED"), 5f);
+		Play.Do("tap MessageBox(Clone)/ButtonOne");
+		Engine.Run(1f);
+		Play.Do("tap WallLevel1(Clone)#2");
+		Play.Until(() => nG.state == "ShowLevelChallenge", 5f);
+	}
+
 	[Fact]
 	public void RestorePurchasesRestoresNothingAndGivesTheButtonBack(){
 		Play.ToWall(12);
