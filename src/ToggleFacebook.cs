@@ -51,7 +51,7 @@ public class ToggleFacebook : MonoBehaviour {
 
 		Touch touchinfo = Input.GetTouch(0);
 		
-		while (touchinfo.phase != TouchPhase.Ended){
+		while (touchinfo.phase != TouchPhase.Ended && touchinfo.phase != TouchPhase.Canceled){
 			touchinfo = Input.GetTouch(0);
 			yield return null;
 		}
