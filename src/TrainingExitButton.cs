@@ -20,11 +20,10 @@ public class TrainingExitButton : MonoBehaviour {
 	}
 
 	IEnumerator WaitForSelection() {
-		// Reads touch 0 each frame until it ends, so this assumes a touch is active the whole
-		// time.
+		// Reads touch 0 each frame until it ends or is cancelled.
 		Touch touchinfo = Input.GetTouch (0);
 		
-		while (touchinfo.phase != TouchPhase.Ended) {
+		while (touchinfo.phase != TouchPhase.Ended && touchinfo.phase != TouchPhase.Canceled) {
 			touchinfo = Input.GetTouch(0);
 			yield return null;
 		}
