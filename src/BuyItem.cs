@@ -48,7 +48,7 @@ public class BuyItem : MonoBehaviour {
 		Purchaser pU = FindObjectOfType(typeof(Purchaser)) as Purchaser;
 
 		Touch touchinfo = Input.GetTouch(0);
-		while (touchinfo.phase != TouchPhase.Ended) {
+		while (touchinfo.phase != TouchPhase.Ended && touchinfo.phase != TouchPhase.Canceled) {
 			touchinfo = Input.GetTouch(0);
 			yield return null;
 		}

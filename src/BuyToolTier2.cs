@@ -23,7 +23,7 @@ public class BuyToolTier2 : MonoBehaviour {
 		PowerOpManager pOM = FindObjectOfType(typeof(PowerOpManager)) as PowerOpManager;
 
 		Touch touchinfo = Input.GetTouch(0);
-		while (touchinfo.phase != TouchPhase.Ended) {
+		while (touchinfo.phase != TouchPhase.Ended && touchinfo.phase != TouchPhase.Canceled) {
 			touchinfo = Input.GetTouch(0);
 			yield return null;
 		}

@@ -37,7 +37,7 @@ public class ChooseQuit : MonoBehaviour {
 
         // Re-reads touch 0 every frame; if the grow tween finishes first, the button stays
         // enlarged until release.
-        while (touchinfo.phase != TouchPhase.Ended)
+        while (touchinfo.phase != TouchPhase.Ended && touchinfo.phase != TouchPhase.Canceled)
         {
             touchinfo = Input.GetTouch(0);
             yield return null;

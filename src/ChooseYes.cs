@@ -29,7 +29,7 @@ public class ChooseYes : MonoBehaviour {
         Touch touchinfo = Input.GetTouch(0);
 
         // Waits one frame per loop until the first touch ends.
-        while (touchinfo.phase != TouchPhase.Ended)
+        while (touchinfo.phase != TouchPhase.Ended && touchinfo.phase != TouchPhase.Canceled)
             {
                 touchinfo = Input.GetTouch(0);
             yield return null;

@@ -23,7 +23,7 @@ public class ConstraintButton : MonoBehaviour {
 		// The toggle fires on finger lift, so the enlarge effect stays visible for as long as the
 		// finger is held.
 		Touch touchinfo = Input.GetTouch(0);
-		while (touchinfo.phase != TouchPhase.Ended) {
+		while (touchinfo.phase != TouchPhase.Ended && touchinfo.phase != TouchPhase.Canceled) {
 			touchinfo = Input.GetTouch(0);
 			yield return null;
 		}

@@ -21,7 +21,7 @@ public class CreateLevelButton : MonoBehaviour {
 		// The action runs only after the finger lifts, so holding the button does nothing beyond
 		// the scale effect.
 		Touch touchinfo = Input.GetTouch(0);
-		while (touchinfo.phase != TouchPhase.Ended) {
+		while (touchinfo.phase != TouchPhase.Ended && touchinfo.phase != TouchPhase.Canceled) {
 			touchinfo = Input.GetTouch(0);
 			yield return null;
 		}

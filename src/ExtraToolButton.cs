@@ -24,7 +24,7 @@ public class ExtraToolButton : MonoBehaviour {
 	IEnumerator WaitForSelection(){
 		
 		Touch touchinfo = Input.GetTouch (0);
-		while(touchinfo.phase != TouchPhase.Ended){
+		while(touchinfo.phase != TouchPhase.Ended && touchinfo.phase != TouchPhase.Canceled){
 			touchinfo = Input.GetTouch (0);
 			yield return null;
 		}

@@ -28,7 +28,7 @@ public class GotoFBPage : MonoBehaviour {
 	IEnumerator WaitForSelection(){
 		Touch touchinfo = Input.GetTouch (0);
 		// Waits for the first touch to end, so the action only fires on release.
-		while (touchinfo.phase != TouchPhase.Ended) {
+		while (touchinfo.phase != TouchPhase.Ended && touchinfo.phase != TouchPhase.Canceled) {
 			touchinfo = Input.GetTouch (0);
 			yield return null;
 		}

@@ -298,7 +298,7 @@ public class MessengerButton : MonoBehaviour {
 		Touch touchinfo = Input.GetTouch(0);
 
 		// Wait until the button is released
-		while (touchinfo.phase != TouchPhase.Ended) {
+		while (touchinfo.phase != TouchPhase.Ended && touchinfo.phase != TouchPhase.Canceled) {
 			touchinfo = Input.GetTouch(0);
 			yield return null;
 		}

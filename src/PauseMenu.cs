@@ -52,7 +52,7 @@ public class ContinueButton : MonoBehaviour
 		Touch touchinfo = Input.GetTouch(0);
 		
 		// Wait until the button is released
-		while(touchinfo.phase != TouchPhase.Ended)
+		while(touchinfo.phase != TouchPhase.Ended && touchinfo.phase != TouchPhase.Canceled)
 		{
 			touchinfo = Input.GetTouch(0);
 			yield return null;
@@ -128,7 +128,7 @@ public class QuiButton : MonoBehaviour
 		Touch touchinfo = Input.GetTouch(0);
 		
 		// Wait until the button is released
-		while(touchinfo.phase != TouchPhase.Ended)
+		while(touchinfo.phase != TouchPhase.Ended && touchinfo.phase != TouchPhase.Canceled)
 		{
 			touchinfo = Input.GetTouch(0);
 			yield return null;
@@ -230,7 +230,7 @@ public class RestartButton : MonoBehaviour
 		Touch touchinfo = Input.GetTouch(0);
 		
 		// Wait until the button is released
-		while(touchinfo.phase != TouchPhase.Ended)
+		while(touchinfo.phase != TouchPhase.Ended && touchinfo.phase != TouchPhase.Canceled)
 		{
 			touchinfo = Input.GetTouch(0);
 			yield return null;
@@ -398,7 +398,7 @@ public class PauseButton : MonoBehaviour
 		Touch touchinfo = Input.GetTouch(0);
 		
 		// Wait until the button is released
-		while(touchinfo.phase != TouchPhase.Ended)
+		while(touchinfo.phase != TouchPhase.Ended && touchinfo.phase != TouchPhase.Canceled)
 		{
 			touchinfo = Input.GetTouch(0);
 			yield return null;
@@ -457,7 +457,7 @@ public class OptionsQuitButton : MonoBehaviour
 		Touch touchinfo = Input.GetTouch(0);
 		
 		// Wait until the button is released
-		while(touchinfo.phase != TouchPhase.Ended)
+		while(touchinfo.phase != TouchPhase.Ended && touchinfo.phase != TouchPhase.Canceled)
 		{
 			touchinfo = Input.GetTouch(0);
 			yield return null;

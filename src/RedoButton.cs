@@ -25,7 +25,7 @@ public class RedoButton : MonoBehaviour {
 	private IEnumerator WaitForSelection() {
 		Touch touchinfo = Input.GetTouch(0);
 		
-		while (touchinfo.phase != TouchPhase.Ended) {
+		while (touchinfo.phase != TouchPhase.Ended && touchinfo.phase != TouchPhase.Canceled) {
 			touchinfo = Input.GetTouch(0);
 			yield return null;
 		}

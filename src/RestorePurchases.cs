@@ -46,7 +46,7 @@ public class RestorePurchases : MonoBehaviour {
 
 		Touch touchinfo = Input.GetTouch(0);
 		
-		while (touchinfo.phase != TouchPhase.Ended){
+		while (touchinfo.phase != TouchPhase.Ended && touchinfo.phase != TouchPhase.Canceled){
 			touchinfo = Input.GetTouch(0);
 			yield return null;
 		}

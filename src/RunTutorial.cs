@@ -50,7 +50,7 @@ public class RunTutorial : MonoBehaviour {
 		CustomFreeplay cF = (CustomFreeplay) FindObjectOfType(typeof(CustomFreeplay));
 		
 		Touch touchinfo = Input.GetTouch(0);
-		while (touchinfo.phase != TouchPhase.Ended){
+		while (touchinfo.phase != TouchPhase.Ended && touchinfo.phase != TouchPhase.Canceled){
 			touchinfo = Input.GetTouch(0);
 			yield return null;
 		}

@@ -30,7 +30,7 @@ public class SneakPeakButton : MonoBehaviour {
 		// Waits for the finger to lift so the tap that opened the preview does not also act on the
 		// dialog.
 		Touch touchinfo = Input.GetTouch(0);
-		while (touchinfo.phase != TouchPhase.Ended)
+		while (touchinfo.phase != TouchPhase.Ended && touchinfo.phase != TouchPhase.Canceled)
 		{
 			touchinfo = Input.GetTouch(0);
 			yield return null;

@@ -23,7 +23,7 @@ public class StoreInfoButton : MonoBehaviour {
 		// Waits until the first touch ends; the scale-up tween is cancelled and the size restored
 		// before the item page opens.
 		Touch touchinfo = Input.GetTouch(0);
-			while (touchinfo.phase != TouchPhase.Ended) {
+			while (touchinfo.phase != TouchPhase.Ended && touchinfo.phase != TouchPhase.Canceled) {
 				touchinfo = Input.GetTouch(0);
 				yield return null;
 			}

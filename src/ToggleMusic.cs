@@ -41,7 +41,7 @@ public class ToggleMusic : MonoBehaviour {
 
 		Touch touchinfo = Input.GetTouch(0);
 		
-		while (touchinfo.phase != TouchPhase.Ended){
+		while (touchinfo.phase != TouchPhase.Ended && touchinfo.phase != TouchPhase.Canceled){
 			touchinfo = Input.GetTouch(0);
 			yield return null;
 		}

@@ -39,7 +39,7 @@ public class ToggleSounds : MonoBehaviour {
 		SoundManager sM = (SoundManager) FindObjectOfType(typeof(SoundManager));
 		Touch touchinfo = Input.GetTouch(0);
 		
-		while (touchinfo.phase != TouchPhase.Ended){
+		while (touchinfo.phase != TouchPhase.Ended && touchinfo.phase != TouchPhase.Canceled){
 			touchinfo = Input.GetTouch(0);
 			yield return null;
 		}

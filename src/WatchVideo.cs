@@ -35,7 +35,7 @@ public class WatchVideo : MonoBehaviour {
 
 		Touch touchinfo = Input.GetTouch(0);
 
-		while (touchinfo.phase != TouchPhase.Ended){
+		while (touchinfo.phase != TouchPhase.Ended && touchinfo.phase != TouchPhase.Canceled){
 			touchinfo = Input.GetTouch(0);
 			yield return null;
 		}
