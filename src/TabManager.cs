@@ -264,14 +264,14 @@ public class TabManager : MonoBehaviour {
 						}
 						else {
 							TurnOff(TabStoreSelected);
-							currentTabConfig = -1;
+							currentTabConfig = Unselected;
 							NumbersGameMain nG = (NumbersGameMain) FindObjectOfType (typeof (NumbersGameMain));
 							nG.inputHandledBy = 1;
 						}
 					}
 					else {
 						TurnOff(TabStoreSelected);
-						currentTabConfig = -1;
+						currentTabConfig = Unselected;
 						NumbersGameMain nG = (NumbersGameMain) FindObjectOfType (typeof (NumbersGameMain));
 						nG.inputHandledBy = 1;
 						StartCoroutine(sM.StoreUnavailableAlert());
@@ -285,10 +285,10 @@ public class TabManager : MonoBehaviour {
 		}
 		
 		// update badges
-		if (origTabConfig != -1) {
+		if (origTabConfig != Unselected) {
 			UpdateBadge (origTabConfig);
 		}
-		if (currentTabConfig != -1) {
+		if (currentTabConfig != Unselected) {
 			UpdateBadge (currentTabConfig);
 		}
 		
