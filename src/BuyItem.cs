@@ -63,7 +63,7 @@ public class BuyItem : MonoBehaviour {
 
 		// While purchaseState is 1 the button keeps its busy look. Any other value restores it and
 		// re-enables taps.
-		while (pU.purchaseState == 1) {
+		while (pU.purchaseState == Purchaser.Processing) {
 			yield return null;
 		}
 

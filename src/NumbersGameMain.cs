@@ -822,7 +822,7 @@ public class NumbersGameMain : MonoBehaviour
 						pU.BuyProduct (Purchaser.snProductIDRefillDiplomas);
 						// purchaseState 1 is polled as "purchase in progress". The same wait is
 						// used wherever a product is bought.
-						while (pU.purchaseState == 1) {
+						while (pU.purchaseState == Purchaser.Processing) {
 							yield return null;
 						}
 					}
@@ -952,11 +952,11 @@ public class NumbersGameMain : MonoBehaviour
 			choiceMade = 0;
 			if (!cF.isBought) {
 				pU.BuyProduct (Purchaser.snProductIDCustomFreeplay);
-				while (pU.purchaseState == 1) {
+				while (pU.purchaseState == Purchaser.Processing) {
 					yield return null;
 				}
 				// Redraw the page as bought
-				if (pU.purchaseState == 3) {
+				if (pU.purchaseState == Purchaser.PurchaseSucceeded) {
 					cF.DisplayCustomPlayPage ();
 				}
 			} else {
@@ -1214,7 +1214,7 @@ public class NumbersGameMain : MonoBehaviour
 		if (choiceMade == 1) {
 			choiceMade = 0;
 			pU.BuyProduct (Purchaser.snProductIDRefillDiplomas);
-			while (pU.purchaseState == 1) {
+			while (pU.purchaseState == Purchaser.Processing) {
 				yield return null;
 			}
 		}
@@ -1480,12 +1480,12 @@ public class NumbersGameMain : MonoBehaviour
 						} else {
 							pU.BuyProduct (Purchaser.snProductIDExtraTime);
 						}
-						while (pU.purchaseState == 1) {
+						while (pU.purchaseState == Purchaser.Processing) {
 							yield return null;
 						}
 					
 						// Purchased
-						if (pU.purchaseState == 3) {	
+						if (pU.purchaseState == Purchaser.PurchaseSucceeded) {	
 							sE.LightenScreen ();
 		
 							// Give player more time
@@ -1921,10 +1921,10 @@ public class NumbersGameMain : MonoBehaviour
 			
 			if (choiceMade == 1 && dP.numDiplomas == 0 && currentLevel != 200000 && currentLevel != 100000) {
 				pU.BuyProduct (Purchaser.snProductIDRefillDiplomas);
-				while (pU.purchaseState == 1) {
+				while (pU.purchaseState == Purchaser.Processing) {
 					yield return null;
 				}
-				if (pU.purchaseState != 3) {
+				if (pU.purchaseState != Purchaser.PurchaseSucceeded) {
 					choiceMade = 0;
 					runState = true;
 					// Wait and enable everything

@@ -295,10 +295,10 @@ public class RestartButton : MonoBehaviour
 						// The loop waits for as long as purchaseState stays at 1. Only a value of
 						// 3 afterwards counts as paid. Any other value falls through to the
 						// "didn't pay" branch.
-						while (pU.purchaseState == 1)
+						while (pU.purchaseState == Purchaser.Processing)
 							yield return null;
 
-						if (pU.purchaseState == 3)
+						if (pU.purchaseState == Purchaser.PurchaseSucceeded)
 						{
 							// The user has paid for their diplomas
 							((LevelPlayer)FindObjectOfType(typeof(LevelPlayer))).numMoves = 0;		// To prevent the in-game messages telling the user

@@ -375,11 +375,11 @@ public class PowerOpManager : MonoBehaviour
 				pU.BuyProduct (Purchaser.snProductIDPowerOpSlot);
 				// Waits while the purchase is in progress; state 3 means it succeeded and the slot
 				// is in place, so the toolbox is rebuilt.
-				while(pU.purchaseState == 1)
+				while(pU.purchaseState == Purchaser.Processing)
 				{
 					yield return null;
 				}
-				if(pU.purchaseState == 3)
+				if(pU.purchaseState == Purchaser.PurchaseSucceeded)
 				{
 					SetUpToolBox();
 				}

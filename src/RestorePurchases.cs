@@ -59,7 +59,7 @@ public class RestorePurchases : MonoBehaviour {
 		Purchaser pch = (Purchaser) FindObjectOfType(typeof(Purchaser));
 		pch.RestorePurchases();
 
-		while (pch.purchaseState == 2) yield return null;
+		while (pch.purchaseState == Purchaser.PurchaseRestoring) yield return null;
 		this.transform.FindChild("ButtonText").GetComponent<TextMesh>().text = "Restore purchases";
 		this.GetComponent<Renderer>().material.mainTexture = nG.buttonBlue;
 		this.transform.FindChild("ButtonText").GetComponent<TextMesh>().color = Color.white;

@@ -739,12 +739,12 @@ public class StoreManager : MonoBehaviour {
         pU.BuyProduct ( purchaseCode[itemNum] );
         // Waits while the purchase is in progress (state 1). Coins are granted only when the state
         // reaches 3.
-        while ( pU.purchaseState == 1 )
+        while ( pU.purchaseState == Purchaser.Processing )
         {
             yield return null;
         }
         
-        if ( pU.purchaseState == 3 )
+        if ( pU.purchaseState == Purchaser.PurchaseSucceeded )
         {
             yield return StartCoroutine( rC.ActivateRewardClaimer( contentCoinPacks[itemNum], 0 ) );           
             // When the store page is not shown, the purchase came from the coin box. Setting
