@@ -110,7 +110,7 @@ public class ChallengeManager : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 	
-		currentPrizeChallenge = -1;
+		currentPrizeChallenge = None;
 
 		scrollHandle = new GameObject();
 		challengeDisplayObject = Instantiate(Resources.Load("CHALLENGES/Challenge", typeof(GameObject))
@@ -378,7 +378,7 @@ public class ChallengeManager : MonoBehaviour {
 			case 3:
 				// Up to 3 values
 				challengeType[difficulty] = 0;				
-				if (difficulty == 0) {
+				if (difficulty == Easy) {
 					i = UnityEngine.Random.Range(1, 3);
 				} else {
 					// Medium and hard may get up to 3 values; easy stays at 1 or 2.
@@ -392,8 +392,8 @@ public class ChallengeManager : MonoBehaviour {
 				lM.MakeRandomCaptureChallenge(difficulty);
 				
 				// Only medium (10%) and hard (25%) captures can become targetted; easy never does.
-				if ((difficulty == 1 && UnityEngine.Random.Range(0,100) < 10) 
-				    || (difficulty == 2 && UnityEngine.Random.Range(0,100) < 25)) {
+				if ((difficulty == Medium && UnityEngine.Random.Range(0,100) < 10) 
+				    || (difficulty == Hard && UnityEngine.Random.Range(0,100) < 25)) {
 						lM.MakeLevelTargetted(difficulty);
 						challengeType[difficulty] = 3;				
 				}
@@ -406,7 +406,7 @@ public class ChallengeManager : MonoBehaviour {
 			case 6:
 				// 2 or 3 values that match
 				challengeType[difficulty] = 0;				
-				if (difficulty == 0) {
+				if (difficulty == Easy) {
 					i = UnityEngine.Random.Range(1, 3);
 				} else {
 					i = UnityEngine.Random.Range(1, 4);
@@ -430,10 +430,10 @@ public class ChallengeManager : MonoBehaviour {
 		// Type 6 always forces combo 2, which for that type means division only.
 		if (challengeTypeImp == 6) {
 			opCombo = 2;
-		} else if (difficulty == 0 || levelBlocked) {
+		} else if (difficulty == Easy || levelBlocked) {
 			opCombo = 0;
-		} else if ((difficulty == 1 && UnityEngine.Random.Range(0,100) < 20)
-		    || (difficulty == 2 && UnityEngine.Random.Range(0,100) < 30)) {
+		} else if ((difficulty == Medium && UnityEngine.Random.Range(0,100) < 20)
+		    || (difficulty == Hard && UnityEngine.Random.Range(0,100) < 30)) {
 			// Only OP3 or OP0 for medium and hard initially
 			allowedOp[0] = false;
 			allowedOp[1] = true;
@@ -472,8 +472,8 @@ public class ChallengeManager : MonoBehaviour {
 		}		
 		
 		// Decide whether to make maxMoves a trick number higher than normal		
-		if ((difficulty == 1 && UnityEngine.Random.Range(0,100) < 5)
-		    || (difficulty == 2 && UnityEngine.Random.Range(0,100) < 10)) {
+		if ((difficulty == Medium && UnityEngine.Random.Range(0,100) < 5)
+		    || (difficulty == Hard && UnityEngine.Random.Range(0,100) < 10)) {
 			maxMovesTrick = true;
 		} else {
 			maxMovesTrick = false;
@@ -593,8 +593,8 @@ public class ChallengeManager : MonoBehaviour {
 		}
 		
 		// A timer is added only when neither multiply nor divide is set to 0.
-		if ((difficulty == 1 && UnityEngine.Random.Range(0,100) < 10)
-		    || (difficulty == 2 && UnityEngine.Random.Range(0,100) < 20)) {
+		if ((difficulty == Medium && UnityEngine.Random.Range(0,100) < 10)
+		    || (difficulty == Hard && UnityEngine.Random.Range(0,100) < 20)) {
 			// Decide if we want to imposing a timer
 			// But only if we have no multiply or divide challenge
 			if (lM.operatorMul == 0 && lM.operatorDiv == 0) {

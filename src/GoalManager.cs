@@ -454,7 +454,7 @@ public class GoalManager : MonoBehaviour {
 		
     ChallengeManager cM = (ChallengeManager)FindObjectOfType(typeof(ChallengeManager));
 		// -1 means no prize challenge is running. Types 4, 5 and 6 add a minimum-score line.
-		if (cM.currentPrizeChallenge == -1) {
+		if (cM.currentPrizeChallenge == ChallengeManager.None) {
 			if (lM.challengeType == 5 || lM.challengeType == 4 || lM.challengeType == 6) {
 				g.transform.FindChild("Points").transform.GetComponent<TextMesh>().text = "score " + lM.cGradeScore.ToString() + " points";
 				g.transform.FindChild("Points").gameObject.SetActive(true);
@@ -646,13 +646,13 @@ public class GoalManager : MonoBehaviour {
       ChallengeManager cM = (ChallengeManager)FindObjectOfType(typeof(ChallengeManager));
 
       box.transform.FindChild("Title").GetComponent<TextMesh>().text = "FAILED CHALLENGE";
-      if (cM.currentPrizeChallenge == 0) {
+      if (cM.currentPrizeChallenge == ChallengeManager.Easy) {
         box.GetComponent<Renderer>().material.mainTexture = showCustomEasyTexture;
       }
-      if (cM.currentPrizeChallenge == 1) {
+      if (cM.currentPrizeChallenge == ChallengeManager.Medium) {
         box.GetComponent<Renderer>().material.mainTexture = showCustomMedTexture;
       }
-      if (cM.currentPrizeChallenge == 2) {
+      if (cM.currentPrizeChallenge == ChallengeManager.Hard) {
         box.GetComponent<Renderer>().material.mainTexture = showCustomHardTexture;
       }
 

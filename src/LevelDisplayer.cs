@@ -1070,17 +1070,17 @@ scoreDone.SetActive(false);
 		scoreText.color = Color.white;	
 		if (nG.currentLevel == (int) NumbersGameMain.gameMode.CHALLENGE) {
 
-			if (cM.currentPrizeChallenge == 0) {
+			if (cM.currentPrizeChallenge == ChallengeManager.Easy) {
 				scoreBoardDisplayObject.GetComponent<Renderer>().material.mainTexture = challengeEasy;
 				scoreText.text = "Easy Challenge";
 			}
 
-			if (cM.currentPrizeChallenge==1) {
+			if (cM.currentPrizeChallenge == ChallengeManager.Medium) {
 				scoreBoardDisplayObject.GetComponent<Renderer>().material.mainTexture = challengeMedium;
 				scoreText.text = "Medium Challenge";
 			}
 
-			if (cM.currentPrizeChallenge==2) {
+			if (cM.currentPrizeChallenge == ChallengeManager.Hard) {
 				scoreBoardDisplayObject.GetComponent<Renderer>().material.mainTexture = challengeHard;
 				scoreText.text = "Hard Challenge";
 			}

@@ -460,9 +460,9 @@ public class NumbersGameMain : MonoBehaviour
 		// A challenge restore only accepts challenge indices 0 to 2. The default of -2 written by
 		// GetInt makes it fail.
 		if (currentLevel == 200000) {
-			if (cM.currentPrizeChallenge == 0
-				|| cM.currentPrizeChallenge == 1
-				|| cM.currentPrizeChallenge == 2) {
+			if (cM.currentPrizeChallenge == ChallengeManager.Easy
+				|| cM.currentPrizeChallenge == ChallengeManager.Medium
+				|| cM.currentPrizeChallenge == ChallengeManager.Hard) {
 
 				pOM.SavePlayerPowerOps ();
 				lM.LoadChallenge ();

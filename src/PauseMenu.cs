@@ -545,9 +545,9 @@ public class PauseMenu : MonoBehaviour
 		{
 			ChallengeManager cM = ((ChallengeManager)FindObjectOfType(typeof(ChallengeManager)));
 			// Only 0 and 1 are named here. Every other value, including negatives, shows as HARD.
-			if (cM.currentPrizeChallenge == 0)
+			if (cM.currentPrizeChallenge == ChallengeManager.Easy)
 				pauseBox.transform.FindChild("Title").GetComponent<TextMesh>().text = "EASY CHALLENGE";
-			else if (cM.currentPrizeChallenge == 1)
+			else if (cM.currentPrizeChallenge == ChallengeManager.Medium)
 				pauseBox.transform.FindChild("Title").GetComponent<TextMesh>().text = "MEDIUM CHALLENGE";
 			else
 				pauseBox.transform.FindChild("Title").GetComponent<TextMesh>().text = "HARD CHALLENGE";

@@ -516,7 +516,7 @@ public class PowerOpManager : MonoBehaviour
         // the third slot is ignored.
         if (nG.currentLevel == 200000)
         {
-            if (cM.currentPrizeChallenge == 2)
+            if (cM.currentPrizeChallenge == ChallengeManager.Hard)
             {
                 numSlots = 2;
             }
@@ -549,7 +549,7 @@ public class PowerOpManager : MonoBehaviour
                 powerOpChosen[n] = false;
             }
             powerOpChosen[Swap] = true;
-            if(cM.currentPrizeChallenge == 2)
+            if(cM.currentPrizeChallenge == ChallengeManager.Hard)
             {
                 powerOpChosen[Plus1] = true;
             }
@@ -590,7 +590,7 @@ public class PowerOpManager : MonoBehaviour
 		if(nG.currentLevel == 200000)
 		{
 			choosePowerOpDisplayObject.transform.FindChild("ExtraTool").gameObject.SetActive(false);
-            if (cM.currentPrizeChallenge == 2)
+            if (cM.currentPrizeChallenge == ChallengeManager.Hard)
             {
                 choosePowerOpDisplayObject.transform.FindChild("Instruction").GetComponent<TextMesh>().text = "Choose 2 Helpers for this challenge";
                 lastChosen = new int[2];
@@ -618,7 +618,7 @@ public class PowerOpManager : MonoBehaviour
 		int numSlots;
         if (nG.currentLevel == 200000)
         {
-            if (cM.currentPrizeChallenge == 2)
+            if (cM.currentPrizeChallenge == ChallengeManager.Hard)
             {
                 numSlots = 2;
             }
@@ -720,7 +720,7 @@ public class PowerOpManager : MonoBehaviour
         if (nG.currentLevel == 200000)
         {
             ChallengeManager cM = (ChallengeManager)FindObjectOfType(typeof(ChallengeManager));
-            if (cM.currentPrizeChallenge == 2)
+            if (cM.currentPrizeChallenge == ChallengeManager.Hard)
             {
                 // Shift the queue left and append the new pick, keeping pick order.
                 lastChosen[0] = lastChosen[1];
