@@ -387,17 +387,17 @@ public class LevelPlayer : MonoBehaviour {
 		}
 
 		// Pause menu choices: 1 replays, 2 quits, 3 resumes.
-		if (gameState == Paused && pM.choiceMade > 0){
+		if (gameState == Paused && pM.choiceMade > PauseMenu.NotChosen){
 			pM.HidePauseMenu();
-			if (pM.choiceMade == 1){
+			if (pM.choiceMade == PauseMenu.Restart){
 				gameState = Finished;
 				gameResult = Replay;
 			}
-			if (pM.choiceMade == 2){
+			if (pM.choiceMade == PauseMenu.Quit){
 				gameResult = Quit;
 				gameState = Finished;
 			}
-			if (pM.choiceMade == 3){
+			if (pM.choiceMade == PauseMenu.Continue){
 				if (lM.timer > 0){
 					ResumeTimer();
 				}

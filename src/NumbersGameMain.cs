@@ -1360,10 +1360,10 @@ public class NumbersGameMain : MonoBehaviour
 		runState = false;
 
 		// If the game has been won....
-		if (lP.gameState == 2) {
-			if (lP.gameResult == 1) {
+		if (lP.gameState == LevelPlayer.Finished) {
+			if (lP.gameResult == LevelPlayer.Won) {
 				// Update game state
-				lP.gameState = 0;
+				lP.gameState = LevelPlayer.Off;
 				
 				// Update level progress
 				pS.UpdatePlayerScore (currentLevel, lP.GetFinalScore ());
@@ -1450,8 +1450,8 @@ public class NumbersGameMain : MonoBehaviour
 				choiceMade = 0;
 				state = "ResultWin";
 				sM.PlayTrack (3);
-			} else if (lP.gameResult == 2) {
-				lP.gameState = 0;				
+			} else if (lP.gameResult == LevelPlayer.Lost) {
+				lP.gameState = LevelPlayer.Off;				
 				sE.DarkenScreen ();
 
 				// Create the messaging system
@@ -1506,7 +1506,7 @@ public class NumbersGameMain : MonoBehaviour
 							}
 							// Setting gameState back to 1 resumes play. The failure branch sets
 							// response 2 so the code below treats the outcome as a loss.
-							lP.gameState = 1;
+							lP.gameState = LevelPlayer.Running;
 							
 							
 						} else {
@@ -1555,7 +1555,7 @@ public class NumbersGameMain : MonoBehaviour
 
 					state = "QuitRetry";
 				}
-			} else if (lP.gameResult == 3) {
+			} else if (lP.gameResult == LevelPlayer.Replay) {
 				// Take away a diploma
 				if (lP.startedPlaying ()) {
 					dP.LoseDiploma ();
@@ -1601,8 +1601,8 @@ public class NumbersGameMain : MonoBehaviour
 				// The state is set before LoadLevel, but both finish within this call, before the
 				// next Update starts PrepareCurrentLevel.
 				lM.LoadLevel (currentLevel);
-			} else if (lP.gameResult == 4) {
-				lP.gameState = 0;
+			} else if (lP.gameResult == LevelPlayer.Quit) {
+				lP.gameState = LevelPlayer.Off;
 				// Take away a diploma
 				
 				if (lP.startedPlaying ()) {
@@ -1687,10 +1687,10 @@ public class NumbersGameMain : MonoBehaviour
 		runState = false;
 		
 		// If the game has been won....
-		if (lP.gameState == 2) {
-			if (lP.gameResult == 1) {
+		if (lP.gameState == LevelPlayer.Finished) {
+			if (lP.gameResult == LevelPlayer.Won) {
 				// Update game state
-				lP.gameState = 0;
+				lP.gameState = LevelPlayer.Off;
 				// Stop the music
 				sM.KillCurrentTrack ();
 
@@ -1742,8 +1742,8 @@ public class NumbersGameMain : MonoBehaviour
 					pOM.RestorePlayerPowerOps ();
 				}
 				state = "LoadingScreen";
-			} else if (lP.gameResult == 2) {
-				lP.gameState = 0;
+			} else if (lP.gameResult == LevelPlayer.Lost) {
+				lP.gameState = LevelPlayer.Off;
 				sE.DarkenScreen ();
 				if (currentLevel == 100000) {
 					RecordCustom (false);
@@ -1758,7 +1758,7 @@ public class NumbersGameMain : MonoBehaviour
 				sM.PlayTrack (3);
 				gM.ShowLose ();
 				state = "QuitRetry";
-			} else if (lP.gameResult == 3) {
+			} else if (lP.gameResult == LevelPlayer.Replay) {
 				// Track progress	
 				if (currentLevel != 100000) {
 				Analytics.CustomEvent ("Challenge" + cM.currentPrizeChallenge.ToString (), new Dictionary<string, object> {
@@ -1804,8 +1804,8 @@ public class NumbersGameMain : MonoBehaviour
 				// Wipe the screen back in, unlock input and activate current level
 				lM.LoadChallenge ();
 				state = "PrepareCurrentLevel";
-			} else if (lP.gameResult == 4) {
-				lP.gameState = 0;
+			} else if (lP.gameResult == LevelPlayer.Quit) {
+				lP.gameState = LevelPlayer.Off;
 				
 				// Do the exit animation for current level
 				lD.HideGoalObjects ();
@@ -1932,7 +1932,7 @@ public class NumbersGameMain : MonoBehaviour
 				}
 			}
 
-			lP.gameState = 0;
+			lP.gameState = LevelPlayer.Off;
 			sE.LightenScreen ();
 			
 			// Remove the card
@@ -2106,7 +2106,7 @@ public class NumbersGameMain : MonoBehaviour
 				} else {
 					if (inputHandledBy == 0 || (inputHandledBy == 1 && !cM.isChallengeShowing ())) {
 						// Handle back events depending on current dark level
-						if (sE.IsDarkened () || lP.gameState == 4) {
+						if (sE.IsDarkened () || lP.gameState == LevelPlayer.OfferingRedo) {
 							// Check to see if a dark settings page is in use
 							OptionsPage op = (OptionsPage)FindObjectOfType (typeof(OptionsPage));
 							if (op != null && op.isVisible ()) {
@@ -2117,18 +2117,18 @@ public class NumbersGameMain : MonoBehaviour
 								}
 							} else {
 								// Check to see pause menu and bump selction back up 
-								if (lP.gameState == 3) {
-									pM.choiceMade = 3;
+								if (lP.gameState == LevelPlayer.Paused) {
+									pM.choiceMade = PauseMenu.Continue;
 								} else {
 									// Go back to previous dialog
-									choiceMade = tU.tutorialIsRunning || lP.gameState == 1 ? 93 : 2;
+									choiceMade = tU.tutorialIsRunning || lP.gameState == LevelPlayer.Running ? 93 : 2;
 								}
 							}
 						} else {
 							// Check for level playing - open pause menu	
-							if (lP.gameState == 1 && !tU.tutorialIsRunning) {
+							if (lP.gameState == LevelPlayer.Running && !tU.tutorialIsRunning) {
 								choiceMade = 3;
-							} else if (inputHandledBy == 0 && lP.gameResult == 1) {
+							} else if (inputHandledBy == 0 && lP.gameResult == LevelPlayer.Won) {
 								// Do nothing
 							} else {
 								StartCoroutine (ShowingQuitAppDialog ());

@@ -10,7 +10,7 @@ public class RedoButton : MonoBehaviour {
 		if (beingTapped) {
 			return;
 		}
-		if (((LevelPlayer)FindObjectOfType (typeof(LevelPlayer))).gameState != 1) {
+		if (((LevelPlayer)FindObjectOfType (typeof(LevelPlayer))).gameState != LevelPlayer.Running) {
 			return;
 		}
 		

@@ -1331,16 +1331,16 @@ public class Tutorial : MonoBehaviour {
 			}
 			lP.Reset();  
 			nG.choiceMade = 0;
-			lP.gameState = 9;
+			lP.gameState = LevelPlayer.WaitingOnTutorial;
 			lP.showScores = false;
 			SetTutorialDelay (0);
 			// The level player drives the tutorial steps, and gameState 2 marks the end of the
 			// level. gameResult 1 counts as a win; any other result replays from the checkpoint.
-			while (lP.gameState != 2) {
+			while (lP.gameState != LevelPlayer.Finished) {
 				yield return null;
 			}
 			((Highlighter) FindObjectOfType (typeof(Highlighter))).RemoveHighlighter();
-			if (lP.gameResult == 1) {	
+			if (lP.gameResult == LevelPlayer.Won) {	
 				if (x == 300000) {
 					gM.ShowLevelWon ("PERFECT");
 				}
