@@ -33,7 +33,7 @@ public class BuyToolTier1 : MonoBehaviour {
 
 		(FindObjectOfType(typeof(SoundManager)) as SoundManager).PlayEffect(0);
 		// Tier 1 maps to toolPurchaseState 2. The tier buttons use 2, 3 and 4, and cancel uses 1.
-		pOM.toolPurchaseState = 2;
+		pOM.toolPurchaseState = PowerOpManager.ToolPurchaseTier1;
 
 		beingTapped = false;
 	}	

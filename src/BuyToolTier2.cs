@@ -33,7 +33,7 @@ public class BuyToolTier2 : MonoBehaviour {
 
 		(FindObjectOfType(typeof(SoundManager)) as SoundManager).PlayEffect(0);
 		// Tier 2 maps to toolPurchaseState 3. The other tiers use 2 and 4, and cancel uses 1.
-		pOM.toolPurchaseState = 3;
+		pOM.toolPurchaseState = PowerOpManager.ToolPurchaseTier2;
 
 		beingTapped = false;
 	}	

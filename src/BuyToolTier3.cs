@@ -33,7 +33,7 @@ public class BuyToolTier3 : MonoBehaviour {
 
 		(FindObjectOfType(typeof(SoundManager)) as SoundManager).PlayEffect(0);
 		// Tier 3 maps to toolPurchaseState 4. The other tiers use 2 and 3, and cancel uses 1.
-		pOM.toolPurchaseState = 4;
+		pOM.toolPurchaseState = PowerOpManager.ToolPurchaseTier3;
 
 		beingTapped = false;
 	}	

@@ -32,7 +32,7 @@ public class CancelToolPurchase : MonoBehaviour {
 
 		(FindObjectOfType(typeof(SoundManager)) as SoundManager).PlayEffect(0);
 		// Setting toolPurchaseState to 1 cancels; the tier buttons use 2 to 4.
-		pOM.toolPurchaseState = 1;
+		pOM.toolPurchaseState = PowerOpManager.ToolPurchaseExit;
 
 		beingTapped = false;
 	}	

@@ -1095,10 +1095,10 @@ public class ChallengeManager : MonoBehaviour {
  		PowerOpManager pOM = (PowerOpManager)FindObjectOfType(typeof(PowerOpManager));
 		sE.DarkenScreen();
 	    if (currentPrizeChallenge == Hard) {
- 			m.Choice("FREE HELP", "Watch video to get 2\nFREE Helpers?", "OK!", pOM.powerOpIcon[7,1]);			
+ 			m.Choice("FREE HELP", "Watch video to get 2\nFREE Helpers?", "OK!", pOM.powerOpIcon[PowerOpManager.Locked,1]);			
 
 		} else {
- 			m.Choice("FREE HELP", "Watch video to get a\nFREE Helper?", "OK!", pOM.powerOpIcon[7,1]);			
+ 			m.Choice("FREE HELP", "Watch video to get a\nFREE Helper?", "OK!", pOM.powerOpIcon[PowerOpManager.Locked,1]);			
 		}
 
 		// The Messenger response is polled each frame; 0 means no answer yet, 1 means the player

@@ -218,11 +218,11 @@ public class GoalManager : MonoBehaviour {
 		if (nG.currentLevel > 0) {
       int i;
 			// check through power up list to see if there's one unlocking at this level...
-			for (i = 0; i < 7; i++)
+			for (i = 0; i < PowerOpManager.NumPowerOps; i++)
 				if (pOM.levelUnlocks[i] == nG.currentLevel && pOM.powerOpLocked[i])
 					break;
 
-			if (i < 7) {
+			if (i < PowerOpManager.NumPowerOps) {
 				rewBadge.GetComponent<Renderer>().material.mainTexture = pOM.powerOpIcon[i,0];
 				rewBadge.SetActive(true);
 				rewMessage.GetComponent<TextMesh>().text = "  Unlock\n  " + pOM.powerOpName[i];
@@ -358,7 +358,7 @@ public class GoalManager : MonoBehaviour {
 			helperObject2.SetActive(true);
 			helperObject3.SetActive(false);
 			// navigate through and show chosen one.
-			for (int i = 0; i < 7; i++)
+			for (int i = 0; i < PowerOpManager.NumPowerOps; i++)
 				if (pOM.powerOpChosen[i])
 					helperObject2.GetComponent<Renderer>().material.mainTexture = pOM.powerOpIcon[i,0];
 		} else if ((numPowerOps == 2) || ((numPowerOps > 2) && (pOM.thirdSlotBought == false))) {
@@ -366,7 +366,7 @@ public class GoalManager : MonoBehaviour {
 			helperObject2.SetActive(false);
 			helperObject3.SetActive(true);
 			int i = 0;
-			for (; i < 7; i++)
+			for (; i < PowerOpManager.NumPowerOps; i++)
 				if (pOM.powerOpChosen[i]) {
 					helperObject1.GetComponent<Renderer>().material.mainTexture = pOM.powerOpIcon[i,0];
 					break;
@@ -374,7 +374,7 @@ public class GoalManager : MonoBehaviour {
 			// The search restarts after the first match, so the two slots never show the same
 			// power-up.
 			i++;
-			for (; i < 7; i++)
+			for (; i < PowerOpManager.NumPowerOps; i++)
 				if (pOM.powerOpChosen[i]) {
 					helperObject3.GetComponent<Renderer>().material.mainTexture = pOM.powerOpIcon[i,0];
 					break;
@@ -391,19 +391,19 @@ public class GoalManager : MonoBehaviour {
 			helperObject2.SetActive(true);
 			helperObject3.SetActive(true);
 			int i = 0;
-			for (; i < 7; i++)
+			for (; i < PowerOpManager.NumPowerOps; i++)
 				if (pOM.powerOpChosen[i]) {
 					helperObject1.GetComponent<Renderer>().material.mainTexture = pOM.powerOpIcon[i,0];
 					break;
 				}
 			i++;
-			for (; i < 7; i++)
+			for (; i < PowerOpManager.NumPowerOps; i++)
 				if (pOM.powerOpChosen[i]) {
 					helperObject2.GetComponent<Renderer>().material.mainTexture = pOM.powerOpIcon[i,0];
 					break;
 				}
 			i++;
-			for (; i < 7; i++)
+			for (; i < PowerOpManager.NumPowerOps; i++)
 				if (pOM.powerOpChosen[i]) {
 					helperObject3.GetComponent<Renderer>().material.mainTexture = pOM.powerOpIcon[i,0];
 					break;

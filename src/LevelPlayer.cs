@@ -212,7 +212,7 @@ public class LevelPlayer : MonoBehaviour {
 	}
 
 	public void Restart(){
-		currentPowerOp = -1;
+		currentPowerOp = PowerOpManager.None;
 		squareSwiped = false;
 		amCascading = false;
 		nG.choiceMade = 0;
@@ -507,7 +507,7 @@ public class LevelPlayer : MonoBehaviour {
 					gameState = WaitingOnTutorial;
 				}
 			}
-			if (tU.tutorialPointerType[tU.tutorialStep] == -12 && currentPowerOp != -1){
+			if (tU.tutorialPointerType[tU.tutorialStep] == -12 && currentPowerOp != PowerOpManager.None){
 				tU.HideTutorialStep();
 				tU.SetTutorialDelay(0.5f);
 				gameState = WaitingOnTutorial;

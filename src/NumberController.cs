@@ -140,7 +140,7 @@ public class NumberController : MonoBehaviour {
 
 		// Status 2 means a power operation is waiting for a target square; a tap picks it instead
 		// of starting a swipe.
-		if (pOM.status == 2) {
+		if (pOM.status == PowerOpManager.WaitingForChosenSquare) {
 			if (tU.tutorialIsRunning) {
 				if (!tU.TapCorrectForTutorial(thisX, thisY)) {
 					return;

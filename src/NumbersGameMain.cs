@@ -2102,7 +2102,7 @@ public class NumbersGameMain : MonoBehaviour
 					choiceMade = 1;
 				} else if (pOM.purchaseToolVisible) {
 					((SoundManager)FindObjectOfType (typeof(SoundManager))).PlayEffect (0);
-					pOM.toolPurchaseState = 1;
+					pOM.toolPurchaseState = PowerOpManager.ToolPurchaseExit;
 				} else {
 					if (inputHandledBy == 0 || (inputHandledBy == 1 && !cM.isChallengeShowing ())) {
 						// Handle back events depending on current dark level

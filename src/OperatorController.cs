@@ -30,7 +30,7 @@ public class OperatorController : MonoBehaviour {
 	
 	void OnTap(){
 		// Ignored while disabled or while the power-op manager is in any status other than 0.
-		if (disabled || pOM.status != 0){
+		if (disabled || pOM.status != PowerOpManager.Off){
 			return;
 		}
 

@@ -34,7 +34,7 @@ public class PowerOpController : MonoBehaviour {
 	void OnTap(){
 		// Ignore taps while a move is running, another button is held, or the board is still
 		// cascading.
-		if(pOM.status != 0 || beingTapped || lP.amCascading)return;
+		if(pOM.status != PowerOpManager.Off || beingTapped || lP.amCascading)return;
 		beingTapped = true;
 		sM.PlayEffect(2,1,1f);
 		// Saved before enlarging so the release can restore the exact size.
@@ -95,25 +95,25 @@ public class PowerOpController : MonoBehaviour {
 			
 			// Type ids 0 to 6 each map to one move; any other id starts nothing and leaves control
 			// with the move.
-			if(lM.powerOpInfo[num,0] == 2){
+			if(lM.powerOpInfo[num,0] == PowerOpManager.Nuke){
 				StartCoroutine(pOM.DoNuke());
 			}
-			if(lM.powerOpInfo[num,0] == 3){
+			if(lM.powerOpInfo[num,0] == PowerOpManager.Spin){
 				StartCoroutine(pOM.DoSpin());
 			}
-			if(lM.powerOpInfo[num,0] == 4){
+			if(lM.powerOpInfo[num,0] == PowerOpManager.Snipe){
 				StartCoroutine(pOM.DoSnipe());
 			}
-			if(lM.powerOpInfo[num,0] == 1){
+			if(lM.powerOpInfo[num,0] == PowerOpManager.Shuffle){
 				StartCoroutine(pOM.DoShuffle());
 			}
-			if(lM.powerOpInfo[num,0] == 0){
+			if(lM.powerOpInfo[num,0] == PowerOpManager.Swap){
 				StartCoroutine(pOM.DoSwap());
 			}
-			if(lM.powerOpInfo[num,0] == 5){
+			if(lM.powerOpInfo[num,0] == PowerOpManager.Multiplier){
 				StartCoroutine(pOM.DoMultiplier());
 			}
-			if(lM.powerOpInfo[num,0] == 6){
+			if(lM.powerOpInfo[num,0] == PowerOpManager.Plus1){
 				StartCoroutine(pOM.DoPlus1());
 			}
 		}else{ //no ops owned, give back to players

@@ -106,7 +106,7 @@ public class PowerOpManager : MonoBehaviour
         sE = (ScreenEffects)FindObjectOfType(typeof(ScreenEffects));
 		hL = (Highlighter)FindObjectOfType(typeof(Highlighter));
 
-		powerOpName = new string[7];
+		powerOpName = new string[NumPowerOps];
 		powerOpName[Swap] = "SWAP";
 		powerOpName[Shuffle] = "SHUFFLE";
 		powerOpName[Spin] = "SPIN";
@@ -136,7 +136,7 @@ public class PowerOpManager : MonoBehaviour
 		powerOpBadge = Resources.Load ("OPERATORS/opcounton") as Texture2D;
 		powerOpBadgeBuy = Resources.Load ("POWER OPS/opcountbuy") as Texture2D;
 		
-		powerOpInfoImage = new Texture2D[7];
+		powerOpInfoImage = new Texture2D[NumPowerOps];
 		powerOpInfoImage[Swap] = Resources.Load ("POWER OPS/SwapInstruction") as Texture2D;
 		powerOpInfoImage[Shuffle] = Resources.Load ("POWER OPS/ShuffleInstruction") as Texture2D;
 		powerOpInfoImage[Snipe] = Resources.Load ("POWER OPS/SnipeInstruction") as Texture2D;
@@ -151,7 +151,7 @@ public class PowerOpManager : MonoBehaviour
         shuffleHighlight    =  Resources.Load("POWER OPS/shuffleHighlight") as Texture2D;
         plus1Highlight      =  Resources.Load("POWER OPS/plus1Highlight") as Texture2D;
         
-		levelUnlocks = new int[7];
+		levelUnlocks = new int[NumPowerOps];
 		levelUnlocks[Swap] = 6;
 		levelUnlocks[Plus1] = 8;
 		levelUnlocks[Shuffle] = 11;
@@ -160,7 +160,7 @@ public class PowerOpManager : MonoBehaviour
 		levelUnlocks[Snipe] = 27;
 		levelUnlocks[Multiplier] = 36;
 
-		powerOpDescription = new string[7];
+		powerOpDescription = new string[NumPowerOps];
 		powerOpDescription[Swap] = "Switches position of 2 numbers\nhorizontally or vertically";
 		powerOpDescription[Shuffle] = "Changes all uncaptured numbers\nto new random numbers";		
         powerOpDescription[Spin] = "70% chance of capturing\nany square you choose";
@@ -171,8 +171,8 @@ public class PowerOpManager : MonoBehaviour
 
         luckySpinSquare     = Resources.Load("POWER OPS/squareSpin") as Texture2D;
 
-		powerOpOwnedCopy = new int[7];
-		powerOpChosenCopy = new bool[7];
+		powerOpOwnedCopy = new int[NumPowerOps];
+		powerOpChosenCopy = new bool[NumPowerOps];
 
         neverBoughtHelper = PlayerPrefsX.GetBool("neverBoughtHelper", true);
 	}
@@ -183,7 +183,7 @@ public class PowerOpManager : MonoBehaviour
         choosePowerOpDisplayObject = Instantiate((GameObject)Resources.Load("POWER OPS/ToolBox", typeof(GameObject)), wC.hidden, Quaternion.identity) as GameObject;
 		tM.ScaleGameObjectToHeight(choosePowerOpDisplayObject, wC.worldHeight * 0.65f);
 		origPowerOpScale = choosePowerOpDisplayObject.transform.FindChild("PowerOp" + 0).transform.localScale;
-		for(int n = 0; n < 7; n++)
+		for(int n = 0; n < NumPowerOps; n++)
 		{
 			choosePowerOpDisplayObject.transform.FindChild ("PowerOp" + n).GetComponent<PowerOpSelector>().powerOpNum = n;
 		}
@@ -270,13 +270,13 @@ public class PowerOpManager : MonoBehaviour
         // Runs every start so saved data always satisfies the rules below even after defaults or
         // migration.
         FixBuggyData();
-        status = 0;
+        status = Off;
 
 	}
 
     void FixBuggyData()
     {
-        for(int n = 0; n < 7; n++)
+        for(int n = 0; n < NumPowerOps; n++)
         {
             // A locked helper may never stay chosen.
             if(powerOpChosen[n] && powerOpLocked[n])
@@ -296,7 +296,7 @@ public class PowerOpManager : MonoBehaviour
         }
         // Keeps the first chosen helpers by index up to the slot count; with 2 slots and Swap,
         // Shuffle, Nuke chosen, Nuke is dropped.
-        for(int n = 0; n < 7; n++)
+        for(int n = 0; n < NumPowerOps; n++)
         {
             if(powerOpChosen[n])
             {
@@ -544,7 +544,7 @@ public class PowerOpManager : MonoBehaviour
         // player's normal selection.
         if (nG.currentLevel == 200000)
         {
-            for(int n = 0; n < 7; n++)
+            for(int n = 0; n < NumPowerOps; n++)
             {
                 powerOpChosen[n] = false;
             }

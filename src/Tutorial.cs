@@ -1182,48 +1182,48 @@ public class Tutorial : MonoBehaviour {
 		// Each start step is one below the first message of that power-up's section, because
 		// ShowNextTutorialStep pre-increments. For example, swap starts at 79 and shows 80 first.
 		tutorialStep = 0;
-		if (pNum == 0) {
+		if (pNum == PowerOpManager.Swap) {
 			// swap
 			tutorialStep = 79;
 			firstTutorialLevel = 300017;
 			lastTutorialLevel = 300017;			
-			pOM.AddTutorialPowerOp (0, 2);				
-		} else if (pNum == 1) {
+			pOM.AddTutorialPowerOp (PowerOpManager.Swap, 2);				
+		} else if (pNum == PowerOpManager.Shuffle) {
 			// shuffle
 			tutorialStep = 86;
 			firstTutorialLevel = 300018;
 			lastTutorialLevel = 300018;	
-			pOM.AddTutorialPowerOp (1, 1);	
-		} else if (pNum == 2) {
+			pOM.AddTutorialPowerOp (PowerOpManager.Shuffle, 1);	
+		} else if (pNum == PowerOpManager.Nuke) {
 			// nuke
 			tutorialStep = 91;
 			firstTutorialLevel = 300019;
 			lastTutorialLevel = 300019;
-			pOM.AddTutorialPowerOp (2, 1);	
-		} else if (pNum == 4) {
+			pOM.AddTutorialPowerOp (PowerOpManager.Nuke, 1);	
+		} else if (pNum == PowerOpManager.Snipe) {
 			//sniper
 			tutorialStep = 96;
 			firstTutorialLevel = 300020;
 			lastTutorialLevel = 300020;
-			pOM.AddTutorialPowerOp (4, 1);	
-		} else if (pNum == 3) {
+			pOM.AddTutorialPowerOp (PowerOpManager.Snipe, 1);	
+		} else if (pNum == PowerOpManager.Spin) {
 			// spin
 			tutorialStep = 101;
 			firstTutorialLevel = 300021;
 			lastTutorialLevel = 300021;
-			pOM.AddTutorialPowerOp (3, 1);	
-		} else if (pNum == 5) {
+			pOM.AddTutorialPowerOp (PowerOpManager.Spin, 1);	
+		} else if (pNum == PowerOpManager.Multiplier) {
 			//hi-score
 			tutorialStep = 106;
 			firstTutorialLevel = 300022;
 			lastTutorialLevel = 300022;
-			pOM.AddTutorialPowerOp (5, 1);	
-		} else if (pNum == 6) {
+			pOM.AddTutorialPowerOp (PowerOpManager.Multiplier, 1);	
+		} else if (pNum == PowerOpManager.Plus1) {
 			//plus 1
 			tutorialStep = 111;
 			firstTutorialLevel = 300023;
 			lastTutorialLevel = 300023;
-			pOM.AddTutorialPowerOp (6, 1);	
+			pOM.AddTutorialPowerOp (PowerOpManager.Plus1, 1);	
 		}		
 		// tutorialStep starts at 0, so a pNum outside 0-6 leaves it at 0 and no tutorial runs.
 		if (tutorialStep > 0) {			
@@ -1473,7 +1473,7 @@ public class Tutorial : MonoBehaviour {
 					newPos[x].z = sE.GetDarkDepth()-0.1f;
 				}
 				yield return new WaitForSeconds (1f); //let power op displays pop before enlarging them
-				pOM.status = 1;
+				pOM.status = PowerOpManager.On;
 				sE.DarkenScreen();
 				// All helper displays are scaled from the first one's scale, so they are assumed
 				// to share one size.
@@ -1503,7 +1503,7 @@ public class Tutorial : MonoBehaviour {
 				}					
 				tutorialDone[HelperTut] = true;
 				PlayerPrefsX.SetBoolArray ("tutorialDone",tutorialDone);
-				pOM.status = 0;
+				pOM.status = PowerOpManager.Off;
 			}
 		}
 	}
