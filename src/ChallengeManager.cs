@@ -1213,7 +1213,7 @@ public class ChallengeManager : MonoBehaviour {
                     nGM.levelSelected = 200000;                    
 					currentPrizeChallenge = i;
 
-					yield return StartCoroutine(tBM.SwitchTabs(1));					
+					yield return StartCoroutine(tBM.SwitchTabs(TabManager.TabChallengeSelected));					
 				}
 				challengeTab.transform.FindChild("Badge").GetComponent<Renderer>().enabled = true;
 				challengeTab.transform.FindChild("Badge").FindChild("Count").GetComponent<Renderer>().enabled = true;
@@ -1290,7 +1290,7 @@ public class ChallengeManager : MonoBehaviour {
 		RewardClaimer rC = (RewardClaimer)FindObjectOfType(typeof(RewardClaimer));
 		
 		// The claim animation finishes before the coins are added.
-		yield return StartCoroutine(rC.ActivateRewardClaimer(reward[currentPrizeChallenge], 0));		
+		yield return StartCoroutine(rC.ActivateRewardClaimer(reward[currentPrizeChallenge], RewardClaimer.Coins));		
 		pS.AddCoins(reward[currentPrizeChallenge]);
 		
 		if (noTimeDelay[currentPrizeChallenge]) {

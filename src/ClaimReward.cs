@@ -32,7 +32,7 @@ public class ClaimReward : MonoBehaviour
 
         ((SoundManager)FindObjectOfType(typeof(SoundManager))).PlayEffect(0);
 
-        rC.status = 2;
+        rC.status = RewardClaimer.Claimed;
 
         int numP;
         // Tiers are checked from highest down, so the first one met wins; coinTier needs at least

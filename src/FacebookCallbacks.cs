@@ -179,7 +179,7 @@ public class FacebookCallbacks : MonoBehaviour {
 
         // Waits for the reward claimer to finish before adding coins, so the balance changes only
         // after the claim is shown.
-        yield return StartCoroutine( rC.ActivateRewardClaimer( coin, 0 ));
+        yield return StartCoroutine( rC.ActivateRewardClaimer( coin, RewardClaimer.Coins ));
 
         (FindObjectOfType(typeof(PlayerStats)) as PlayerStats).AddCoins( coin );
         InfoBar iB = FindObjectOfType(typeof(InfoBar)) as InfoBar;
@@ -194,7 +194,7 @@ public class FacebookCallbacks : MonoBehaviour {
     public void GetFBInfo () {
         // Requests the player's first name and id plus up to 100 friends, each with first_name and
         // id.
-        FB.API("/me?fields=first_name,id,friends.limit("+ 100.ToString()+").fields(first_name,id)", HttpMethod.GET, GetFBInfoCallback);
+        FB.API("/me?fields=first_name,id,friends.limit("+ FriendsManager.MaxFriends.ToString()+").fields(first_name,id)", HttpMethod.GET, GetFBInfoCallback);
     }
 
     private void GetFBInfoCallback (IGraphResult result) {

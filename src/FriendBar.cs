@@ -112,7 +112,7 @@ public class FriendBar : MonoBehaviour
 		for(int i=0; i<numFriendsInBar; i++)
 		{
 			fM.friendDisplayObject[friendOrder[i]].transform.localScale = newScale;
-			fM.SetFriendFrame(friendOrder[i],0);
+			fM.SetFriendFrame(friendOrder[i],FriendsManager.FrameRound);
 		}
 		
 		fM.friendInviteObject.transform.localScale = newScale;

@@ -351,7 +351,7 @@ public class FriendsPage : MonoBehaviour {
 		for(i = 0; i < fM.numFBfriends; i++) {
 			// Polaroid picture
 			fM.friendDisplayObject[fNumberOrder[i]].transform.localScale = picScale;
-			fM.SetFriendFrame(fNumberOrder[i], 0);
+			fM.SetFriendFrame(fNumberOrder[i], FriendsManager.FrameRound);
 			
 			fM.friendDisplayObject[fNumberOrder[i]].transform.parent = friendEntryDisplayObject[i].transform;
 			// The picture is placed one picture-width to the right of the row's place number,

@@ -154,7 +154,7 @@ public class GoalManager : MonoBehaviour {
       }
       // The regeneration timer is only shown while fewer than the five displayable diplomas are
       // held.
-      if (numDiplomasDisplayed < 5) {
+      if (numDiplomasDisplayed < Diploma.MaxDiplomas) {
         timeTillNextDiploma.text = "Next Diploma in " + dP.TimeTillNextDiploma();
       }
     }
@@ -684,7 +684,7 @@ public class GoalManager : MonoBehaviour {
   }
 
   private void RefreshDiplomas() {
-    for (int i = 0; i < 5; i++) {
+    for (int i = 0; i < Diploma.MaxDiplomas; i++) {
       GameObject tmp = loseDiplomaObject.transform.FindChild("Diploma" + (i+1)).gameObject;
       Color c = tmp.GetComponent<Renderer>().material.color;
       if (i < dP.numDiplomas) c.a = 1;

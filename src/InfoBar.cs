@@ -28,8 +28,8 @@ public class InfoBar : MonoBehaviour
 		dP = FindObjectOfType(typeof(Diploma)) as Diploma;
 		
 		// Five diploma slots; numDiplomas is expected to be in 0..5.
-		diplomaDisplayObject = new GameObject[5];
-		for (int i=0; i<5; i++) {
+		diplomaDisplayObject = new GameObject[Diploma.MaxDiplomas];
+		for (int i=0; i<Diploma.MaxDiplomas; i++) {
 			diplomaDisplayObject[i] = transform.FindChild("Diplomas").FindChild("Diploma"+(i+1)).gameObject;
 			
 		}
@@ -111,7 +111,7 @@ public class InfoBar : MonoBehaviour
 			diplomaDisplayObject[i].SetActive(true);
 			diplomaDisplayObject[i].GetComponent<Renderer>().material.mainTexture = diplomaIcon;
 		}
-		for (int i=dP.numDiplomas; i<5; i++) {
+		for (int i=dP.numDiplomas; i<Diploma.MaxDiplomas; i++) {
 			diplomaDisplayObject[i].SetActive(true);
 			diplomaDisplayObject[i].GetComponent<Renderer>().material.mainTexture = noDiplomaIcon;
 		}
@@ -187,7 +187,7 @@ public class InfoBar : MonoBehaviour
 	void Update () {
 		
 		// The countdown only shows while fewer than five diplomas are held.
-		if (numDiplomasDisplayed < 5) {
+		if (numDiplomasDisplayed < Diploma.MaxDiplomas) {
 			timeTillNextDiploma.text = dP.TimeTillNextDiploma();
 		}
 		

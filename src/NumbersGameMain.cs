@@ -715,7 +715,7 @@ public class NumbersGameMain : MonoBehaviour
 			levelSelected = 0;
 			wM.DisplayWall ();
 			if (currentLevel == 200000) {
-				StartCoroutine (((TabManager)FindObjectOfType (typeof(TabManager))).SwitchTabs (1));
+				StartCoroutine (((TabManager)FindObjectOfType (typeof(TabManager))).SwitchTabs (TabManager.TabChallengeSelected));
 				wM.DisAllowScrolling ();
 			}
 			sE.UnWipeScreen ();
@@ -845,7 +845,7 @@ public class NumbersGameMain : MonoBehaviour
 		if (choiceMade == 1 && !tU.tutorialIsRunning) {
 			choiceMade = 0;
 			if (cM.isChallengeLocked ()) {
-				StartCoroutine (((TabManager)FindObjectOfType (typeof(TabManager))).SwitchTabs (1));
+				StartCoroutine (((TabManager)FindObjectOfType (typeof(TabManager))).SwitchTabs (TabManager.TabChallengeSelected));
 			} else {
 				Debug.Log ("Challenge is trying to be played");
 				if (cM.isChallengeReady ()) {
@@ -2081,7 +2081,7 @@ public class NumbersGameMain : MonoBehaviour
 		}
 		
 		// Business buying rewards on startup
-		if (rC.status != 0) {
+		if (rC.status != RewardClaimer.Inactive) {
 			return;
 		}
 		

@@ -807,7 +807,7 @@ public class PowerOpManager : MonoBehaviour
             if (pS.coins < 5000)
             {
                 RewardClaimer rC = (RewardClaimer)FindObjectOfType(typeof(RewardClaimer));
-                yield return StartCoroutine(rC.ActivateRewardClaimer(5000 - pS.coins, 0));
+                yield return StartCoroutine(rC.ActivateRewardClaimer(5000 - pS.coins, RewardClaimer.Coins));
                 pS.AddCoins(5000 - pS.coins);
             }
 

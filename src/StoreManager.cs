@@ -746,7 +746,7 @@ public class StoreManager : MonoBehaviour {
         
         if ( pU.purchaseState == Purchaser.PurchaseSucceeded )
         {
-            yield return StartCoroutine( rC.ActivateRewardClaimer( contentCoinPacks[itemNum], 0 ) );           
+            yield return StartCoroutine( rC.ActivateRewardClaimer( contentCoinPacks[itemNum], RewardClaimer.Coins ) );           
             // When the store page is not shown, the purchase came from the coin box. Setting
             // choiceMade to 1 ends the wait loop in GetMoreCoins.
             if ( pageDisplayed == false) // not in the store means the coins were bought from the coin box

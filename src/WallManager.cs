@@ -894,7 +894,7 @@ public class WallManager : MonoBehaviour
 			fM.friendDisplayObject[n].transform.FindChild("Score").gameObject.SetActive(false);
 			fM.friendDisplayObject[n].transform.FindChild("Name").gameObject.SetActive(false);
 			fM.friendDisplayObject[n].transform.FindChild("Cup").gameObject.SetActive(false);
-			fM.SetFriendFrame(n, 1);
+			fM.SetFriendFrame(n, FriendsManager.FrameSquare);
 		}
 		
         // The player picture is 65% of the tile width without the 1.2 factor used in levelWidth.
@@ -1026,7 +1026,7 @@ public class WallManager : MonoBehaviour
 					
 						while(m.response == 0) yield return null;
 						
-						yield return StartCoroutine(rC.ActivateRewardClaimer(reward, 0)); //awards cash animation effects
+						yield return StartCoroutine(rC.ActivateRewardClaimer(reward, RewardClaimer.Coins)); //awards cash animation effects
 						// Coins are added only after the claim animation finishes.
 						pS.AddCoins(reward);
 						((InfoBar)FindObjectOfType(typeof(InfoBar))).RefreshCoins();
