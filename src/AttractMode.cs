@@ -114,19 +114,19 @@ public class AttractMode : MonoBehaviour {
 		int direction;
 		do {
 			direction = Random.Range(1, 5);
-			if (direction == 1){
+			if (direction == LevelPlayer.swipeUp){
 				newX = lP.swipedX;
 				newY = lP.swipedY - 1;
 			}
-			if (direction == 2){
+			if (direction == LevelPlayer.swipeDown){
 				newX = lP.swipedX;
 				newY = lP.swipedY + 1;
 			}
-			if (direction == 3){
+			if (direction == LevelPlayer.swipeLeft){
 				newX = lP.swipedX - 1;
 				newY = lP.swipedY;
 			}
-			if (direction == 4){
+			if (direction == LevelPlayer.swipeRight){
 				newX = lP.swipedX + 1;
 				newY = lP.swipedY;
 			}

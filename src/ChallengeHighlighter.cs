@@ -30,7 +30,7 @@ public class ChallengeHighlighter: MonoBehaviour {
 
 		// During the tutorial, taps are accepted only at step 34. Once tutorial 3 is done, they
 		// are always accepted.
-		if (tU.tutorialStep != 34 && !tU.tutorialDone[3])
+		if (tU.tutorialStep != 34 && !tU.tutorialDone[Tutorial.MatchRowColTut])
 			return;
 		
 		beingTapped = true;

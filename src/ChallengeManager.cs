@@ -420,7 +420,7 @@ public class ChallengeManager : MonoBehaviour {
 		bool levelBlocked = false;
 		// About a 1-in-10 chance, only after tutorial 6 is done, and never for division-only (type
 		// 6) challenges.
-		if (tU.tutorialDone[6] && challengeTypeImp != 6 && UnityEngine.Random.Range(0, 10) == 0) {
+		if (tU.tutorialDone[Tutorial.BlockedTut] && challengeTypeImp != 6 && UnityEngine.Random.Range(0, 10) == 0) {
 			lM.MakeLevelBlocked(difficulty);
 			levelBlocked = true;
 		}
@@ -443,20 +443,20 @@ public class ChallengeManager : MonoBehaviour {
 			}
 
 			// Allow OP4 and OP5 if done Tutorial 
-			if (tU.tutorialDone[8]) {
+			if (tU.tutorialDone[Tutorial.MultiplyTut]) {
 				allowedOp[2] = true;
 				allowedOp[3] = true;
 			}
 
 			// Allow OP7,8,9 if done Tutorial
-			if (tU.tutorialDone[9]) {
+			if (tU.tutorialDone[Tutorial.DivideTut]) {
 				allowedOp[7] = true;
 				allowedOp[8] = true;
 				allowedOp[9] = true;
 			}
 
 			// Allow OP1, 2, 6 if done 8 and 9
-			if (tU.tutorialDone[8] && tU.tutorialDone[9]) {
+			if (tU.tutorialDone[Tutorial.MultiplyTut] && tU.tutorialDone[Tutorial.DivideTut]) {
 				allowedOp[4] = true;
 				allowedOp[5] = true;
 				allowedOp[6] = true;

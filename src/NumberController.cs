@@ -73,22 +73,22 @@ public class NumberController : MonoBehaviour {
 						// square still records the swiped position and operator but sets no
 						// direction.
 						if (thisX == num.thisX && thisY-1 == num.thisY) {
-							lP.swipeDirection = 1;
+							lP.swipeDirection = LevelPlayer.swipeUp;
 							lP.squareSwiped = true;
 						}
 						
 						if (thisX == num.thisX && thisY+1 == num.thisY) {
-							lP.swipeDirection = 2;
+							lP.swipeDirection = LevelPlayer.swipeDown;
 							lP.squareSwiped = true;
 						}
 						
 						if (thisX-1 == num.thisX && thisY == num.thisY) {
-							lP.swipeDirection = 3;
+							lP.swipeDirection = LevelPlayer.swipeLeft;
 							lP.squareSwiped = true;
 						}
 						
 						if (thisX+1 == num.thisX && thisY == num.thisY) {
-							lP.swipeDirection = 4;
+							lP.swipeDirection = LevelPlayer.swipeRight;
 							lP.squareSwiped = true;
 						}
 
@@ -116,7 +116,7 @@ public class NumberController : MonoBehaviour {
 						if ((System.DateTime.Now - timeOfFirstTap).TotalSeconds < 0.15f) {
 							// Only allowed after tutorial part 4 is done, or during tutorial steps
 							// 40 and 41.
-							if (tU.tutorialDone[4] || tU.tutorialStep == 40 || tU.tutorialStep == 41) {
+							if (tU.tutorialDone[Tutorial.CaptureTut] || tU.tutorialStep == 40 || tU.tutorialStep == 41) {
 								// Resetting the first tap time stops a third quick tap from
 								// counting as another double tap.
 								timeOfFirstTap = System.DateTime.MinValue;

@@ -1249,17 +1249,17 @@ public class Tutorial : MonoBehaviour {
 		if (nG.currentLevel == 100000) {
 			yield break;
 		}
-		if (nG.currentLevel == 0 && !tutorialDone[1]) {
+		if (nG.currentLevel == 0 && !tutorialDone[BasicTut]) {
 			tutorialStep = -1;
 			firstTutorialLevel = 300000;
 			lastTutorialLevel = 300002;			
-		} else if (nG.currentLevel == ScoreTut && !tutorialDone[2]) {
+		} else if (nG.currentLevel == ScoreTut && !tutorialDone[ScoreTut]) {
 			// The step value reuses a constant whose number is the wanted index. HiScoreTut is 17,
 			// and the next step shown is 18, the scoring intro.
 			tutorialStep = HiScoreTut;
 			firstTutorialLevel = 300003;
 			lastTutorialLevel = 300003;
-		} else if (nG.currentLevel == SpinTut && !tutorialDone[3]) {
+		} else if (nG.currentLevel == SpinTut && !tutorialDone[MatchRowColTut]) {
 			// Starting from the map screen begins one step later (step 24), so the "doing great"
 			// message on step 23 is skipped.
 			if (nG.state == "MapScreen") {
@@ -1269,27 +1269,27 @@ public class Tutorial : MonoBehaviour {
 			}
 			firstTutorialLevel = 300004;
 			lastTutorialLevel = 300005;
-		} else if (nG.currentLevel == 31 && !tutorialDone[4]) {
+		} else if (nG.currentLevel == 31 && !tutorialDone[CaptureTut]) {
 			tutorialStep = 35;
 			firstTutorialLevel = 300006;
 			lastTutorialLevel = 300006;
-		} else if (nG.currentLevel == 46 && !tutorialDone[5]) {
+		} else if (nG.currentLevel == 46 && !tutorialDone[CollectTut]) {
 			tutorialStep = 42;
 			firstTutorialLevel = 300009;
 			lastTutorialLevel = 300010;
-		} else if (nG.currentLevel == 61 && !tutorialDone[6]) {
+		} else if (nG.currentLevel == 61 && !tutorialDone[BlockedTut]) {
 			tutorialStep = 47;
 			firstTutorialLevel = 300007;
 			lastTutorialLevel = 300008;
-		} else if (nG.currentLevel == 91 && !tutorialDone[7]) {
+		} else if (nG.currentLevel == 91 && !tutorialDone[BigNumTut]) {
 			tutorialStep = 58;
 			firstTutorialLevel = 300011;
 			lastTutorialLevel = 300012;
-		} else if (nG.currentLevel == 101 && !tutorialDone[8]) {
+		} else if (nG.currentLevel == 101 && !tutorialDone[MultiplyTut]) {
 			tutorialStep = 64;
 			firstTutorialLevel = 300013;
 			lastTutorialLevel =	300014;		
-		} else if (nG.currentLevel == 106 && !tutorialDone[9]) {
+		} else if (nG.currentLevel == 106 && !tutorialDone[DivideTut]) {
 			tutorialStep = 71;
 			firstTutorialLevel = 300015;
 			lastTutorialLevel =	300016;
