@@ -919,11 +919,11 @@ public class GoalManager : MonoBehaviour {
 			for (j = 0; j < lM.levelHeight; j++)
 				if (lM.levelMap[i,j] >= 0) {
           tmp = lD.squareDisplayObject[i,j].transform.position;
-          tmp.z = -1;
+          tmp.z = LevelDisplayer.squareDepth;
           lD.squareDisplayObject[i,j].transform.position = tmp;
 					
           tmp = lD.valueDisplayObject[i,j].transform.position;
-          tmp.z = -1.2f;
+          tmp.z = LevelDisplayer.valueDepth;
           lD.valueDisplayObject[i,j].transform.position = tmp;
 				}
 	}

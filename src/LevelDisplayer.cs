@@ -2804,7 +2804,7 @@ public IEnumerator ExplodeLevel(){
 				}
 				// randX and randY are percentages of half the world size: 110 puts the target 10%
 				// beyond the edge.
-				LeanTween.move(squareDisplayObject[x,y], new Vector3((float) ((((float)wC.worldWidth ) /2f) * ((float) randX/100f)),(float) ((((float)wC.worldHeight ) /2f) * ((float) randY/100f)),-1f), 1f).setEase(LeanTweenType.easeOutQuad);
+				LeanTween.move(squareDisplayObject[x,y], new Vector3((float) ((((float)wC.worldWidth ) /2f) * ((float) randX/100f)),(float) ((((float)wC.worldHeight ) /2f) * ((float) randY/100f)),squareDepth), 1f).setEase(LeanTweenType.easeOutQuad);
 				LeanTween.move(valueDisplayObject[x,y], new Vector3((float) ((((float)wC.worldWidth ) /2f)  * ((float) randX/100f)),(float) ((((float)wC.worldHeight ) /2f) * ((float) randY/100f)), valueDepth), 1f).setEase(LeanTweenType.easeOutQuad);
 			}
 		}

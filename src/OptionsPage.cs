@@ -182,7 +182,7 @@ public class OptionsPage : MonoBehaviour {
 			pageStatus = NotDisplayed;
 			LeanTween.moveLocalX(optionsBox, -wC.worldWidth, 0.3f).setEase(LeanTweenType.easeOutSine);
 		}else if (pageStatus == ShowingAbout){
-			pageStatus = 0;
+			pageStatus = NotDisplayed;
 			LeanTween.moveLocalX(aboutBox, -wC.worldWidth, 0.3f).setEase(LeanTweenType.easeOutSine);
 		}
 	}
@@ -200,7 +200,7 @@ public class OptionsPage : MonoBehaviour {
 			pageStatus = NotDisplayed;
 			LeanTween.moveLocalX(optionsBox, wC.worldWidth, 0.3f).setEase(LeanTweenType.easeOutSine);
 		}else if (pageStatus == ShowingTutorials){
-			pageStatus = 0;
+			pageStatus = NotDisplayed;
 			LeanTween.moveLocalX(tutorialBox, wC.worldWidth, 0.3f).setEase(LeanTweenType.easeOutSine);
 		}
 	}
@@ -212,7 +212,7 @@ public class OptionsPage : MonoBehaviour {
 			pageStatus = NotDisplayed;
 			LeanTween.moveLocalX(tutorialBox, wC.worldWidth, 0.25f).setEase(LeanTweenType.easeOutSine);
 		}else if (pageStatus == ShowingAbout){
-			pageStatus = 0;
+			pageStatus = NotDisplayed;
 			LeanTween.moveLocalX(aboutBox, -wC.worldWidth, 0.25f).setEase(LeanTweenType.easeOutSine);
 		}
 

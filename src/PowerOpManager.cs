@@ -1470,8 +1470,8 @@ public class PowerOpManager : MonoBehaviour
 
 		// Each popped square is brought a little nearer the camera than the last so later pops
 		// draw on top; the loop after resets every uncaptured square to z -1 and -1.2.
-		float newSquareZ = -1;
-		float newValueZ = -1.2f;
+		float newSquareZ = LevelDisplayer.squareDepth;
+		float newValueZ = LevelDisplayer.valueDepth;
 		for (int n = 0; n < numTimes; n++)
 		{
 			// Random picks may miss playable squares or repeat, so numTimes is an upper bound on
@@ -1508,10 +1508,10 @@ public class PowerOpManager : MonoBehaviour
 				if ((lM.levelMap[x,y] >= 0) && (!lM.levelDone[x,y]))
 				{
 					Vector3 pos = lD.squareDisplayObject[x,y].transform.position;
-					pos.z = -1;
+					pos.z = LevelDisplayer.squareDepth;
 					lD.squareDisplayObject[x,y].transform.position = pos;
 					pos = lD.valueDisplayObject[x,y].transform.position;
-					pos.z = -1.2f;
+					pos.z = LevelDisplayer.valueDepth;
 					lD.valueDisplayObject[x,y].transform.position= pos;
 				}
 			}

@@ -959,7 +959,7 @@ public class WallManager : MonoBehaviour
 							// Up to three friends on one level overlap, shifted by a third of a
 							// picture width. Increasing z puts later ones behind. A fourth and
 							// later friend share the third slot.
-							if(count == 0) fM.friendDisplayObject[j].transform.position = new Vector3(friendX - friendPicSize/6.0f, friendY, 7.0f);
+							if(count == 0) fM.friendDisplayObject[j].transform.position = new Vector3(friendX - friendPicSize/6.0f, friendY, FriendPicZ);
 							else if (count == 1) fM.friendDisplayObject[j].transform.position = new Vector3(friendX - friendPicSize/6.0f + friendPicSize/3.0f, friendY, 7.2f);
 							else  fM.friendDisplayObject[j].transform.position = new Vector3(friendX - friendPicSize/6.0f + friendPicSize/3.0f, friendY, 7.4f);
 							 
