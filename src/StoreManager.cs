@@ -502,7 +502,7 @@ public class StoreManager : MonoBehaviour {
         itemHeight = storeItemPrefab.GetComponent<Renderer>().bounds.size.y;
         // This assumes six items of equal height. It has to agree with the number of display
         // objects made in Start.
-        storeHeight = itemHeight * 6.0f;   // ### 6 items
+        storeHeight = itemHeight * NumItems;
         
         if (storeHeight <= (wC.worldHeight - headerHeight - footerHeight))
         {

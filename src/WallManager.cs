@@ -127,31 +127,31 @@ public class WallManager : MonoBehaviour
 		cF = (CustomFreeplay)    FindObjectOfType(typeof(CustomFreeplay));
 		
 	    levelStatus = new Texture2D[11];
-		levelStatus[0] = (Texture2D) Resources.Load("WALL/WallNotReached");
+		levelStatus[NotReached] = (Texture2D) Resources.Load("WALL/WallNotReached");
 		// NotWon uses the same face as NotReached. Index 10 is unset for levels, so Unlocked is
 		// only a genius status.
-		levelStatus[1] = levelStatus[0];
-		levelStatus[2] = (Texture2D) Resources.Load("WALL/WallC");
-		levelStatus[3] = (Texture2D) Resources.Load("WALL/WallC+");
-		levelStatus[4] = (Texture2D) Resources.Load("WALL/WallB-");
-		levelStatus[5] = (Texture2D) Resources.Load("WALL/WallB");
-		levelStatus[6] = (Texture2D) Resources.Load("WALL/WallB+");
-		levelStatus[7] = (Texture2D) Resources.Load("WALL/WallA-");
-		levelStatus[8] = (Texture2D) Resources.Load("WALL/WallA");
-		levelStatus[9] = (Texture2D) Resources.Load("WALL/WallA+");
+		levelStatus[NotWon] = levelStatus[NotReached];
+		levelStatus[GradeC] = (Texture2D) Resources.Load("WALL/WallC");
+		levelStatus[GradeCplus] = (Texture2D) Resources.Load("WALL/WallC+");
+		levelStatus[GradeBminus] = (Texture2D) Resources.Load("WALL/WallB-");
+		levelStatus[GradeB] = (Texture2D) Resources.Load("WALL/WallB");
+		levelStatus[GradeBplus] = (Texture2D) Resources.Load("WALL/WallB+");
+		levelStatus[GradeAminus] = (Texture2D) Resources.Load("WALL/WallA-");
+		levelStatus[GradeA] = (Texture2D) Resources.Load("WALL/WallA");
+		levelStatus[GradeAplus] = (Texture2D) Resources.Load("WALL/WallA+");
 
         challengeStatus = new Texture2D[11];
 		challengeStatus[0] = (Texture2D) Resources.Load("WALL/WallGeniusLocked");
 		challengeStatus[1] = (Texture2D) Resources.Load("WALL/WallGeniusReached");
 		challengeStatus[Unlocked] = (Texture2D) Resources.Load("WALL/WallGeniusUnlocked");
-		challengeStatus[2] = (Texture2D) Resources.Load("WALL/GeniusC");
-		challengeStatus[3] = (Texture2D) Resources.Load("WALL/GeniusC+");
-		challengeStatus[4] = (Texture2D) Resources.Load("WALL/GeniusB-");
-		challengeStatus[5] = (Texture2D) Resources.Load("WALL/GeniusB");
-		challengeStatus[6] = (Texture2D) Resources.Load("WALL/GeniusB+");
-		challengeStatus[7] = (Texture2D) Resources.Load("WALL/GeniusA-");
-		challengeStatus[8] = (Texture2D) Resources.Load("WALL/GeniusA");
-		challengeStatus[9] = (Texture2D) Resources.Load("WALL/GeniusA+");
+		challengeStatus[GradeC] = (Texture2D) Resources.Load("WALL/GeniusC");
+		challengeStatus[GradeCplus] = (Texture2D) Resources.Load("WALL/GeniusC+");
+		challengeStatus[GradeBminus] = (Texture2D) Resources.Load("WALL/GeniusB-");
+		challengeStatus[GradeB] = (Texture2D) Resources.Load("WALL/GeniusB");
+		challengeStatus[GradeBplus] = (Texture2D) Resources.Load("WALL/GeniusB+");
+		challengeStatus[GradeAminus] = (Texture2D) Resources.Load("WALL/GeniusA-");
+		challengeStatus[GradeA] = (Texture2D) Resources.Load("WALL/GeniusA");
+		challengeStatus[GradeAplus] = (Texture2D) Resources.Load("WALL/GeniusA+");
 		
 		levelLock          = (Texture2D) Resources.Load("WALL/WallGeniusLock");
 		
@@ -159,16 +159,16 @@ public class WallManager : MonoBehaviour
 		promotionRankIcon  = (Texture2D) Resources.Load("WALL/promotionRankIcon");
 		
 		levelNumCol = new Color[11];
-		levelNumCol[0] = new Color(47.0f/255.0f, 47.0f/255.0f, 47.0f/255.0f);
-		levelNumCol[1] = new Color(47.0f/255.0f, 47.0f/255.0f, 47.0f/255.0f);
-		levelNumCol[2] = new Color(235.0f/255.0f, 201.0f/255.0f, 167.0f/255.0f);
-		levelNumCol[3] = new Color(235.0f/255.0f, 201.0f/255.0f, 167.0f/255.0f);
-		levelNumCol[4] = new Color(242.0f/255.0f, 242.0f/255.0f, 242.0f/255.0f);
-		levelNumCol[5] = new Color(242.0f/255.0f, 242.0f/255.0f, 242.0f/255.0f);
-		levelNumCol[6] = new Color(242.0f/255.0f, 242.0f/255.0f, 242.0f/255.0f);
-		levelNumCol[7] = new Color(198.0f/255.0f,  39.0f/255.0f,  23.0f/255.0f);
-		levelNumCol[8] = new Color(198.0f/255.0f,  39.0f/255.0f,  23.0f/255.0f);
-		levelNumCol[9] = new Color(198.0f/255.0f,  39.0f/255.0f,  23.0f/255.0f);
+		levelNumCol[NotReached] = new Color(47.0f/255.0f, 47.0f/255.0f, 47.0f/255.0f);
+		levelNumCol[NotWon] = new Color(47.0f/255.0f, 47.0f/255.0f, 47.0f/255.0f);
+		levelNumCol[GradeC] = new Color(235.0f/255.0f, 201.0f/255.0f, 167.0f/255.0f);
+		levelNumCol[GradeCplus] = new Color(235.0f/255.0f, 201.0f/255.0f, 167.0f/255.0f);
+		levelNumCol[GradeBminus] = new Color(242.0f/255.0f, 242.0f/255.0f, 242.0f/255.0f);
+		levelNumCol[GradeB] = new Color(242.0f/255.0f, 242.0f/255.0f, 242.0f/255.0f);
+		levelNumCol[GradeBplus] = new Color(242.0f/255.0f, 242.0f/255.0f, 242.0f/255.0f);
+		levelNumCol[GradeAminus] = new Color(198.0f/255.0f,  39.0f/255.0f,  23.0f/255.0f);
+		levelNumCol[GradeA] = new Color(198.0f/255.0f,  39.0f/255.0f,  23.0f/255.0f);
+		levelNumCol[GradeAplus] = new Color(198.0f/255.0f,  39.0f/255.0f,  23.0f/255.0f);
 
 		
 		position = new Texture2D[3];
@@ -334,7 +334,7 @@ public class WallManager : MonoBehaviour
 
 				// On first launch (currentLevel 0) level 1 is drawn not reached. The calls below
 				// may redraw it.
-				if (level==1 && nG.currentLevel == 0) SetWallLevel(level, 0, -1); //NOT REACHED
+				if (level==1 && nG.currentLevel == 0) SetWallLevel(level, NotReached, -1); //NOT REACHED
 				
 				if(level == nG.currentLevel)
 				{
@@ -342,7 +342,7 @@ public class WallManager : MonoBehaviour
 					// animate the change.
 					SetWallLevel(level, gM.GetRatingValue(gM.previousGradeOnWall)+1, gM.previousPosition);
 				}
-				else if (level == pS.levelReached && nG.newLevelReached) SetWallLevel(level, 0, -1); //NOT REACHED BUT LAST PLAYED
+				else if (level == pS.levelReached && nG.newLevelReached) SetWallLevel(level, NotReached, -1); //NOT REACHED BUT LAST PLAYED
 				else SetWallLevel(level); //as shown on wall currently
 									
 				((MapSquareController)levelDisplayObject[level].GetComponent(typeof(MapSquareController))).myLevelNumber = level;
@@ -612,7 +612,7 @@ public class WallManager : MonoBehaviour
 	private void SetWallLevel(int levelNum)
 	{
 		
-		if(pS.levelReached < levelNum) SetWallLevel(levelNum, 0, -1);//not reached
+		if(pS.levelReached < levelNum) SetWallLevel(levelNum, NotReached, -1);//not reached
 		else SetWallLevel(levelNum, gM.GetRatingValue(pS.ratingPerLevel[levelNum])+1, fM.PositionOnLevel(levelNum, 0));
 			
 	}
@@ -629,14 +629,14 @@ public class WallManager : MonoBehaviour
 		txT.GetComponent<TextMesh>().text = levelNum.ToString();
 
 		//LEVEL NUMBER
-		if(status == 0)
+		if(status == NotReached)
 		{
-			levelDisplayObject[levelNum].GetComponent<Renderer>().material.mainTexture = levelStatus[0];
+			levelDisplayObject[levelNum].GetComponent<Renderer>().material.mainTexture = levelStatus[NotReached];
 			levelDisplayObject[levelNum].transform.FindChild("Position").gameObject.SetActive(false);
 			tM.ScaleNumericToHeight(txT.gameObject, levelHeight * 0.25f); 
 			txT.localPosition = new Vector3(0, tM.GetYNumericCenteredOn(txT.transform.localScale.y, 0.0f), txT.localPosition.z);
 			txT.GetComponent<TextMesh>().anchor = TextAnchor.MiddleCenter;    
-			txT.GetComponent<TextMesh>().color = levelNumCol[0];
+			txT.GetComponent<TextMesh>().color = levelNumCol[NotReached];
 		}
 		else
 		{
