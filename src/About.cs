@@ -54,7 +54,7 @@ public class About : MonoBehaviour {
 		this.gameObject.transform.localScale = origScale;
 		
 		SoundManager s = (SoundManager) FindObjectOfType(typeof(SoundManager));
-		s.PlayEffect(0);
+		s.PlayEffect(SoundManager.ButtonPress);
 		
 		oP.ShowAbout();
 		oP.buttonPressed = false;

@@ -55,7 +55,7 @@ public class AboutBoxOK : MonoBehaviour {
 		
 		SoundManager s = (SoundManager) FindObjectOfType(typeof(SoundManager));
 
-		s.PlayEffect(0);
+		s.PlayEffect(SoundManager.ButtonPress);
 		
 		oP.ShowOptions();
 		buttonPressed = false;

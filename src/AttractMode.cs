@@ -161,7 +161,7 @@ public class AttractMode : MonoBehaviour {
 		lP.currentOperator = 0;
 		
 		SoundManager sm = (SoundManager)FindObjectOfType(typeof(SoundManager));
-		sm.PlayEffect(3);
+		sm.PlayEffect(SoundManager.Swipe);
 		
 		yield return StartCoroutine(lP.CombineNumbers());
 		// More than nine combinations ends the round; makingMove stays true so Update starts no

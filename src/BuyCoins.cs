@@ -42,7 +42,7 @@ public class BuyCoins: MonoBehaviour {
 		LeanTween.cancel(gameObject);
 		gameObject.transform.localScale = origScale;
 
-		(FindObjectOfType(typeof(SoundManager)) as SoundManager).PlayEffect(0);
+		(FindObjectOfType(typeof(SoundManager)) as SoundManager).PlayEffect(SoundManager.ButtonPress);
 		// Waiting on GetMoreCoins keeps beingTapped set for the whole store flow, so repeat taps
 		// are ignored until it returns.
 		yield return StartCoroutine((FindObjectOfType(typeof(StoreManager)) as StoreManager).GetMoreCoins());

@@ -56,7 +56,7 @@ public class BuyItem : MonoBehaviour {
 		LeanTween.cancel(gameObject);
 		gameObject.transform.localScale = origScale;
 
-		(FindObjectOfType(typeof(SoundManager)) as SoundManager).PlayEffect(0);
+		(FindObjectOfType(typeof(SoundManager)) as SoundManager).PlayEffect(SoundManager.ButtonPress);
 		// This is started rather than awaited; completion is tracked by polling purchaseState
 		// below.
 		StartCoroutine((FindObjectOfType(typeof(StoreManager)) as StoreManager).BuyItem(itemNum));

@@ -31,7 +31,7 @@ public class BuyToolTier1 : MonoBehaviour {
 		LeanTween.cancel(gameObject);
 		gameObject.transform.localScale = origScale;
 
-		(FindObjectOfType(typeof(SoundManager)) as SoundManager).PlayEffect(0);
+		(FindObjectOfType(typeof(SoundManager)) as SoundManager).PlayEffect(SoundManager.ButtonPress);
 		// Tier 1 maps to toolPurchaseState 2. The tier buttons use 2, 3 and 4, and cancel uses 1.
 		pOM.toolPurchaseState = PowerOpManager.ToolPurchaseTier1;
 

@@ -31,7 +31,7 @@ public class BuyToolTier2 : MonoBehaviour {
 		LeanTween.cancel(gameObject);
 		gameObject.transform.localScale = origScale;
 
-		(FindObjectOfType(typeof(SoundManager)) as SoundManager).PlayEffect(0);
+		(FindObjectOfType(typeof(SoundManager)) as SoundManager).PlayEffect(SoundManager.ButtonPress);
 		// Tier 2 maps to toolPurchaseState 3. The other tiers use 2 and 4, and cancel uses 1.
 		pOM.toolPurchaseState = PowerOpManager.ToolPurchaseTier2;
 

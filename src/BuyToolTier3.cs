@@ -31,7 +31,7 @@ public class BuyToolTier3 : MonoBehaviour {
 		LeanTween.cancel(gameObject);
 		gameObject.transform.localScale = origScale;
 
-		(FindObjectOfType(typeof(SoundManager)) as SoundManager).PlayEffect(0);
+		(FindObjectOfType(typeof(SoundManager)) as SoundManager).PlayEffect(SoundManager.ButtonPress);
 		// Tier 3 maps to toolPurchaseState 4. The other tiers use 2 and 3, and cancel uses 1.
 		pOM.toolPurchaseState = PowerOpManager.ToolPurchaseTier3;
 

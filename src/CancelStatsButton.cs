@@ -29,7 +29,7 @@ public class CancelStatsButton : MonoBehaviour {
 		LeanTween.cancel(gameObject);
 		gameObject.transform.localScale = origScale;
 
-		(FindObjectOfType(typeof(SoundManager)) as SoundManager).PlayEffect(1);
+		(FindObjectOfType(typeof(SoundManager)) as SoundManager).PlayEffect(SoundManager.ButtonCancel);
 
 		CustomPerformance cP = FindObjectOfType(typeof(CustomPerformance)) as CustomPerformance;
 		CustomFreeplay cF = FindObjectOfType(typeof(CustomFreeplay)) as CustomFreeplay;

@@ -30,7 +30,7 @@ public class CancelToolPurchase : MonoBehaviour {
 		LeanTween.cancel(gameObject);
 		gameObject.transform.localScale = origScale;
 
-		(FindObjectOfType(typeof(SoundManager)) as SoundManager).PlayEffect(0);
+		(FindObjectOfType(typeof(SoundManager)) as SoundManager).PlayEffect(SoundManager.ButtonPress);
 		// Setting toolPurchaseState to 1 cancels; the tier buttons use 2 to 4.
 		pOM.toolPurchaseState = PowerOpManager.ToolPurchaseExit;
 

@@ -55,7 +55,7 @@ public class ChallengeHighlighter: MonoBehaviour {
 		LeanTween.cancel(gameObject);
 		gameObject.transform.localScale = origScale;
 
-		(FindObjectOfType(typeof(SoundManager)) as SoundManager).PlayEffect(0);
+		(FindObjectOfType(typeof(SoundManager)) as SoundManager).PlayEffect(SoundManager.ButtonPress);
 
 		// Acts only for challenge types 0 and 4. In any other type the tap gives just the sound
 		// and scale effect.

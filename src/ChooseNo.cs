@@ -43,7 +43,7 @@ public class ChooseNo : MonoBehaviour {
 
         gameObject.transform.localScale = origScale;
 
-        ((SoundManager)FindObjectOfType(typeof(SoundManager))).PlayEffect(0);
+        ((SoundManager)FindObjectOfType(typeof(SoundManager))).PlayEffect(SoundManager.ButtonPress);
         ((NumbersGameMain)FindObjectOfType(typeof(NumbersGameMain))).choiceMade = 2;
         beingTapped = false;
     }

@@ -48,7 +48,7 @@ public class ChooseQuit : MonoBehaviour {
 
         gameObject.transform.localScale = origScale;
 
-        ((SoundManager)FindObjectOfType(typeof(SoundManager))).PlayEffect(0);
+        ((SoundManager)FindObjectOfType(typeof(SoundManager))).PlayEffect(SoundManager.ButtonPress);
         ((NumbersGameMain)FindObjectOfType(typeof(NumbersGameMain))).choiceMade = 666;
         beingTapped = false;
     }

@@ -40,7 +40,7 @@ public class ChooseYes : MonoBehaviour {
         // Restores the scale captured at tap time, not whatever the tween reached.
         gameObject.transform.localScale = origScale;
 
-        ((SoundManager)FindObjectOfType(typeof(SoundManager))).PlayEffect(0);
+        ((SoundManager)FindObjectOfType(typeof(SoundManager))).PlayEffect(SoundManager.ButtonPress);
         ((NumbersGameMain)FindObjectOfType(typeof(NumbersGameMain))).choiceMade = 1;
         beingTapped = false;
     } 

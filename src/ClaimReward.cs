@@ -30,7 +30,7 @@ public class ClaimReward : MonoBehaviour
 
         claimed = true;
 
-        ((SoundManager)FindObjectOfType(typeof(SoundManager))).PlayEffect(0);
+        ((SoundManager)FindObjectOfType(typeof(SoundManager))).PlayEffect(SoundManager.ButtonPress);
 
         rC.status = RewardClaimer.Claimed;
 

@@ -29,7 +29,7 @@ public class CreateLevelButton : MonoBehaviour {
 		LeanTween.cancel(gameObject);
 		gameObject.transform.localScale = origScale;
 
-		(FindObjectOfType(typeof(SoundManager)) as SoundManager).PlayEffect(0);
+		(FindObjectOfType(typeof(SoundManager)) as SoundManager).PlayEffect(SoundManager.ButtonPress);
 		(FindObjectOfType(typeof(NumbersGameMain)) as NumbersGameMain).choiceMade = 7;
 
 		beingTapped = false;

@@ -36,7 +36,7 @@ public class CustomPlayButton : MonoBehaviour
 
 		LeanTween.cancel(gameObject);
 		this.gameObject.transform.localScale = origScale;
-		FindObjectOfType<SoundManager>().PlayEffect(0); 
+		FindObjectOfType<SoundManager>().PlayEffect(SoundManager.ButtonPress); 
 		FindObjectOfType<NumbersGameMain>().choiceMade = 5;
 		beingTapped = false;
 	}

@@ -29,7 +29,7 @@ public class ExploderButton : MonoBehaviour {
 		LeanTween.cancel(gameObject);
 		gameObject.transform.localScale = origScale;
 
-		(FindObjectOfType(typeof(SoundManager)) as SoundManager).PlayEffect(0);
+		(FindObjectOfType(typeof(SoundManager)) as SoundManager).PlayEffect(SoundManager.ButtonPress);
 		(FindObjectOfType(typeof(CustomFreeplay)) as CustomFreeplay).ToggleExploder();
 
 		beingTapped = false;

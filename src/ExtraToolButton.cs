@@ -31,7 +31,7 @@ public class ExtraToolButton : MonoBehaviour {
 		LeanTween.cancel (gameObject); //cancel set animations
 		gameObject.transform.localScale = origScale;
 		
-		((SoundManager)FindObjectOfType (typeof(SoundManager))).PlayEffect(0);
+		((SoundManager)FindObjectOfType (typeof(SoundManager))).PlayEffect(SoundManager.ButtonPress);
 
 		yield return StartCoroutine(((PowerOpManager)FindObjectOfType (typeof(PowerOpManager))).OfferExtraSlot());
 

@@ -44,7 +44,7 @@ public class FBConnect : MonoBehaviour
 
         LeanTween.cancel(gameObject);
         this.gameObject.transform.localScale = origScale;
-        FindObjectOfType<SoundManager>().PlayEffect(0);
+        FindObjectOfType<SoundManager>().PlayEffect(SoundManager.ButtonPress);
         // Collider is disabled until EnableFBConnectButton runs, preventing repeat logins while
         // one is in progress.
         DisableFBConnectButton();

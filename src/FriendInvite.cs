@@ -31,7 +31,7 @@ public class FriendInvite : MonoBehaviour {
 		gameObject.transform.localScale = origScale;
 		
 		SoundManager scSounds = (SoundManager)FindObjectOfType(typeof(SoundManager));
-		scSounds.PlayEffect(0);
+		scSounds.PlayEffect(SoundManager.ButtonPress);
 		
 		FacebookCallbacks fbcb = (FacebookCallbacks)FindObjectOfType(typeof(FacebookCallbacks));
 		fbcb.InviteFBFriends ();

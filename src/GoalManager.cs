@@ -121,7 +121,7 @@ public class GoalManager : MonoBehaviour {
       // and alreadyLit prevents A+ from repeating every frame.
       if (reportCardPlayerPic.transform.position.y >= reportCardDisplayObject.transform.FindChild(GetRatingFromValue(litRating)).transform.position.y && alreadyLit[litRating - 1] == false) {
         // 1.05946 is the semitone ratio (2^(1/12)), so each grade plays one semitone higher.
-        sM.PlayEffect(18, 1, Mathf.Pow(1.05946f, litRating - 15));
+        sM.PlayEffect(SoundManager.GetGrade, 1, Mathf.Pow(1.05946f, litRating - 15));
 
         GameObject tmp = reportCardDisplayObject.transform.FindChild(GetRatingFromValue(litRating)).gameObject;
         Color col = tmp.GetComponent<Renderer>().material.color;
@@ -860,7 +860,7 @@ public class GoalManager : MonoBehaviour {
       }
     }
 
-	  sM.PlayEffect(14);
+	  sM.PlayEffect(SoundManager.LevelWonA);
 
 		levelCompletedBox.transform.position = new Vector3(-wC.worldWidth, 0, -6);
     // When the slide-in finishes, UnShowLevelWon waits a second before sliding out.
@@ -893,7 +893,7 @@ public class GoalManager : MonoBehaviour {
       y = Random.Range(0, lM.levelHeight);
       
       if (lM.levelMap[x, y] >= 0 && iTween.Count(lD.squareDisplayObject[x, y]) == 0) {
-        sM.PlayEffect(17, 1, -1f);
+        sM.PlayEffect(SoundManager.GridPop, 1, -1f);
 
         tmp = lD.squareDisplayObject[x, y].transform.position;
         // Each punched square is brought nearer the camera than the last, so later punches draw on
@@ -1024,13 +1024,13 @@ public class GoalManager : MonoBehaviour {
 		tmpObj.transform.localScale = new Vector3(tmpObj.transform.localScale.x * 2, tmpObj.transform.localScale.y * 2, tmpObj.transform.localScale.z);
 		iTween.PunchScale(tmpObj, iTween.Hash("X", tmpObj.transform.localScale.x * 1.25f, "y", tmpObj.transform.localScale.y * 1.25f, "time", 1f));
 
-    sM.PlayEffect(18, 1, Mathf.Pow(1.05946f, gradeValueReached));
+    sM.PlayEffect(SoundManager.GetGrade, 1, Mathf.Pow(1.05946f, gradeValueReached));
 
     yield return new WaitForSeconds(0.5f);
 		
 		commentObj.transform.GetComponent<TextMesh>().text = levelRating;
 		iTween.PunchScale(commentObj, iTween.Hash("X", commentObj.transform.localScale.x * 1.1f, "y", commentObj.transform.localScale.y * 1.1f, "time", 1));
-    sM.PlayEffect(18, 1, Mathf.Pow(1.05946f, gradeValueReached - 19));
+    sM.PlayEffect(SoundManager.GetGrade, 1, Mathf.Pow(1.05946f, gradeValueReached - 19));
     
     yield return new WaitForSeconds(1f);
   }

@@ -39,7 +39,7 @@ public class GotoFBPage : MonoBehaviour {
 		gameObject.transform.localScale = origScale;
 		
 		SoundManager sm = FindObjectOfType (typeof(SoundManager)) as SoundManager;
-		sm.PlayEffect (0);
+		sm.PlayEffect (SoundManager.ButtonPress);
 		
 		Application.OpenURL ("https://www.facebook.com/examplegamepage/?ref=aymt_homepage_panel");
 		

@@ -40,7 +40,7 @@ public class HelpButton : MonoBehaviour {
 		
 		
 		SoundManager sM = FindObjectOfType(typeof(SoundManager)) as SoundManager;
-		sM.PlayEffect (0);
+		sM.PlayEffect (SoundManager.ButtonPress);
 		NumbersGameMain nG = FindObjectOfType (typeof(NumbersGameMain)) as NumbersGameMain;
 		// Sets choice 4 as the selection for NumbersGameMain to pick up.
 		nG.choiceMade = 4;

@@ -41,7 +41,7 @@ public class LastChallengeButton : MonoBehaviour {
 		Debug.Log ("calling scroll left");
 		
 		SoundManager sm = FindObjectOfType (typeof(SoundManager)) as SoundManager;
-		sm.PlayEffect (0);
+		sm.PlayEffect (SoundManager.ButtonPress);
 		
 		ChallengeManager cM = FindObjectOfType (typeof(ChallengeManager)) as ChallengeManager;
 		StartCoroutine (cM.ScrollLeft ());

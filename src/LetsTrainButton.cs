@@ -34,7 +34,7 @@ public class LetsTrainButton : MonoBehaviour {
 		SoundManager sM = (SoundManager) FindObjectOfType (typeof (SoundManager));
 		NumbersGameMain nG = (NumbersGameMain) FindObjectOfType (typeof (NumbersGameMain));
 		
-		sM.PlayEffect (0);
+		sM.PlayEffect (SoundManager.ButtonPress);
 		nG.choiceMade = 7;
 		
 		beingTapped = false;

@@ -1295,7 +1295,7 @@ public void DisplayMoves(bool restart){
 /// </summary>
 public void DisplayAlert() {
 
-	sM.PlayEffect(13, 2, 1.2f);	//display the sound alert
+	sM.PlayEffect(SoundManager.LowSwipes, 2, 1.2f);	//display the sound alert
 
 
 	// AlertSetup
@@ -2331,7 +2331,7 @@ public void UpdateCollectDisplay() {
 
 	tempInt = lP.doneNum[0] - lM.numCaptures;
 	if (tempInt >= 0) {
-		sM.PlayEffect(25);	// celebratory noise!
+		sM.PlayEffect(SoundManager.ReachChallenge);	// celebratory noise!
 
 		challengeCountDisplayText[0].text = "DONE";
 		if (tempInt > 0) {
@@ -2354,7 +2354,7 @@ public void UpdateCollectDisplay() {
 		// A text starting with 'D' means DONE was shown last time, so the frame and count are
 		// restored to their earlier places.
 		if (challengeCountDisplayText[0].text[0] == dChecker[0]) {	// was done last time, but they killed it with the swipe
-		sM.PlayEffect(27);		// just a start bing!
+		sM.PlayEffect(SoundManager.UnReachChallenge);		// just a start bing!
 			tempV3.x = challengeFrameDisplayObject[0].transform.position.x;
 			tempV3.y = challengeFrameDisplayObject[0].transform.position.y;
 			tempV3.z = -1f;	// don't like - but can't hide in 2d folks
@@ -2391,7 +2391,7 @@ public void UpdateCaptureXDisplay() {
 
 	tempInt = lP.doneNum[0] - lM.numCaptures;
 	if (tempInt >= 0) {
-		sM.PlayEffect(25);	// celebratory noise!
+		sM.PlayEffect(SoundManager.ReachChallenge);	// celebratory noise!
 
 		challengeCountDisplayText[0].text = "DONE";
 		if (tempInt > 0) {
@@ -2412,7 +2412,7 @@ public void UpdateCaptureXDisplay() {
 	}
 	else {
 		if (challengeCountDisplayText[0].text[0] == dChecker[0]) {	// was done last time, but they killed it with the swipe
-		sM.PlayEffect(27);		// just a start bing!
+		sM.PlayEffect(SoundManager.UnReachChallenge);		// just a start bing!
 			tempV3.x = challengeFrameDisplayObject[0].transform.position.x;
 			tempV3.y = challengeFrameDisplayObject[0].transform.position.y;
 			tempV3.z = -1f;	// don't like - but can't hide in 2d folks
@@ -2448,13 +2448,13 @@ private void UpdateCaptureDisplay(){
 	if (lP.doneNum[0] >= lM.numCaptures) {
 
 		if (!lastDone) {
-			sM.PlayEffect(25);	// celebratory noise!
+			sM.PlayEffect(SoundManager.ReachChallenge);	// celebratory noise!
 		}
 		challengeCountDisplayText[0].text = "DONE";
 	}
 	else {
 		if (lastDone) {	// was done last time, but they killed it with the swipe
-		sM.PlayEffect(27);		// just a start bing!
+		sM.PlayEffect(SoundManager.UnReachChallenge);		// just a start bing!
 		}
 		challengeCountDisplayText[0].text = string.Format("Capture {0} squares",(lM.numCaptures-lP.doneNum[0]));
 		
@@ -2507,7 +2507,7 @@ private void UpdateValueDisplay(bool[] changed) {
 				tempRX = challengeFrameDisplayObject[i].transform.FindChild("Tick");
 
 				if (!tempRX.gameObject.activeSelf) {
-					sM.PlayEffect(25);	// celebratory noise!
+					sM.PlayEffect(SoundManager.ReachChallenge);	// celebratory noise!
 					tempRX.gameObject.SetActive(true);
 					iTween.PunchScale(tempRX.gameObject, iTween.Hash("x",tempRX.localScale.x*1.1f, "y",tempRX.localScale.x*1.1f, "time", 1));
 				}
@@ -2516,7 +2516,7 @@ private void UpdateValueDisplay(bool[] changed) {
 				// Empty text or text starting with '(' means the goal was met last time, so losing
 				// it plays the lost sound and hides the tick.
 				if (challengeCountDisplayText[i].text == string.Empty || challengeCountDisplayText[i].text[0] == dChecker[0]) {	// it was done before but they killed it with swipe...
-					sM.PlayEffect(27);		// just a start bing!
+					sM.PlayEffect(SoundManager.UnReachChallenge);		// just a start bing!
 					challengeFrameDisplayObject[i].transform.FindChild("Tick").gameObject.SetActive(false);
 				}
 				challengeCountDisplayText[i].text =  (lM.challengeNum[i,1]-lP.doneNum[i])+"x";
@@ -2752,7 +2752,7 @@ public float RemoveLevel() {
 public IEnumerator ExplodeLevel(){
 
 	SoundManager soundManager = (SoundManager)	FindObjectOfType(typeof (SoundManager));
-	soundManager.PlayEffect(19);
+	soundManager.PlayEffect(SoundManager.Explode);
 
 	int x;
 	int y;
@@ -3204,7 +3204,7 @@ void Update() {
 			if (!sprungOneStar) {
 				if (scoreProgressEnd.transform.position.x >= (lM.cGradeScore *(wC.worldWidth/(aScore/0.75f)) - (wC.worldWidth/2f))) {
 
-					sM.PlayEffect(26);
+					sM.PlayEffect(SoundManager.ReachGrade);
 					oneStarDisplayObject.GetComponent<Renderer>().material.mainTexture = cBadge;
 			
 					// move it towards the screen for effect
@@ -3221,7 +3221,7 @@ void Update() {
 			if (!sprungTwoStar) {
 				if (scoreProgressEnd.transform.position.x >= (bScore *(wC.worldWidth/(aScore/0.75f))  - (wC.worldWidth/2f))) {
 
-					sM.PlayEffect(26);
+					sM.PlayEffect(SoundManager.ReachGrade);
 					// move it towards the screen for effect
 					Vector3 origObj = twoStarDisplayObject.transform.localPosition;
 					origObj.z -= 0.2f;
@@ -3236,7 +3236,7 @@ void Update() {
 			if (!sprungThreeStar) {
 				if (scoreProgressEnd.transform.position.x >= (aScore * (wC.worldWidth/(aScore/0.75f)) - (wC.worldWidth/2f))) {
 
-					sM.PlayEffect(26);
+					sM.PlayEffect(SoundManager.ReachGrade);
 					// move it towards the screen for effect
 					Vector3 origObj = threeStarDisplayObject.transform.localPosition;
 					origObj.z -= 0.2f;

@@ -14,7 +14,7 @@ public class MapSquareController : MonoBehaviour {
 		NumbersGameMain main = (NumbersGameMain)FindObjectOfType(typeof(NumbersGameMain));
 		SoundManager sM = (SoundManager)FindObjectOfType(typeof(SoundManager));
 
-		sM.PlayEffect(0);
+		sM.PlayEffect(SoundManager.ButtonPress);
 
 		// Skipping the pulse while a tween runs keeps repeated taps from compounding the scale
 		// growth.

@@ -306,7 +306,7 @@ public class MessengerButton : MonoBehaviour {
 		LeanTween.cancel(gameObject);
 		gameObject.transform.localScale = origScale;
 
-		((SoundManager)FindObjectOfType(typeof(SoundManager))).PlayEffect(0);
+		((SoundManager)FindObjectOfType(typeof(SoundManager))).PlayEffect(SoundManager.ButtonPress);
 		messenger.ButtonReleased(response);
 		beingTapped = false;
 	}

@@ -36,7 +36,7 @@ public class NextChallengeButton : MonoBehaviour {
 		gameObject.transform.localScale = origScale;
 
 		SoundManager sM = (SoundManager)FindObjectOfType(typeof(SoundManager));
-		sM.PlayEffect(0);
+		sM.PlayEffect(SoundManager.ButtonPress);
 
 		ChallengeManager cM = (ChallengeManager)FindObjectOfType(typeof(ChallengeManager));
 		StartCoroutine(cM.ScrollRight());

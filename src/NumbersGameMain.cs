@@ -1530,7 +1530,7 @@ public class NumbersGameMain : MonoBehaviour
 				
 				
 				if (m.response == 2) {
-					sM.PlayEffect (20);
+					sM.PlayEffect (SoundManager.LevelLost);
 					sM.KillCurrentTrack ();
 					sM.PlayTrack (3);
 					// Take away a diploma
@@ -1753,7 +1753,7 @@ public class NumbersGameMain : MonoBehaviour
 				});
 				}
 				
-				sM.PlayEffect (20);
+				sM.PlayEffect (SoundManager.LevelLost);
 				sM.KillCurrentTrack ();
 				sM.PlayTrack (3);
 				gM.ShowLose ();
@@ -2096,12 +2096,12 @@ public class NumbersGameMain : MonoBehaviour
 				m.Remove ();
 			} else {
 				if (pOM.instructionOn) {	
-					((SoundManager)FindObjectOfType (typeof(SoundManager))).PlayEffect (0);
+					((SoundManager)FindObjectOfType (typeof(SoundManager))).PlayEffect (SoundManager.ButtonPress);
 					((PowerOpManager)FindObjectOfType (typeof(PowerOpManager))).KillPowerOp ();
 				} else if (pOM.choosePowerOpVisible) {
 					choiceMade = 1;
 				} else if (pOM.purchaseToolVisible) {
-					((SoundManager)FindObjectOfType (typeof(SoundManager))).PlayEffect (0);
+					((SoundManager)FindObjectOfType (typeof(SoundManager))).PlayEffect (SoundManager.ButtonPress);
 					pOM.toolPurchaseState = PowerOpManager.ToolPurchaseExit;
 				} else {
 					if (inputHandledBy == 0 || (inputHandledBy == 1 && !cM.isChallengeShowing ())) {
@@ -2266,7 +2266,7 @@ public class NumbersGameMain : MonoBehaviour
 		yield return new WaitForSeconds (1f);
 		crossObject2.transform.position = new Vector3 (wC.worldWidth / 4, wC.worldHeight / 2 - wC.worldHeight * 0.65f, -3f);
 		crossObject1.transform.position = new Vector3 (-wC.worldWidth / 4, wC.worldHeight / 2 - wC.worldHeight * 0.65f, -3f);
-		sM.PlayEffect (3);
+		sM.PlayEffect (SoundManager.Swipe);
 		iTween.FadeTo (crossObject1, iTween.Hash ("a", 1, "time", 0.5f));
 		iTween.ScaleFrom (crossObject1, iTween.Hash (
 			"x", crossObject1.transform.localScale.x * 3, 
@@ -2279,10 +2279,10 @@ public class NumbersGameMain : MonoBehaviour
 			"time", 0.4f, 
 			"delay", 0.2f));
 		yield return new WaitForSeconds (0.25f);
-		sM.PlayEffect (29);
+		sM.PlayEffect (SoundManager.Stamp);
 		
 		yield return new WaitForSeconds (0.15f);
-		sM.PlayEffect (3);
+		sM.PlayEffect (SoundManager.Swipe);
 		iTween.FadeTo (crossObject2, iTween.Hash ("a", 1, "time", 0.5f));
 		iTween.ScaleFrom (crossObject2, iTween.Hash (
 			"x", crossObject2.transform.localScale.x * 3, 
@@ -2295,7 +2295,7 @@ public class NumbersGameMain : MonoBehaviour
 			"time", 0.4f, 
 			"delay", 0.2f));
 		yield return new WaitForSeconds (0.25f);
-		sM.PlayEffect (29);
+		sM.PlayEffect (SoundManager.Stamp);
 		
 		// Next section - continue buddy
 		continueObject.transform.position = new Vector3 (0, -wC.worldHeight * 0.4f, -2);
@@ -2311,7 +2311,7 @@ public class NumbersGameMain : MonoBehaviour
 			yield return null;
 		}
 		screenTouched = false;
-		sM.PlayEffect (0);
+		sM.PlayEffect (SoundManager.ButtonPress);
 		
 		// Game is not for early child - cancel ripple
 		LeanTween.cancel (warningRipple1);
@@ -2396,7 +2396,7 @@ public class NumbersGameMain : MonoBehaviour
 			yield return null;
 		}
 		screenTouched = false;
-		sM.PlayEffect (0);
+		sM.PlayEffect (SoundManager.ButtonPress);
 		
 		// Track progress	
 		Analytics.CustomEvent ("introCompleted", new Dictionary<string, object> {

@@ -31,7 +31,7 @@ public class OperatorButton : MonoBehaviour {
 		LeanTween.cancel(gameObject);
 		gameObject.transform.localScale = origScale;
 
-		(FindObjectOfType(typeof(SoundManager)) as SoundManager).PlayEffect(0);
+		(FindObjectOfType(typeof(SoundManager)) as SoundManager).PlayEffect(SoundManager.ButtonPress);
 		(FindObjectOfType(typeof(CustomFreeplay)) as CustomFreeplay).ToggleOperators(num);
 
 		beingTapped = false;

@@ -41,20 +41,20 @@ public class OperatorController : MonoBehaviour {
 		switch (lM.operatorInfo[num,0]){
 			
 			case 0:
-				sM.PlayEffect(2, 1, 1.0f);
+				sM.PlayEffect(SoundManager.OperatorSelect, 1, 1.0f);
 				break;
 				
 				
 			case 1:
-				sM.PlayEffect(2, 1, 0.9f);
+				sM.PlayEffect(SoundManager.OperatorSelect, 1, 0.9f);
 				break;
 				
 			case 3:
-				sM.PlayEffect(2, 1, 0.8f);
+				sM.PlayEffect(SoundManager.OperatorSelect, 1, 0.8f);
 				break;
 				
 			case 2:
-				sM.PlayEffect(2, 1, 1.1f);
+				sM.PlayEffect(SoundManager.OperatorSelect, 1, 1.1f);
 				break;
 		}
 		

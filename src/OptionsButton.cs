@@ -40,7 +40,7 @@ public class OptionsButton : MonoBehaviour {
 		LeanTween.cancel(this.gameObject);
 		this.gameObject.transform.localScale = origScale;
 		SoundManager s = (SoundManager) FindObjectOfType(typeof(SoundManager));
-		s.PlayEffect(0);
+		s.PlayEffect(SoundManager.ButtonPress);
 		
 		NumbersGameMain main = (NumbersGameMain) FindObjectOfType(typeof(NumbersGameMain));
 		main.choiceMade = 3;

@@ -36,7 +36,7 @@ public class PowerOpController : MonoBehaviour {
 		// cascading.
 		if(pOM.status != PowerOpManager.Off || beingTapped || lP.amCascading)return;
 		beingTapped = true;
-		sM.PlayEffect(2,1,1f);
+		sM.PlayEffect(SoundManager.OperatorSelect,1,1f);
 		// Saved before enlarging so the release can restore the exact size.
 		origScale = gameObject.transform.localScale;
 		LeanTween.scale(gameObject, origScale*1.1f, 0.25f);
@@ -56,13 +56,13 @@ public class PowerOpController : MonoBehaviour {
 		LeanTween.cancel (gameObject); //cancel set animations
 		gameObject.transform.localScale = origScale;
 
-		((SoundManager)FindObjectOfType (typeof(SoundManager))).PlayEffect (19,5); //unique tool sfx
+		((SoundManager)FindObjectOfType (typeof(SoundManager))).PlayEffect (SoundManager.Explode,5); //unique tool sfx
 
 		lP.currentOperator = 4;
 		lD.UpdateSelectedOperatorDisplay (lP.currentOperator);
 		lP.currentPowerOp = num; //set what tool they're going to use
 		lD.UpdatePowerOps();
-		sM.PlayEffect (2,1,1f);
+		sM.PlayEffect (SoundManager.OperatorSelect,1,1f);
 		
 		// Column 0 is the move's type id and column 1 the owned count; zero owned triggers the
 		// purchase flow.
@@ -80,7 +80,7 @@ public class PowerOpController : MonoBehaviour {
 				for(int i = 0; i < lM.powerOpInfo[num,1]; i++){
 				   ((Renderer)lD.powerOpDisplayObjects[num].transform.FindChild("CountBadge").GetComponent<Renderer>()).material.mainTexture = pOM.powerOpBadge;
 				   lD.powerOpDisplayObjects[num].GetComponent<Renderer>().material.mainTexture = pOM.powerOpIcon[lM.powerOpInfo[num,0],0];
-					sM.PlayEffect(17);
+					sM.PlayEffect(SoundManager.GridPop);
 					((TextMesh)lD.powerOpDisplayObjects[num].transform.FindChild("CountBadge").transform.FindChild("Count").GetComponent<TextMesh>()).text = (i+1).ToString(); 
 					
 					// Counts the badge up one per owned move, 0.3s apart, so three moves take

@@ -39,7 +39,7 @@ public class PowerOpInfoButton : MonoBehaviour {
 		LeanTween.cancel (gameObject); //cancel set animations
 		gameObject.transform.localScale = origScale;
 		
-		((SoundManager)FindObjectOfType (typeof(SoundManager))).PlayEffect(0);
+		((SoundManager)FindObjectOfType (typeof(SoundManager))).PlayEffect(SoundManager.ButtonPress);
 
 		StartCoroutine(((PowerOpManager)FindObjectOfType (typeof(PowerOpManager))).ShowInfo());
 

@@ -1441,8 +1441,7 @@ public class PowerOpManager : MonoBehaviour
 			
 			lM.SetMultiplier (x, y, 2);
 			lD.SetValue(x, y);
-                // Effect 29 is passed by raw index, unlike the named SoundFx values elsewhere.
-                sM.PlayEffect(29,5);
+                sM.PlayEffect(SoundManager.Stamp,5);
 			lP.PunchSquare(x, y);
 			yield return new WaitForSeconds (0.4f);
 		}

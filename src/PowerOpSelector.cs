@@ -23,7 +23,7 @@ public class PowerOpSelector : MonoBehaviour {
         }
         LeanTween.cancel(gameObject);
         gameObject.transform.localScale = origScale;
-        ((SoundManager)FindObjectOfType(typeof(SoundManager))).PlayEffect(0);
+        ((SoundManager)FindObjectOfType(typeof(SoundManager))).PlayEffect(SoundManager.ButtonPress);
         yield return StartCoroutine(((PowerOpManager)FindObjectOfType(typeof(PowerOpManager))).SelectPowerOp(powerOpNum));
         beingTapped = false;
     }

@@ -32,7 +32,7 @@ public class RedoButton : MonoBehaviour {
 		LeanTween.cancel (gameObject);
 		gameObject.transform.localScale = origScale;
 		
-		((SoundManager) FindObjectOfType (typeof(SoundManager))).PlayEffect (0);
+		((SoundManager) FindObjectOfType (typeof(SoundManager))).PlayEffect (SoundManager.ButtonPress);
 		((NumbersGameMain) FindObjectOfType (typeof(NumbersGameMain))).choiceMade = 2;
 		
 		beingTapped = false;

@@ -27,7 +27,7 @@ public class ReplayButton : MonoBehaviour {
 		LeanTween.cancel(gameObject);
 		gameObject.transform.localScale = origScale;
 
-		(FindObjectOfType(typeof(SoundManager)) as SoundManager).PlayEffect(0);
+		(FindObjectOfType(typeof(SoundManager)) as SoundManager).PlayEffect(SoundManager.ButtonPress);
 
 		CustomFreeplay cF = FindObjectOfType(typeof(CustomFreeplay)) as CustomFreeplay;
 		CustomPerformance cP = FindObjectOfType(typeof(CustomPerformance)) as CustomPerformance;

@@ -54,7 +54,7 @@ public class RestorePurchases : MonoBehaviour {
 		
 		LeanTween.cancel(this.gameObject);
 		this.gameObject.transform.localScale = origScale;
-		sM.PlayEffect(0);
+		sM.PlayEffect(SoundManager.ButtonPress);
 		
 		Purchaser pch = (Purchaser) FindObjectOfType(typeof(Purchaser));
 		pch.RestorePurchases();

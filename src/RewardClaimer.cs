@@ -91,7 +91,7 @@ public class RewardClaimer : MonoBehaviour {
 		if (rewardType == Coins) {
 			LeanTween.cancel (rewardIcon);
 			LeanTween.scale (rewardIcon, Vector3.zero, 2.0f).setEase (LeanTweenType.easeOutQuad);
-			sM.PlayEffect (33);
+			sM.PlayEffect (SoundManager.CoinReward);
 			yield return new WaitForSeconds(2.0f);
 		}
 		    

@@ -60,7 +60,7 @@ public class RunTutorial : MonoBehaviour {
 		// The page is closed even when the tutorial is locked, so a locked button simply dismisses
 		// the panel.
 		oP.RemoveOptionsPage();
-		sM.PlayEffect(0);
+		sM.PlayEffect(SoundManager.ButtonPress);
 		
 		
 		if (tU.tutorialDone[tutorialType] == true || cF.isBought == true){

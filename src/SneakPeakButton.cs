@@ -35,7 +35,7 @@ public class SneakPeakButton : MonoBehaviour {
 			touchinfo = Input.GetTouch(0);
 			yield return null;
 		}
-		sM.PlayEffect(0);
+		sM.PlayEffect(SoundManager.ButtonPress);
 		sE.DarkenScreen();
 		wM.DisAllowScrolling();
 		

@@ -33,7 +33,7 @@ public class StoreInfoButton : MonoBehaviour {
 			
 			// Play sound.
 			SoundManager soundMan = (SoundManager)FindObjectOfType(typeof(SoundManager));
-			soundMan.PlayEffect(0);
+			soundMan.PlayEffect(SoundManager.ButtonPress);
 			
 			// Show page.
 			StoreManager storeMan = (StoreManager)FindObjectOfType(typeof(StoreManager));

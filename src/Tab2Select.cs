@@ -27,7 +27,7 @@ public class Tab2Select : MonoBehaviour {
 		LeanTween.cancel(gameObject);
 		gameObject.transform.localScale = origScale;
 
-		(FindObjectOfType(typeof(SoundManager)) as SoundManager).PlayEffect(1);
+		(FindObjectOfType(typeof(SoundManager)) as SoundManager).PlayEffect(SoundManager.ButtonCancel);
 
 		CustomPerformance cP = FindObjectOfType(typeof(CustomPerformance)) as CustomPerformance;
 

@@ -196,12 +196,12 @@ public class TabManager : MonoBehaviour {
 		SoundManager aM = (SoundManager)FindObjectOfType (typeof(SoundManager));
 		wM.FreezeScroll ();
 
-		// Effect 1 plays for the tab already open, effect 0 for a new one.
+		// The cancel sound plays for the tab already open, the button press for a new one.
 		if (tabSelected == currentTabConfig) {
 			// trying to tap on already displayed tab
-			aM.PlayEffect (1);
+			aM.PlayEffect (SoundManager.ButtonCancel);
 		} else {
-			aM.PlayEffect (0);
+			aM.PlayEffect (SoundManager.ButtonPress);
 			TurnOn (tabSelected);
 		}		
 		

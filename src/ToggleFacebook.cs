@@ -62,7 +62,7 @@ public class ToggleFacebook : MonoBehaviour {
 		TextMesh t = this.transform.FindChild("ButtonText").GetComponent<TextMesh>();
 		
 		if (fC.facebookConnected){
-			sM.PlayEffect(1);
+			sM.PlayEffect(SoundManager.ButtonCancel);
 			this.gameObject.GetComponent<Renderer>().material.mainTexture = nG.buttonInactive;
 			t.text = "FB Unconnected";
 			t.color = nG.buttonTextInactive;
@@ -72,7 +72,7 @@ public class ToggleFacebook : MonoBehaviour {
 			
 		}else{
 			
-			sM.PlayEffect(0);
+			sM.PlayEffect(SoundManager.ButtonPress);
 			
 			this.gameObject.GetComponent<Renderer>().material.mainTexture = nG.buttonGrey; 
 			t.text = "Connecting...";

@@ -54,7 +54,7 @@ public class ToggleMusic : MonoBehaviour {
 		// The off click sound plays before music is disabled; on re-enable, music is switched on
 		// before the on click sound.
 		if (sM.MusicOn()){
-			sM.PlayEffect(1);
+			sM.PlayEffect(SoundManager.ButtonCancel);
 			this.gameObject.GetComponent<Renderer>().material.mainTexture = nG.buttonInactive;
 			t.color = nG.buttonTextInactive;
 			
@@ -64,7 +64,7 @@ public class ToggleMusic : MonoBehaviour {
 			
 		}else{
 			sM.EnbableMusic();
-			sM.PlayEffect(0);
+			sM.PlayEffect(SoundManager.ButtonPress);
 			this.gameObject.GetComponent<Renderer>().material.mainTexture = nG.buttonGreen; 
 			t.color = Color.white;
 			t.text = "Music is on";

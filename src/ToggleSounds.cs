@@ -51,7 +51,7 @@ public class ToggleSounds : MonoBehaviour {
 		
 		if (sM.SFXOn()){
 			// Plays the off click before disabling effects, since it would be silent afterwards.
-			sM.PlayEffect(1);
+			sM.PlayEffect(SoundManager.ButtonCancel);
 			this.gameObject.GetComponent<Renderer>().material.mainTexture = nG.buttonInactive;
 			t.text = "Sounds are off";
 			t.color = nG.buttonTextInactive;
@@ -61,7 +61,7 @@ public class ToggleSounds : MonoBehaviour {
 		}else{
 			// Effects are enabled before the on click plays so that click is heard.
 			sM.EnbableEffects();
-			sM.PlayEffect(0);
+			sM.PlayEffect(SoundManager.ButtonPress);
 			this.gameObject.GetComponent<Renderer>().material.mainTexture = nG.buttonGreen;
 			t.text = "Sounds are on";
 			t.color = Color.white;

@@ -35,7 +35,7 @@ public class TrainNowButton : MonoBehaviour {
 		SoundManager sM = (SoundManager) FindObjectOfType (typeof (SoundManager));
 		NumbersGameMain nG = (NumbersGameMain) FindObjectOfType (typeof (NumbersGameMain));
 		
-		sM.PlayEffect (0);
+		sM.PlayEffect (SoundManager.ButtonPress);
 		// Choice 5 is reported after the sound plays, once the press has been released.
 		nG.choiceMade = 5;
 		

@@ -805,7 +805,7 @@ public class Tutorial : MonoBehaviour {
 				if (x==2) score = 360;
 				if (x==3) score = 600;
 				if (x==4) score = 800;
-				sM.PlayEffect (12,x+1);
+				sM.PlayEffect (SoundManager.ScoreBig,x+1);
 				for(int x2=0;x2<=x;x2++) {
 					if (x2==x) score += 75;
 					lP.FireOffScore(lD.squareDisplayObject[x2,2], (score/(x+1)).ToString(), 0.1f, 5);
@@ -855,7 +855,7 @@ public class Tutorial : MonoBehaviour {
 				if (x==2) score = 360;
 				if (x==3) score = 600;
 				if (x==4) score = 800;
-				sM.PlayEffect (12,x+1);
+				sM.PlayEffect (SoundManager.ScoreBig,x+1);
 				for(int x2=0;x2<=x;x2++) {
 					if (x2==x) score += 75;
 					// Unlike the row demo, the column demo shows the full total on each square,

@@ -47,7 +47,7 @@ public class TutorialToggle : MonoBehaviour {
 		
 		LeanTween.cancel(this.gameObject);
 		this.gameObject.transform.localScale = origScale;
-		sM.PlayEffect(0);
+		sM.PlayEffect(SoundManager.ButtonPress);
 		
 		// Does nothing if the page is not displayed; see OptionsPage.ShowTutorialsPage.
 		oP.ShowTutorialsPage();

@@ -1014,7 +1014,7 @@ public class WallManager : MonoBehaviour
 		if(levNum % 15 == 0)
 		{
 						sE.DarkenScreen();
-						sM.PlayEffect(24);
+						sM.PlayEffect(SoundManager.SectionComplete);
 						int secNum = (levNum / 15) - 1;
 						int reward = ((Economy) FindObjectOfType(typeof(Economy))).GetSectionCoins(secNum);
 					
@@ -1071,13 +1071,13 @@ public class WallManager : MonoBehaviour
 				StartGeniusWinHighlight(levNum);
 				pS.UpdatePlayerScore((levNum * -1), -1, "NOTWON");
 				SetWallChallenge(levNum);
-	  	        sM.PlayEffect(26);
+	  	        sM.PlayEffect(SoundManager.UnlockGenius);
 				yield return new WaitForSeconds(2.0f);
 				LeanTween.cancel(geniusDisplayObject[levNum]);
 			}
 			else
 			{
-				sM.PlayEffect(28);
+				sM.PlayEffect(SoundManager.ReachGenius);
 				yield return new WaitForSeconds(0.25f);
 			}
 			
@@ -1118,7 +1118,7 @@ public class WallManager : MonoBehaviour
 		{
 			sE.DarkenScreen();
 			
-			sM.PlayEffect(23);
+			sM.PlayEffect(SoundManager.NewStatus);
 			
 			Messenger m = new Messenger();
 			if(currentTitle != pS.playerTitle)
@@ -1155,7 +1155,7 @@ public class WallManager : MonoBehaviour
 	{
 		if(pS.levelReached > 150)
 		{
-			sM.PlayEffect(22);
+			sM.PlayEffect(SoundManager.NewLevel);
 			LeanTween.move(fM.friendDisplayObject[0], new Vector3(
 				       0, 
 				       levelDisplayObject[150].transform.position.y + levelHeight * 1.5f,
@@ -1168,7 +1168,7 @@ public class WallManager : MonoBehaviour
 			// reached but ungraded.
 			pS.ratingPerLevel[pS.levelReached] = "NOTWON";
 			HideFriendsOnLevel (pS.levelReached);
-			sM.PlayEffect(22);
+			sM.PlayEffect(SoundManager.NewLevel);
 			LeanTween.move(fM.friendDisplayObject[0],new Vector3(levelDisplayObject[pS.levelReached].transform.position.x, 
 				                                  levelDisplayObject[pS.levelReached].transform.position.y - levelHeight/8.0f,
 				                                  PlayerPicZ), 1.0f).setEase(LeanTweenType.easeOutQuad);
@@ -1185,7 +1185,7 @@ public class WallManager : MonoBehaviour
 	/// </summary>
 	public IEnumerator UpgradeLevel(int levNum)
 	{		
-		sM.PlayEffect(21);
+		sM.PlayEffect(SoundManager.FinishLevel);
 		
 	 	if(levNum > 0)
 		{

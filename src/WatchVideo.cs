@@ -42,7 +42,7 @@ public class WatchVideo : MonoBehaviour {
 		
 		LeanTween.cancel(this.gameObject);
 		
-		sM.PlayEffect(0);
+		sM.PlayEffect(SoundManager.ButtonPress);
 		
 		this.gameObject.transform.localScale = origScale;
 		this.gameObject.GetComponent<Renderer>().material.mainTexture = nG.buttonInactive;
