@@ -351,7 +351,7 @@ public class NumbersGameMain : MonoBehaviour
 		StartCoroutine (atM.KillAttractMode ());
 
 		// Load appropriate music track
-		sM.PlayTrack (0);
+		sM.PlayTrack (SoundManager.TitleTrack);
 
 		LeanTween.alpha (titleTextObject, 0f, 1f);
 		LeanTween.alpha (playButtonObject, 0f, 1f);
@@ -488,12 +488,12 @@ public class NumbersGameMain : MonoBehaviour
 			// for challenges and genius levels, since those are currentLevel 0 or below.
 			if (currentLevel > 0) {
 				if (lM.timer == 0) {	
-					sM.PlayTrack (4);
+					sM.PlayTrack (SoundManager.NormalLevel);
 				} else {
-					sM.PlayTrack (2);
+					sM.PlayTrack (SoundManager.SpeedLevel);
 				}
 			} else {
-				sM.PlayTrack (1);
+				sM.PlayTrack (SoundManager.GeniusLevel);
 			}
 			
 			// Places carrousel operators into level
@@ -1296,12 +1296,12 @@ public class NumbersGameMain : MonoBehaviour
 		sM.KillCurrentTrack ();
 		if (currentLevel > 0) {
 			if (lM.timer == 0) {	
-				sM.PlayTrack (4);
+				sM.PlayTrack (SoundManager.NormalLevel);
 			} else {
-				sM.PlayTrack (2);
+				sM.PlayTrack (SoundManager.SpeedLevel);
 			}
 		} else {	
-			sM.PlayTrack (1);
+			sM.PlayTrack (SoundManager.GeniusLevel);
 		}
 		
 		// Display the level board
@@ -1449,7 +1449,7 @@ public class NumbersGameMain : MonoBehaviour
 				
 				choiceMade = 0;
 				state = "ResultWin";
-				sM.PlayTrack (3);
+				sM.PlayTrack (SoundManager.GameOver);
 			} else if (lP.gameResult == LevelPlayer.Lost) {
 				lP.gameState = LevelPlayer.Off;				
 				sE.DarkenScreen ();
@@ -1532,7 +1532,7 @@ public class NumbersGameMain : MonoBehaviour
 				if (m.response == 2) {
 					sM.PlayEffect (SoundManager.LevelLost);
 					sM.KillCurrentTrack ();
-					sM.PlayTrack (3);
+					sM.PlayTrack (SoundManager.GameOver);
 					// Take away a diploma
 					if (dP.numDiplomas == 1) {
 						dP.LoseDiploma ();
@@ -1634,7 +1634,7 @@ public class NumbersGameMain : MonoBehaviour
 				hL.RemoveHighlighter ();
 				yield return new WaitForSeconds (0.3f);
 				yield return new WaitForSeconds (lD.FallLevel ());
-				sM.PlayTrack (3);		
+				sM.PlayTrack (SoundManager.GameOver);		
 				lD.ResetLevelDisplayObjects ();
 				state = "LoadingScreen";
 			}
@@ -1736,7 +1736,7 @@ public class NumbersGameMain : MonoBehaviour
 
 				// Wait before displaying report card
 				yield return new WaitForSeconds (0.75f);				
-				sM.PlayTrack (3);
+				sM.PlayTrack (SoundManager.GameOver);
 				lD.ResetLevelDisplayObjects ();
 				if (currentLevel != 100000) {
 					pOM.RestorePlayerPowerOps ();
@@ -1755,7 +1755,7 @@ public class NumbersGameMain : MonoBehaviour
 				
 				sM.PlayEffect (SoundManager.LevelLost);
 				sM.KillCurrentTrack ();
-				sM.PlayTrack (3);
+				sM.PlayTrack (SoundManager.GameOver);
 				gM.ShowLose ();
 				state = "QuitRetry";
 			} else if (lP.gameResult == LevelPlayer.Replay) {
@@ -1827,7 +1827,7 @@ public class NumbersGameMain : MonoBehaviour
 				}
 				yield return new WaitForSeconds (0.3f);
 				yield return new WaitForSeconds (lD.FallLevel ());
-				sM.PlayTrack (3);
+				sM.PlayTrack (SoundManager.GameOver);
 				lD.ResetLevelDisplayObjects ();
 				if (currentLevel != 100000) {
 					pOM.RestorePlayerPowerOps ();

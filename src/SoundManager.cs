@@ -128,13 +128,13 @@ public class SoundManager : MonoBehaviour {
 		soundEffects[CoinReward] = (AudioClip)Resources.Load("SFX/pad_glow_coin", typeof(AudioClip));	
 
 		musicTracks = new AudioClip[NumMusicTracks];
-		musicTracks[0] = (AudioClip)Resources.Load("SFX/Relaxing+Ambient+Scene", typeof(AudioClip));
-		musicTracks[1] = (AudioClip)Resources.Load("SFX/Magical+Moment+Loop", typeof(AudioClip));
-		musicTracks[2] = (AudioClip)Resources.Load("SFX/Wacky Ways", typeof(AudioClip));
+		musicTracks[TitleTrack] = (AudioClip)Resources.Load("SFX/Relaxing+Ambient+Scene", typeof(AudioClip));
+		musicTracks[GeniusLevel] = (AudioClip)Resources.Load("SFX/Magical+Moment+Loop", typeof(AudioClip));
+		musicTracks[SpeedLevel] = (AudioClip)Resources.Load("SFX/Wacky Ways", typeof(AudioClip));
 		// The track at slot 3 reuses the title clip. Its trackKeys entry is never set, so it stays
 		// at the default 0.
-		musicTracks[3] = musicTracks[0];
-		musicTracks[4] = (AudioClip)Resources.Load("SFX/Piano+at+Night", typeof(AudioClip));
+		musicTracks[GameOver] = musicTracks[TitleTrack];
+		musicTracks[NormalLevel] = (AudioClip)Resources.Load("SFX/Piano+at+Night", typeof(AudioClip));
 		musicTracks[5] = (AudioClip)Resources.Load("SFX/Fairy+Toes+", typeof(AudioClip));
 		musicTracks[6] = (AudioClip)Resources.Load("SFX/Wonderful+Tale", typeof(AudioClip));
 		musicTracks[7] = (AudioClip)Resources.Load("SFX/Mysterious+Story", typeof(AudioClip));
@@ -143,10 +143,10 @@ public class SoundManager : MonoBehaviour {
 
 		// Each value is a row index into scales, so it must stay in the range 0 to 4.
 		trackKeys = new int[NumMusicTracks];
-		trackKeys[0] = 0;
-		trackKeys[1] = 3;
-		trackKeys[2] = 4;
-		trackKeys[4] = 0;
+		trackKeys[TitleTrack] = 0;
+		trackKeys[GeniusLevel] = 3;
+		trackKeys[SpeedLevel] = 4;
+		trackKeys[NormalLevel] = 0;
 		trackKeys[5] = 1;
 		trackKeys[6] = 0;
 		trackKeys[7] = 2;

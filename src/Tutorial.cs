@@ -1229,7 +1229,7 @@ public class Tutorial : MonoBehaviour {
 		if (tutorialStep > 0) {			
 			tutorialIsRunning = true;
 			sM.KillCurrentTrack();
-			sM.PlayTrack(3);
+			sM.PlayTrack(SoundManager.GameOver);
 			yield return StartCoroutine(RunTutorialLevels(firstTutorialLevel,lastTutorialLevel));	
 			pOM.RestorePlayerPowerOps ();		
 			// Player power-ops are restored before the free ones are granted, so the three free
@@ -1297,7 +1297,7 @@ public class Tutorial : MonoBehaviour {
 		if (tutorialStep > -2) {			
 			tutorialIsRunning = true;
 			sM.KillCurrentTrack();
-			sM.PlayTrack(3);
+			sM.PlayTrack(SoundManager.GameOver);
 			yield return StartCoroutine(RunTutorialLevels(firstTutorialLevel,lastTutorialLevel));			
 		}
 		tutorialIsRunning = false;
