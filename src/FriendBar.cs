@@ -119,7 +119,7 @@ public class FriendBar : MonoBehaviour
 		
 		// Reads the frame width after the rescale above, so the spacing matches the pictures as
 		// they will be drawn.
-		float picHeight = ((Transform)fM.friendDisplayObject[friendOrder[0]].transform.FindChild("Frame")).GetComponent<Renderer>().bounds.size.x;
+		float picHeight = fM.friendDisplayObject[friendOrder[0]].transform.FindChild("Frame").GetComponent<Renderer>().bounds.size.x;
 		
 		newFriendScale.x = newFriendScale.y = picHeight;
 		
@@ -174,8 +174,8 @@ public class FriendBar : MonoBehaviour
 		{
 			fM.friendDisplayObject[friendOrder[i]].transform.position = nextFriendPos;
 			
-			((Transform)fM.friendDisplayObject[friendOrder[i]].transform.FindChild("Name")).gameObject.SetActive(true);
-			cupObject = ((Transform)fM.friendDisplayObject[friendOrder[i]].transform.FindChild("Score")).gameObject;
+			fM.friendDisplayObject[friendOrder[i]].transform.FindChild("Name").gameObject.SetActive(true);
+			cupObject = fM.friendDisplayObject[friendOrder[i]].transform.FindChild("Score").gameObject;
 			cupObject.SetActive(true);
 			
 			if(level > 0)
@@ -185,7 +185,7 @@ public class FriendBar : MonoBehaviour
 			// A score of -1 means not played and is shown as 0.
 			if(friendScore == -1)
 			friendScore = 0;
-			((TextMesh)cupObject.GetComponent<Renderer>().GetComponent<TextMesh>()).text = friendScore.ToString();
+			cupObject.GetComponent<Renderer>().GetComponent<TextMesh>().text = friendScore.ToString();
 			
 			if(displayCup == true)
 			{
@@ -193,13 +193,13 @@ public class FriendBar : MonoBehaviour
 				// cupTexture[0..2].
 				if(numFriendsInBar > 1 && i<3 && friendScore > 0)
 				{
-					cupObject = ((Transform)fM.friendDisplayObject[friendOrder[i]].transform.FindChild("Cup")).gameObject;
+					cupObject = fM.friendDisplayObject[friendOrder[i]].transform.FindChild("Cup").gameObject;
 					cupObject.SetActive(true);
 					cupObject.GetComponent<Renderer>().material.mainTexture = fM.cupTexture[i];
 				}
 			}
 			else
-			((Transform)fM.friendDisplayObject[friendOrder[i]].transform.FindChild("Cup")).gameObject.SetActive(false);
+			fM.friendDisplayObject[friendOrder[i]].transform.FindChild("Cup").gameObject.SetActive(false);
 			
 			nextFriendPos.x += picWidth + gapWidth;
 		}
@@ -345,7 +345,7 @@ public class FriendBar : MonoBehaviour
 
 		for(int i=0; i<numFriendsInBar; i++)
 		{
-			((Transform)fM.friendDisplayObject[friendOrder[i]].transform.FindChild("Cup")).gameObject.SetActive(false);
+			fM.friendDisplayObject[friendOrder[i]].transform.FindChild("Cup").gameObject.SetActive(false);
 			fM.friendDisplayObject[friendOrder[i]].transform.parent = null;
 		}
 		
@@ -455,14 +455,14 @@ public class FriendBar : MonoBehaviour
 		{
 			a=friendProgressBox.transform.FindChild("LevelNumber");
 			b=a.transform;
-			((TextMesh)b.GetComponent<TextMesh>()).text = "LEVEL " + nG.currentLevel.ToString();
+			b.GetComponent<TextMesh>().text = "LEVEL " + nG.currentLevel.ToString();
 			friendProgressBox.GetComponent<Renderer>().material.mainTexture = gM.showChallengeTexture;
 		}
 		else
 		{
 			a=friendProgressBox.transform.FindChild("LevelNumber");
 			b=a.transform;
-			((TextMesh)b.GetComponent<TextMesh>()).text = "GENIUS LEVEL " + (nG.currentLevel*-1).ToString();
+			b.GetComponent<TextMesh>().text = "GENIUS LEVEL " + (nG.currentLevel*-1).ToString();
 			friendProgressBox.GetComponent<Renderer>().material.mainTexture = gM.showGeniusTexture;
 		}
 			
@@ -471,15 +471,15 @@ public class FriendBar : MonoBehaviour
 		if(!personalBest)
 		{
 			a=friendProgressBox.transform.FindChild("Message");
-			((TextMesh)a.GetComponent<TextMesh>()).text = "Not a personal best\nKeep trying!";
+			a.GetComponent<TextMesh>().text = "Not a personal best\nKeep trying!";
 		}
 		else if(numFriendsInBar == 1)
 		{
 			a=friendProgressBox.transform.FindChild("Message");
 			if(firstTimeGoalBeaten == true)
-			((TextMesh)a.GetComponent<TextMesh>()).text = "Great, you won!";
+			a.GetComponent<TextMesh>().text = "Great, you won!";
 			else
-			((TextMesh)a.GetComponent<TextMesh>()).text = "New personal best!";
+			a.GetComponent<TextMesh>().text = "New personal best!";
 		}
 		else if(newPos == 1)
 		{
@@ -487,13 +487,13 @@ public class FriendBar : MonoBehaviour
 			if(oldPos == 1 && firstTimeGoalBeaten == false)
 			{
 				if(numFriendsInBar == 1)
-				((TextMesh)a.GetComponent<TextMesh>()).text = "New personal best!";
+				a.GetComponent<TextMesh>().text = "New personal best!";
 				else
-				((TextMesh)a.GetComponent<TextMesh>()).text = "New personal best\nYou OWN this level!";
+				a.GetComponent<TextMesh>().text = "New personal best\nYou OWN this level!";
 			}
 			else
 			{
-				((TextMesh)a.GetComponent<TextMesh>()).text = "Congrats - 1st Place!\n\n\n";
+				a.GetComponent<TextMesh>().text = "Congrats - 1st Place!\n\n\n";
 				a=friendProgressBox.transform.FindChild("Cup");
 				a.GetComponent<Renderer>().material.mainTexture = fM.cupTexture[0];
 				a.gameObject.SetActive(true);
@@ -503,10 +503,10 @@ public class FriendBar : MonoBehaviour
 		{
 			a=friendProgressBox.transform.FindChild("Message");
 			if(oldPos == 2 && firstTimeGoalBeaten == false)
-			((TextMesh)a.GetComponent<TextMesh>()).text = "New personal best!\nYou're catching\n"+fM.friendName[friendOrder[newPos-2]];
+			a.GetComponent<TextMesh>().text = "New personal best!\nYou're catching\n"+fM.friendName[friendOrder[newPos-2]];
 			else
 			{
-				((TextMesh)a.GetComponent<TextMesh>()).text = "Congrats - 2nd Place!\n\n\n";
+				a.GetComponent<TextMesh>().text = "Congrats - 2nd Place!\n\n\n";
 				a=friendProgressBox.transform.FindChild("Cup");
 				a.GetComponent<Renderer>().material.mainTexture = fM.cupTexture[1];
 				a.gameObject.SetActive(true);
@@ -516,10 +516,10 @@ public class FriendBar : MonoBehaviour
 		{
 			a=friendProgressBox.transform.FindChild("Message");
 			if(oldPos == 3 && firstTimeGoalBeaten == false)
-				((TextMesh)a.GetComponent<TextMesh>()).text = "New personal best!\nYou're catching\n"+fM.friendName[friendOrder[newPos-2]];
+				a.GetComponent<TextMesh>().text = "New personal best!\nYou're catching\n"+fM.friendName[friendOrder[newPos-2]];
 			else
 			{
-				((TextMesh)a.GetComponent<TextMesh>()).text = "Congrats - 3rd Place!\n\n\n";
+				a.GetComponent<TextMesh>().text = "Congrats - 3rd Place!\n\n\n";
 				a=friendProgressBox.transform.FindChild("Cup");
 				a.GetComponent<Renderer>().material.mainTexture = fM.cupTexture[2];
 				a.gameObject.SetActive(true);
@@ -528,17 +528,17 @@ public class FriendBar : MonoBehaviour
 		else if(newPos < oldPos)
 		{
 			a=friendProgressBox.transform.FindChild("Message");
-			((TextMesh)a.GetComponent<TextMesh>()).text = "You're smarter than\n" + fM.friendName[friendOrder[newPos-1]] + "!";
+			a.GetComponent<TextMesh>().text = "You're smarter than\n" + fM.friendName[friendOrder[newPos-1]] + "!";
 		}
 		else if(firstTimeGoalBeaten == true)
 		{
 			a=friendProgressBox.transform.FindChild("Message");
-			((TextMesh)a.GetComponent<TextMesh>()).text = "Great, you won!\nNow try and beat\n"+fM.friendName[friendOrder[newPos-2]];
+			a.GetComponent<TextMesh>().text = "Great, you won!\nNow try and beat\n"+fM.friendName[friendOrder[newPos-2]];
 		}
 		else
 		{
 			a=friendProgressBox.transform.FindChild("Message");
-			((TextMesh)a.GetComponent<TextMesh>()).text = "New personal best!\nYou're catching\n" + fM.friendName[friendOrder[newPos-2]];
+			a.GetComponent<TextMesh>().text = "New personal best!\nYou're catching\n" + fM.friendName[friendOrder[newPos-2]];
 		}
 					
 		// When a power-op unlocks, the replay button is hidden and the continue button centred.
@@ -588,7 +588,7 @@ public class FriendBar : MonoBehaviour
 		BuildFriendBar(level);
 		SetFriendProgressBox(oldPos, newPos);
 		
-		GameObject cupObject = ((Transform)fM.friendDisplayObject[0].transform.FindChild("Cup")).gameObject;
+		GameObject cupObject = fM.friendDisplayObject[0].transform.FindChild("Cup").gameObject;
 		Vector3 origCupScale = cupObject.transform.localScale;
 		Vector3 origFriendScale = fM.friendDisplayObject[0].transform.localScale;
 		
@@ -596,7 +596,7 @@ public class FriendBar : MonoBehaviour
 		// reordering.
 		if((fM.numFBfriends > 1 && newPos < oldPos && newPos < 4) || fM.numFBfriends == 1) //turn off number 1 cup
 		for(int i=0; i<numFriendsInBar; i++)
-		((Transform)fM.friendDisplayObject[friendOrder[i]].transform.FindChild("Cup")).gameObject.SetActive(false);
+		fM.friendDisplayObject[friendOrder[i]].transform.FindChild("Cup").gameObject.SetActive(false);
 		
 		float newBarX;
 		if(totalWidth > wC.worldWidth)
@@ -679,7 +679,7 @@ public class FriendBar : MonoBehaviour
 				// first.
 				for(int i=(numFriendsInBar>=3?2:(numFriendsInBar==2?1:0)); i>=0; i--)
 				{
-					cupObject = ((Transform)fM.friendDisplayObject[friendOrder[i]].transform.FindChild("Cup")).gameObject;
+					cupObject = fM.friendDisplayObject[friendOrder[i]].transform.FindChild("Cup").gameObject;
 					cupObject.SetActive(true);
 					cupObject.GetComponent<Renderer>().material.mainTexture = fM.cupTexture[i];
 					iTween.PunchScale(cupObject, iTween.Hash("x",origCupScale.x*2, "y",origCupScale.y*2, "time",1));
@@ -689,7 +689,7 @@ public class FriendBar : MonoBehaviour
 		
 		// Parented to the player so the pulsing highlight follows later moves.
 		playerHighlight.transform.parent = fM.friendDisplayObject[0].transform;
-		cupObject = ((Transform)fM.friendDisplayObject[0].transform.FindChild("Frame")).gameObject;
+		cupObject = fM.friendDisplayObject[0].transform.FindChild("Frame").gameObject;
 		playerHighlight.transform.localScale = cupObject.transform.localScale;
 		
 		playerHighlight.transform.position = new Vector3(fM.friendDisplayObject[0].transform.position.x, fM.friendDisplayObject[0].transform.position.y, fM.friendDisplayObject[0].transform.position.z+0.1f);

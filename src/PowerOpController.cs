@@ -78,10 +78,10 @@ public class PowerOpController : MonoBehaviour {
 
 				//reflect on UI
 				for(int i = 0; i < lM.powerOpInfo[num,1]; i++){
-				   ((Renderer)lD.powerOpDisplayObjects[num].transform.FindChild("CountBadge").GetComponent<Renderer>()).material.mainTexture = pOM.powerOpBadge;
+				   lD.powerOpDisplayObjects[num].transform.FindChild("CountBadge").GetComponent<Renderer>().material.mainTexture = pOM.powerOpBadge;
 				   lD.powerOpDisplayObjects[num].GetComponent<Renderer>().material.mainTexture = pOM.powerOpIcon[lM.powerOpInfo[num,0],0];
 					sM.PlayEffect(SoundManager.GridPop);
-					((TextMesh)lD.powerOpDisplayObjects[num].transform.FindChild("CountBadge").transform.FindChild("Count").GetComponent<TextMesh>()).text = (i+1).ToString(); 
+					lD.powerOpDisplayObjects[num].transform.FindChild("CountBadge").transform.FindChild("Count").GetComponent<TextMesh>().text = (i+1).ToString(); 
 					
 					// Counts the badge up one per owned move, 0.3s apart, so three moves take
 					// about 0.9s.

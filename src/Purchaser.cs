@@ -225,37 +225,37 @@ public class Purchaser : MonoBehaviour, IStoreListener {
 			StartCoroutine(TellPlayerPurchaseSucceeded("GREAT!\n\nYou have another\n20 Seconds\n\nGood luck!", nGM.timerIcon));
 
 		} else if (String.Equals(args.purchasedProduct.definition.id, snProductIDCoinPack0, StringComparison.Ordinal)) {
-			((PlayerStats) FindObjectOfType(typeof (PlayerStats))).AddCoins ((int) (sM.ContentCoinPack(0)));
+			((PlayerStats) FindObjectOfType(typeof (PlayerStats))).AddCoins (sM.ContentCoinPack(0));
 			StartCoroutine (TellPlayerPurchaseSucceeded (
 					"CONGRATULATIONS!\n\nYou have " + string.Format ("{0:#,###}", sM.ContentCoinPack (0)) + " coins\n\nSpend them wisely!\n",
 					rC.GetCoinImage (sM.ContentCoinPack (0))));
 
 		} else if (String.Equals(args.purchasedProduct.definition.id, snProductIDCoinPack1, StringComparison.Ordinal)) {
-			((PlayerStats) FindObjectOfType(typeof (PlayerStats))).AddCoins ((int) (sM.ContentCoinPack(1)));
+			((PlayerStats) FindObjectOfType(typeof (PlayerStats))).AddCoins (sM.ContentCoinPack(1));
 			StartCoroutine (TellPlayerPurchaseSucceeded (
 					"CONGRATULATIONS!\n\nYou have " + string.Format ("{0:#,###}", sM.ContentCoinPack (1)) + " coins\n\nSpend them wisely!\n",
 					rC.GetCoinImage (sM.ContentCoinPack (1))));
 
 		} else if (String.Equals(args.purchasedProduct.definition.id, snProductIDCoinPack2, StringComparison.Ordinal)) {
-			((PlayerStats) FindObjectOfType(typeof (PlayerStats))).AddCoins ((int) (sM.ContentCoinPack(2)));
+			((PlayerStats) FindObjectOfType(typeof (PlayerStats))).AddCoins (sM.ContentCoinPack(2));
 			StartCoroutine (TellPlayerPurchaseSucceeded (
 					"CONGRATULATIONS!\n\nYou have " + string.Format ("{0:#,###}", sM.ContentCoinPack (2)) + " coins\n\nSpend them wisely!\n",
 					rC.GetCoinImage (sM.ContentCoinPack (2))));
 
 		} else if (String.Equals(args.purchasedProduct.definition.id, snProductIDCoinPack3, StringComparison.Ordinal)) {
-			((PlayerStats) FindObjectOfType(typeof (PlayerStats))).AddCoins ((int) (sM.ContentCoinPack(3)));
+			((PlayerStats) FindObjectOfType(typeof (PlayerStats))).AddCoins (sM.ContentCoinPack(3));
 			StartCoroutine (TellPlayerPurchaseSucceeded (
 					"CONGRATULATIONS!\n\nYou have " + string.Format ("{0:#,###}", sM.ContentCoinPack (3)) + " coins\n\nSpend them wisely!\n",
 					rC.GetCoinImage (sM.ContentCoinPack (3))));
 
 		} else if (String.Equals(args.purchasedProduct.definition.id, snProductIDCoinPack4, StringComparison.Ordinal)) {
-			((PlayerStats) FindObjectOfType(typeof (PlayerStats))).AddCoins ((int) (sM.ContentCoinPack(4)));
+			((PlayerStats) FindObjectOfType(typeof (PlayerStats))).AddCoins (sM.ContentCoinPack(4));
 			StartCoroutine (TellPlayerPurchaseSucceeded (
 					"CONGRATULATIONS!\n\nYou have " + string.Format ("{0:#,###}", sM.ContentCoinPack (4)) + " coins\n\nSpend them wisely!\n",
 					rC.GetCoinImage (sM.ContentCoinPack (4))));
 
 		} else if (String.Equals(args.purchasedProduct.definition.id, snProductIDCoinPack5, StringComparison.Ordinal)) {
-			((PlayerStats) FindObjectOfType(typeof (PlayerStats))).AddCoins ((int) (sM.ContentCoinPack(5)));
+			((PlayerStats) FindObjectOfType(typeof (PlayerStats))).AddCoins (sM.ContentCoinPack(5));
 			StartCoroutine (TellPlayerPurchaseSucceeded (
 					"CONGRATULATIONS!\n\nYou have " + string.Format ("{0:#,###}", sM.ContentCoinPack (5)) + " coins\n\nSpend them wisely!\n",
 					rC.GetCoinImage (sM.ContentCoinPack (5))));

@@ -1095,7 +1095,7 @@ public class Tutorial : MonoBehaviour {
 	}	
 
 	private void ShowTutorialMessage () {		
-		((TextMesh)(infoBox.transform.FindChild ("Message")).GetComponent<TextMesh>()).text = tutorialMessage[tutorialStep];
+		infoBox.transform.FindChild ("Message").GetComponent<TextMesh>().text = tutorialMessage[tutorialStep];
 		float infoBoxLocY;
 		// The challenge-frame tip (-3) moves the box to a quarter of the world height so that it
 		// doesn't cover the frame the finger points to.

@@ -1190,14 +1190,14 @@ public class WallManager : MonoBehaviour
 	 	if(levNum > 0)
 		{
              LeanTween.scale(levelDisplayObject[levNum], new Vector3(0.0f, 0.0f, levelDisplayObject[levNum].transform.localScale.z), 0.5f);
-  	         iTween.RotateBy(levelDisplayObject[levNum], iTween.Hash("z", (int)1,"time", 0.5f, "easetype", iTween.EaseType.easeOutQuad));		
+  	         iTween.RotateBy(levelDisplayObject[levNum], iTween.Hash("z", 1,"time", 0.5f, "easetype", iTween.EaseType.easeOutQuad));		
 			
 			yield return new WaitForSeconds(0.5f);
 			
 			SetWallLevel(levNum);
 			// Regrows to the standard level size, not to whatever scale the tile had before.
 			LeanTween.scale(levelDisplayObject[levNum], new Vector3(levelWidth, levelHeight, levelDisplayObject[levNum].transform.localScale.z), 0.75f);
-  	       iTween.RotateBy(levelDisplayObject[levNum], iTween.Hash("z", (int)-1,"time", 0.75f, "easetype", iTween.EaseType.easeOutQuad));		
+  	       iTween.RotateBy(levelDisplayObject[levNum], iTween.Hash("z", -1,"time", 0.75f, "easetype", iTween.EaseType.easeOutQuad));		
 			
 			yield return new WaitForSeconds(0.8f);
 		}
@@ -1205,14 +1205,14 @@ public class WallManager : MonoBehaviour
 		{
 			int geniusLev = levNum * -1;
 			LeanTween.scale(geniusDisplayObject[geniusLev], new Vector3(0.0f, 0.0f, geniusDisplayObject[geniusLev].transform.localScale.z), 0.5f);
-  	       iTween.RotateBy(geniusDisplayObject[geniusLev], iTween.Hash("z", (int)1,"time", 0.5f, "easetype", iTween.EaseType.easeOutQuad));		
+  	       iTween.RotateBy(geniusDisplayObject[geniusLev], iTween.Hash("z", 1,"time", 0.5f, "easetype", iTween.EaseType.easeOutQuad));		
 			
 			yield return new WaitForSeconds(0.5f);
 			
 			SetWallChallenge(geniusLev);
 			// Genius tiles are square, sized by levelHeight on both axes to match BuildWall.
 			LeanTween.scale(geniusDisplayObject[geniusLev], new Vector3(levelHeight, levelHeight, geniusDisplayObject[geniusLev].transform.localScale.z), 0.75f);
-  	        iTween.RotateBy(geniusDisplayObject[geniusLev], iTween.Hash("z", (int)-1,"time", 0.75f, "easetype", iTween.EaseType.easeOutQuad));		
+  	        iTween.RotateBy(geniusDisplayObject[geniusLev], iTween.Hash("z", -1,"time", 0.75f, "easetype", iTween.EaseType.easeOutQuad));		
 			
 			yield return new WaitForSeconds(0.8f);
 			
