@@ -16,9 +16,9 @@ public class ExampleBehaviourScript : MonoBehaviour
 
 		// Place the cube at the origin
 		// Also need to Setup the Box Collider to be set to LayerTouch, and checked that it is a trigger.
-		Vector3 scale = new Vector3 (0,0,0);
+		Vector3 origin = new Vector3 (0,0,0);
 		// Needs a "Cube" object in the scene; without it Find returns null and this line throws.
-		cube.transform.position = scale;
+		cube.transform.position = origin;
 
 		// Set up original scales fo each button so that we can return to normal size after a touch
 		origCubeScale = cube.transform.localScale;	

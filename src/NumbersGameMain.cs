@@ -1402,8 +1402,7 @@ public class NumbersGameMain : MonoBehaviour
 				yield return new WaitForSeconds (0.25f);
 
 				// Show you won cups animation
-				string messageToShow = string.Empty;
-				gM.ShowLevelWon (messageToShow);
+				gM.ShowLevelWon (string.Empty);
 				yield return new WaitForSeconds (2.25f);
 
 				// Apply bonus swipe score                				
@@ -1710,8 +1709,7 @@ public class NumbersGameMain : MonoBehaviour
 				hL.RemoveHighlighter ();
 				
 				// Show you won cups animation
-				string messageToShow = "";
-				gM.ShowLevelWon (messageToShow);
+				gM.ShowLevelWon ("");
 				yield return new WaitForSeconds (2.25f);
 				if (currentLevel != 100000) {
 				sE.DarkenScreen ();
@@ -2085,8 +2083,7 @@ public class NumbersGameMain : MonoBehaviour
 			return;
 		}
 		
-		bool cancelKeyPressed = false;
-		if (cancelKeyPressed || Input.GetKeyDown (KeyCode.Escape)) {
+		if (Input.GetKeyDown (KeyCode.Escape)) {
 			// Update this for any more states which need to decide the path back
 			Messenger m = Messenger.GetTop ();
 			if (m != null) {
