@@ -158,10 +158,10 @@ public class Economy : MonoBehaviour
         bool receivedAllData = true;
 
         Firebase f = Firebase.CreateNew("economy-db.example", "");
-        Firebase Economy = f.Child("Economy");
+        Firebase economyNode = f.Child("Economy");
 
         // Check for updated sectionCost version - only update if the is one in cloud and inc number of current version
-        yield return StartCoroutine(GetCloudData(Economy.Child("SectionCoins").Child("Version")));
+        yield return StartCoroutine(GetCloudData(economyNode.Child("SectionCoins").Child("Version")));
         if (cloudRetrievalState == 1)
         {
             sectionVersion = PlayerPrefs.GetInt("sectionVersion", 0);
@@ -173,7 +173,7 @@ public class Economy : MonoBehaviour
             if (latestSectionVersion != sectionVersion)
             {
                 // Have a new costs list to get
-                yield return StartCoroutine(GetCloudData(Economy.Child("SectionCoins")));
+                yield return StartCoroutine(GetCloudData(economyNode.Child("SectionCoins")));
                 if (cloudRetrievalState == 1)
                 {
                     // populate sectionCoins with numbers from cloud
@@ -200,7 +200,7 @@ public class Economy : MonoBehaviour
             receivedAllData = false;
 
         // Check for updated ChallengeCost version - only update if the is one in cloud and inc number of current version
-        yield return StartCoroutine(GetCloudData(Economy.Child("ChallengeCoins").Child("Version")));
+        yield return StartCoroutine(GetCloudData(economyNode.Child("ChallengeCoins").Child("Version")));
         if (cloudRetrievalState == 1)
         {
             challengeVersion = PlayerPrefs.GetInt("challengeVersion", 0);
@@ -209,7 +209,7 @@ public class Economy : MonoBehaviour
             if (latestChallengeVersion != challengeVersion)
             {
                 // Have a new costs list to get
-                yield return StartCoroutine(GetCloudData(Economy.Child("ChallengeCoins")));
+                yield return StartCoroutine(GetCloudData(economyNode.Child("ChallengeCoins")));
                 if (cloudRetrievalState == 1)
                 {
                     // populate challengeCoins with numbers from cloud
@@ -235,7 +235,7 @@ public class Economy : MonoBehaviour
             receivedAllData = false;
 
         // Check for updated HelperCost version - only update if the is one in cloud and inc number of current version
-        yield return StartCoroutine(GetCloudData(Economy.Child("HelperCost").Child("Version")));
+        yield return StartCoroutine(GetCloudData(economyNode.Child("HelperCost").Child("Version")));
         if (cloudRetrievalState == 1)
         {
             helperVersion = PlayerPrefs.GetInt("helperVersion", 0);
@@ -244,7 +244,7 @@ public class Economy : MonoBehaviour
             if (latestHelperVersion != helperVersion)
             {
                 // Have a new costs list to get
-                yield return StartCoroutine(GetCloudData(Economy.Child("HelperCost")));
+                yield return StartCoroutine(GetCloudData(economyNode.Child("HelperCost")));
                 if (cloudRetrievalState == 1)
                 {
                     // populate powerOpCost with numbers from cloud
@@ -289,7 +289,7 @@ public class Economy : MonoBehaviour
 
         // Check for updated FBConnectionCoin in cloud number.
 
-        yield return StartCoroutine(GetCloudData(Economy.Child("FBConnectionCoins")));
+        yield return StartCoroutine(GetCloudData(economyNode.Child("FBConnectionCoins")));
         if (cloudRetrievalState == 1)
         {
             // The bonus has no version and is overwritten on every successful refresh.

@@ -147,7 +147,7 @@ public class FacebookCallbacks : MonoBehaviour {
     }
 
     private void OnLoggedIn () {
-        FriendsManager h = FindObjectOfType(typeof(FriendsManager)) as FriendsManager;
+        FriendsManager fM = FindObjectOfType(typeof(FriendsManager)) as FriendsManager;
 
         Debug.Log ("We are logged in to FB");
         // The first-login path defers setting facebookConnected and the player ID until
@@ -164,8 +164,8 @@ public class FacebookCallbacks : MonoBehaviour {
         }
         else {
             facebookConnected = true;
-            h.SetPlayerID(AccessToken.CurrentAccessToken.UserId);
-            h.RefreshFriendData(true);
+            fM.SetPlayerID(AccessToken.CurrentAccessToken.UserId);
+            fM.RefreshFriendData(true);
         }
 
     }
@@ -198,11 +198,11 @@ public class FacebookCallbacks : MonoBehaviour {
     }
 
     private void GetFBInfoCallback (IGraphResult result) {
-        FriendsManager h = FindObjectOfType(typeof(FriendsManager)) as FriendsManager;
+        FriendsManager fM = FindObjectOfType(typeof(FriendsManager)) as FriendsManager;
 
         if (result.Error!=null) {
             Debug.Log("Error in getting player info from FB: " + result.Error.ToString());
-            h.friendDataFailedToLoad = true;
+            fM.friendDataFailedToLoad = true;
             return;
         }
 
@@ -212,30 +212,30 @@ public class FacebookCallbacks : MonoBehaviour {
         if (result.ResultDictionary != null) {
 
             // Fill up list of friends and their ids with FB friends that have downloaded this game
-            List<object> scores = new List<object>();
+            List<object> friends = new List<object>();
             object friendsObj;
 
             if (result.ResultDictionary.TryGetValue("friends", out friendsObj)) {
 
-                scores = (List<object>) ((Dictionary<string, object>)friendsObj)["data"];
+                friends = (List<object>) ((Dictionary<string, object>)friendsObj)["data"];
 
-                for (int i = 0; i < scores.Count; i++)
+                for (int i = 0; i < friends.Count; i++)
                 {
-                    var entry = (Dictionary<string, object>) scores[i];
-                    var score = new Dictionary<string, string>();
-                    score["id"] = (string)entry["id"];
-                    score["first_name"] = (string)entry["first_name"];
+                    var entry = (Dictionary<string, object>) friends[i];
+                    var friend = new Dictionary<string, string>();
+                    friend["id"] = (string)entry["id"];
+                    friend["first_name"] = (string)entry["first_name"];
                 }
             }
 
                 // Called even when the "friends" key is absent, passing an empty list. Only the
                 // player's first name is read here; the loop above builds per-friend dictionaries
                 // that are not passed on.
-                h.LoadFriendData(result.ResultDictionary["first_name"].ToString(), scores );
+                fM.LoadFriendData(result.ResultDictionary["first_name"].ToString(), friends );
         }
         else {
             Debug.Log ("FB Result Dictionary is NULL");
-            h.friendDataFailedToLoad = true;
+            fM.friendDataFailedToLoad = true;
         }
     }
             
@@ -272,10 +272,10 @@ public class FacebookCallbacks : MonoBehaviour {
             return;
         }
 
-        FriendsManager h = FindObjectOfType(typeof(FriendsManager)) as FriendsManager;
+        FriendsManager fM = FindObjectOfType(typeof(FriendsManager)) as FriendsManager;
 
         // Slot 0 of friendDisplayObject holds the player's own picture, so the index f is ignored.
-        h.friendDisplayObject[0].GetComponent<Renderer>().material.mainTexture = texture;
+        fM.friendDisplayObject[0].GetComponent<Renderer>().material.mainTexture = texture;
 
     }
 
@@ -285,10 +285,10 @@ public class FacebookCallbacks : MonoBehaviour {
             return;
         }
 
-        FriendsManager h = FindObjectOfType(typeof(FriendsManager)) as FriendsManager;
+        FriendsManager fM = FindObjectOfType(typeof(FriendsManager)) as FriendsManager;
 
         // f selects the display slot, so it must be a valid index into friendDisplayObject.
-        h.friendDisplayObject[f].GetComponent<Renderer>().material.mainTexture = texture;
+        fM.friendDisplayObject[f].GetComponent<Renderer>().material.mainTexture = texture;
 
     }
 

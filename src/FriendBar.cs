@@ -42,7 +42,7 @@ public class FriendBar : MonoBehaviour
 	bool						amScrolling;
 	bool						amDragging;
 	float						lastDeltaTime;
-	float						lastDeltaY;
+	float						lastDeltaX;
 	float						scrollVelocity;
 	float						inertiaDuration = 1.0f;
 	float						timeTouchPhaseEnded;
@@ -119,9 +119,9 @@ public class FriendBar : MonoBehaviour
 		
 		// Reads the frame width after the rescale above, so the spacing matches the pictures as
 		// they will be drawn.
-		float picHeight = fM.friendDisplayObject[friendOrder[0]].transform.FindChild("Frame").GetComponent<Renderer>().bounds.size.x;
+		float frameWidth = fM.friendDisplayObject[friendOrder[0]].transform.FindChild("Frame").GetComponent<Renderer>().bounds.size.x;
 		
-		newFriendScale.x = newFriendScale.y = picHeight;
+		newFriendScale.x = newFriendScale.y = frameWidth;
 		
 		gapWidth = newFriendScale.x*0.2f;
 		picWidth = newFriendScale.x;
@@ -746,9 +746,8 @@ public class FriendBar : MonoBehaviour
 						amDragging = true;
 					}
 					
-					// Despite its name, this stores the horizontal drag delta used for the fling
-					// speed.
-					lastDeltaY = t.deltaPosition.x;
+					// The horizontal drag delta, used for the fling speed.
+					lastDeltaX = t.deltaPosition.x;
 					
 					// Converts pixels to world units using the height ratio.
 					friendsPos.x += t.deltaPosition.x * (wC.worldHeight/Screen.height);
@@ -787,12 +786,12 @@ public class FriendBar : MonoBehaviour
 						if(lastDeltaTime < 0.01f)
 						lastDeltaTime = 0.01f;
 						
-						scrollVelocity = (int)((lastDeltaY * (wC.worldHeight/Screen.height)) / lastDeltaTime);
+						scrollVelocity = (int)((lastDeltaX * (wC.worldHeight/Screen.height)) / lastDeltaTime);
 						timeTouchPhaseEnded = Time.time;
 						
 						amDragging = false;
 						amScrolling = true;
-						lastDeltaY = lastDeltaTime = 0.0f;
+						lastDeltaX = lastDeltaTime = 0.0f;
 					}
 				}
 			}

@@ -2133,9 +2133,9 @@ public class NumbersGameMain : MonoBehaviour
 						}
 					} else {
 						// Switch back to the store
-						TabManager tM = (TabManager)FindObjectOfType (typeof(TabManager));
-						if (tM != null && !tM.isSwitching) {
-							StartCoroutine (tM.SwitchTabs (tM.currentTabConfig));        
+						TabManager tbM = (TabManager)FindObjectOfType (typeof(TabManager));
+						if (tbM != null && !tbM.isSwitching) {
+							StartCoroutine (tbM.SwitchTabs (tbM.currentTabConfig));        
 						}
 					}
 				}

@@ -909,8 +909,8 @@ public class PowerOpManager : MonoBehaviour
         }
         else
         {
-            StoreManager sM = (StoreManager)FindObjectOfType(typeof(StoreManager));
-            yield return StartCoroutine(sM.GetMoreCoins());
+            StoreManager stM = (StoreManager)FindObjectOfType(typeof(StoreManager));
+            yield return StartCoroutine(stM.GetMoreCoins());
             toolPurchaseState = WaitingForInput;
         }
         yield break;

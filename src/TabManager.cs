@@ -51,7 +51,7 @@ public class TabManager : MonoBehaviour {
 	
 	public float InitTabs() {
 		int i;
-		float tWidth, xPos;
+		float tHeight, xPos;
 		GameObject tabPrefab = (GameObject)Resources.Load ("MENU/Tab", typeof(GameObject));
 
 		// Starts at the centre of the first quarter, e.g. width 8 puts the first tab at left edge
@@ -96,18 +96,18 @@ public class TabManager : MonoBehaviour {
 		(tabDisplayObjects[3].transform.FindChild ("Icon")).GetComponent<Renderer>().material.mainTexture = tabIcons;
 
 		// The tab's height is returned so callers can size the other panels to match.
-		tWidth = tabDisplayObjects [0].transform.GetComponent<Renderer>().bounds.size.y;		// return to resize other panel objects to our current height
-		yRise = tWidth * 0.2f;								// how far up screen to lift each tab to 'light it up'
+		tHeight = tabDisplayObjects [0].transform.GetComponent<Renderer>().bounds.size.y;		// return to resize other panel objects to our current height
+		yRise = tHeight * 0.2f;								// how far up screen to lift each tab to 'light it up'
 		// Sets the tab bar a third of a tab height up from the bottom of the view, then scales
 		// that by 1.01.
-		yOffset = (((wC.worldHeight / 2) - (tWidth/3)) * 1.01f);
+		yOffset = (((wC.worldHeight / 2) - (tHeight/3)) * 1.01f);
 
 		badgeScale = ((tabDisplayObjects [0].transform.FindChild ("Badge"))).transform.localScale;
 
 		isSwitching = false;
 		
 		currentTabConfig = Unselected;
-		return tWidth;
+		return tHeight;
 	}
 	
 	
