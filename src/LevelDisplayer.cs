@@ -2892,18 +2892,18 @@ public void HighlightCapturableSquares(Texture t) {
 			if (lM.levelMap[x,y] >= (int) LevelManager.level.CAPTURE && !lM.levelDone[x,y]) {
 
 				// check if haven't  done this square
-				int day;
-				bool flag = false;
+				int slot;
+				bool hasTarget = false;
 				// A cell counts as capturable when any of its three levelTarget slots is not -1.
-				for (day = 0; day<3; day++) {
-					if (lM.levelTarget[x,y,day] != -1) {
+				for (slot = 0; slot<3; slot++) {
+					if (lM.levelTarget[x,y,slot] != -1) {
 
-						flag = true;
+						hasTarget = true;
 						break;
 					}
 				}
 
-				if (flag) {	
+				if (hasTarget) {	
 
 					// make sure it's enabled so we can animate it
 					if (!squareDisplayObject[x,y].GetComponent<Renderer>().enabled) {
@@ -2930,18 +2930,18 @@ public void UnhighlightCapturableSquares() {
 			if (lM.levelMap[x,y] >= (int) LevelManager.level.CAPTURE && !lM.levelDone[x,y]) {
 
 				// we want the other to be interactive...so, check!		
-				int day;
-				bool flag = false;
+				int slot;
+				bool hasTarget = false;
 
-				for (day = 0; day<3; day++) {
-					if (lM.levelTarget[x,y,day] != -1) {
+				for (slot = 0; slot<3; slot++) {
+					if (lM.levelTarget[x,y,slot] != -1) {
 
-						flag = true;
+						hasTarget = true;
 						break;
 					}
 				}
 
-				if (flag) {
+				if (hasTarget) {
 
 					squareMustBeRendered[x,y]=false;
 					hL.DisableRenderer(x,y);	// if still renderering for highlight, just turn that off

@@ -1978,22 +1978,22 @@ public class LevelPlayer : MonoBehaviour {
 		PlayerPrefs.SetString("previousGradeOnWall", gM.previousGradeOnWall);
 		PlayerPrefs.SetString("previousGradePlayed", gM.previousGradePlayed);
 		int i;
-		int[] iA = new int[4];
-		int[] iA2 = new int[4];
+		int[] opTypes = new int[4];
+		int[] opCounts = new int[4];
 		for (i = 0; i < 4; i++){
-			iA[i] = lM.operatorInfo[i, 0];
-			iA2[i] = lM.operatorInfo[i, 1];
+			opTypes[i] = lM.operatorInfo[i, 0];
+			opCounts[i] = lM.operatorInfo[i, 1];
 		}
-		PlayerPrefsX.SetIntArray("opTypes", iA);
-		PlayerPrefsX.SetIntArray("opCounts", iA2);
-		int[] iA3 = new int[3];
-		int[] iA4 = new int[3];
+		PlayerPrefsX.SetIntArray("opTypes", opTypes);
+		PlayerPrefsX.SetIntArray("opCounts", opCounts);
+		int[] powerOpTypes = new int[3];
+		int[] powerOpCounts = new int[3];
 		for (i = 0; i < 3; i++){
-			iA3[i] = lM.powerOpInfo[i, 0];
-			iA4[i] = lM.powerOpInfo[i, 1];
+			powerOpTypes[i] = lM.powerOpInfo[i, 0];
+			powerOpCounts[i] = lM.powerOpInfo[i, 1];
 		}
-		PlayerPrefsX.SetIntArray("powerOpTypes", iA3);
-		PlayerPrefsX.SetIntArray("powerOpCounts", iA4);
+		PlayerPrefsX.SetIntArray("powerOpTypes", powerOpTypes);
+		PlayerPrefsX.SetIntArray("powerOpCounts", powerOpCounts);
 		PlayerPrefs.SetInt("currentChallenge", cM.currentPrizeChallenge);
 		// savedGame is set last, so a save that was cut short is never marked as valid.
 		PlayerPrefsX.SetBool("savedGame", true);
