@@ -592,7 +592,7 @@ public class ChallengeManager : MonoBehaviour {
 				break;				
 		}
 		
-		// A timer is added only when neither multiply nor divide is set to 0.
+		// A timer is added only when both multiply and divide are set to 0.
 		if ((difficulty == Medium && UnityEngine.Random.Range(0,100) < 10)
 		    || (difficulty == Hard && UnityEngine.Random.Range(0,100) < 20)) {
 			// Decide if we want to imposing a timer

@@ -625,8 +625,8 @@ public class CustomPerformance : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Reports whether the most recent game at a level was a win. Both 1 and 2 count as a win, and
-	/// any other stored value, including 0 and -1, counts as a loss. It returns false for a level
+	/// Reports whether the most recent game at a level was a win. Only a stored 0 counts as a loss;
+	/// any other value counts as a win. It returns false for a level
 	/// with no games or an unknown difficulty.
 	/// </summary>
 	public bool lastGameWon (int difficulty) {

@@ -128,7 +128,7 @@ public class Diploma : MonoBehaviour
 			TimeSpan difference = DateTime.Now - timeForNewDiploma;
 			int diplomasToBeGiven;  // Number of diplomas to be awarded because game has updated after the time so they should have earned them
 			
-			// Skillfull calculations.  Add one for first one, then normal calc for number to follow 1200 (20 mins).  e.g. if 2500 then 2 diplomas (1 + (2500 /1200))		
+			// Skillfull calculations.  Add one for first one, then normal calc for number to follow 1200 (20 mins).  e.g. if 2500 then 3 diplomas (1 + (2500 /1200))		
 			diplomasToBeGiven = 1 + (int)difference.TotalSeconds / (DiplomaGenerationTime * 60);
 			
 			numDiplomas += diplomasToBeGiven;

@@ -157,8 +157,8 @@ public class FacebookCallbacks : MonoBehaviour {
             // Give them coins just for connecting with FB (first time only)
             StartCoroutine( ClaimFBCoins() );
 
-            // The flag is cleared and saved before the coin coroutine runs, so the bonus is paid
-            // at most once even if that coroutine is interrupted.
+            // The flag is cleared and saved once the coin coroutine has started, before it pays,
+            // so the bonus is paid at most once even if that coroutine is interrupted.
             haveNeverConnectedToFacebook = false;
             PlayerPrefsX.SetBool("haveNeverConnectedToFacebook", false );
         }

@@ -158,8 +158,8 @@ public class FriendBar : MonoBehaviour
 		displayCup = false;
 		else
 		{
-			// Cups are shown only if the leader (friendOrder[0]'s row is not used here; row 0 is
-			// the player) has a positive score; a zero or unplayed score hides all cups.
+			// Cups are shown only if the player (row 0) has a positive score; a zero or unplayed
+			// score hides all cups.
 			if(level > 0)
 			friendScore = fM.friendScores[0,level];
 			else

@@ -951,7 +951,7 @@ public class GoalManager : MonoBehaviour {
 		reportCardScore.text = "0";
 		
 		for (i = 0; i < 8; i++) {
-			// Score labels run from Score7 for C down to Score0 for A+.
+			// Score labels run from Score7 for A+ down to Score0 for C.
 			reportCardDisplayObject.transform.FindChild("Score" + (7-i)).GetComponent<TextMesh>().text = string.Format("{0:#,##0}", GetScoreFromRating(GetRatingFromValue(8-i), lM.cGradeScore, lM.aPlusGradeScore));
 		}
 		

@@ -803,7 +803,7 @@ public void SetSquare(int x,int y) {	// sets the level squares to the correct im
 		else {
 			// Values over 9 use the big image of their last digit: 47 gives 47 - 40 = 7, and 90
 			// gives 0.
-			squareDisplayObject[x,y].GetComponent<Renderer>().material.mainTexture = capturedBigSquare[val-(val/10)*10];	// if 90, will then be 9
+			squareDisplayObject[x,y].GetComponent<Renderer>().material.mainTexture = capturedBigSquare[val-(val/10)*10];	// if 90, will then be 0
 		}	
 		// Runs as a coroutine on the Highlighter, so the unhighlight can finish over later frames.
 		StartCoroutine(hL.UnHighlightSquare(x,y));
@@ -1157,9 +1157,9 @@ aScore = gM.GetScoreFromRating("A",lM.cGradeScore,lM.aPlusGradeScore);
 	// The bar maps aScore to 75% of the world width, so wC.worldWidth / (aScore / 0.75) is world
 	// units per point. aScore must be positive. Example: width 10, C at 400, B at 700, A at 1000
 	// gives 0.0075 per point. The badges sit at -5 + 3 = -2, -5 + 5.25 = 0.25 and -5 + 7.5 = 2.5.
-	oneStarDisplayObject.transform.position = new Vector3(-(wC.worldWidth/2) + ((lM.cGradeScore)* (wC.worldWidth/(aScore/0.75f))), oneStarDisplayObject.transform.position.y,scoreBoardDisplayObject.transform.position.z-0.65f); // badge A position
+	oneStarDisplayObject.transform.position = new Vector3(-(wC.worldWidth/2) + ((lM.cGradeScore)* (wC.worldWidth/(aScore/0.75f))), oneStarDisplayObject.transform.position.y,scoreBoardDisplayObject.transform.position.z-0.65f); // badge C position
 	twoStarDisplayObject.transform.position = new Vector3(-(wC.worldWidth/2) + ((bScore) *(wC.worldWidth/(aScore/0.75f))),twoStarDisplayObject.transform.position.y,scoreBoardDisplayObject.transform.position.z-0.65f);					// badge B position	
-	threeStarDisplayObject.transform.position = new Vector3(-(wC.worldWidth/2) + ((aScore) * (wC.worldWidth/(aScore/0.75f))),threeStarDisplayObject.transform.position.y,scoreBoardDisplayObject.transform.position.z-0.65f);				// badge C position in the world
+	threeStarDisplayObject.transform.position = new Vector3(-(wC.worldWidth/2) + ((aScore) * (wC.worldWidth/(aScore/0.75f))),threeStarDisplayObject.transform.position.y,scoreBoardDisplayObject.transform.position.z-0.65f);				// badge A position in the world
 
 		// restart is passed as a string inside an object array, because that is how ScoreDisplayed
 		// reads it back.

@@ -11,7 +11,7 @@ using System.Collections.Generic;
 public class LevelManager : MonoBehaviour {
 
 	// Map codes held in levelMap. Squares in play are CAPTURE and above; a blocked square opens to
-	// the type 3 above it (BLOCK to CAPTURE, BLOCKCOLLECT to COLLECT, BLOCKTARGET to TARGET).
+	// its open type (BLOCK to CAPTURE, BLOCKCOLLECT to COLLECT, BLOCKTARGET to TARGET).
 	public enum level {
 		NONE = -4,
 		BLOCKTARGET = -3,

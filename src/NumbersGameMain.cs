@@ -484,8 +484,9 @@ public class NumbersGameMain : MonoBehaviour
 		if (validSavedGame) {
 			// Fade the music starting - onlhy when restoring a level
 			sM.KillCurrentTrack ();
-			// Music choice: track 4 for move-limited levels, track 2 for timed ones, and track 1
-			// for challenges and genius levels, since those are currentLevel 0 or below.
+			// Music choice: the normal track for move-limited levels, the speed track for timed ones
+			// (prize challenges, at 200000, take one of these too), and the genius track for genius
+			// levels, which are below 0.
 			if (currentLevel > 0) {
 				if (lM.timer == 0) {	
 					sM.PlayTrack (SoundManager.NormalLevel);
@@ -1678,8 +1679,8 @@ public class NumbersGameMain : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Same result codes as PlayingLevel, but challenges never cost diplomas. Every path that
-	/// returns to the loading screen restores the player's saved helpers.
+	/// Same result codes as PlayingLevel, but challenges never cost diplomas. For prize challenges,
+	/// every path that returns to the loading screen restores the player's saved helpers.
 	/// </summary>
 	IEnumerator PlayingChallenge ()
 	{

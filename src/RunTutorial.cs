@@ -65,7 +65,7 @@ public class RunTutorial : MonoBehaviour {
 		
 		if (tU.tutorialDone[tutorialType] == true || cF.isBought == true){
 			sE.WipeScreen(1);
-			// Gives the one-second screen wipe time to cover the screen before level and camera
+			// Gives the screen wipe time to cover the screen before level and camera
 			// change underneath it.
 			yield return new WaitForSeconds(1.0f);
 

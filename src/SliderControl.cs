@@ -44,7 +44,7 @@ public class SliderControl : MonoBehaviour {
 		minX = bar.transform.position.x - bar.GetComponent<Renderer>().bounds.size.x/2;
 		maxX = bar.transform.position.x + bar.GetComponent<Renderer>().bounds.size.x/2;
 		rangeX = maxX-minX;
-		// Unused by the shown code; these lie outside the bar, at ±95% of its width from the
+		// Unused; these lie outside the bar, at ±95% of its width from the
 		// centre.
 		snapMaxX = minX+(rangeX/2) + (rangeX*0.95f);
 		snapMinX = minX+(rangeX/2) - (rangeX*0.95f);

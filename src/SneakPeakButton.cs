@@ -16,7 +16,7 @@ public class SneakPeakButton : MonoBehaviour {
 	}
 	
 	void OnTap() {
-		// beingTapped is never set in the shown code, so this check never returns early.
+		// beingTapped is never set, so this check never returns early.
 		if (beingTapped)
 			return;
 		

@@ -82,9 +82,9 @@ public class SoundManager : MonoBehaviour {
 	void Start () {
 		speaker = GetComponents<AudioSource>();
 
-		// The last AudioSource is kept for music, and the test channel is the highest effect
-		// channel. So effects can also land on the test channel. At least three AudioSource
-		// components are needed, or testChannel becomes -1.
+		// The second-to-last AudioSource is kept for music (the last one is not used), and the
+		// test channel is the highest effect channel. So effects can also land on the test
+		// channel. At least three AudioSource components are needed, or testChannel becomes -1.
 		numChannels = speaker.Length - 2;
 		musicChannel = numChannels;
 		testChannel = numChannels-1;
