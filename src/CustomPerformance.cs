@@ -554,7 +554,7 @@ public class CustomPerformance : MonoBehaviour {
 			if (percentage == 0) {
 				badge.transform.FindChild ("Rating").GetComponent<TextMesh> ().text = assistRating[6];
 				badge.GetComponent<Renderer> ().material.mainTexture = grayBadge;
-			} else if (percentage <= RecentTally) {
+			} else if (percentage <= 10) {
 				badge.transform.FindChild ("Rating").GetComponent<TextMesh> ().text = assistRating[5];
 				badge.GetComponent<Renderer> ().material.mainTexture = greenBadge;
 			} else if (percentage <= 25) {

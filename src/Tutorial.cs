@@ -55,8 +55,7 @@ public class Tutorial : MonoBehaviour {
 		                             	,new Vector3(0,0,-101f),Quaternion.identity) as GameObject;
 		pointingFingerObject = (GameObject) Resources.Load ("PointingFinger", typeof(GameObject));
 		pointingFingerObject = Instantiate (pointingFingerObject, wC.hidden, Quaternion.identity) as GameObject;
-		// Steps 0-116 are indexed directly. Constants 10-19 double as step indices, so the
-		// messages for those steps use the constant names.
+		// Steps 0-116 are indexed directly.
 		tutorialMessage = new string[117];
 		tutorialContinue = new bool[117];
 		tutorialPointer = new IntVector2[117,2];
@@ -104,38 +103,38 @@ public class Tutorial : MonoBehaviour {
 		tutorialContinue[8] = false;
 		tutorialMessage[9] = "";
 		tutorialPointerType[9] = 0;
-		tutorialMessage[TimerTut] = "Give it a try!\nMake five 4's";
-		tutorialPointerType[TimerTut] = 0;
-		tutorialContinue[TimerTut] = false;
-		tutorialMessage[ScoreTargetTut] = "";
-		tutorialPointerType[ScoreTargetTut] = 0;
-		tutorialMessage[SwapTut] = "You can now\nADD and SUBTRACT";
-		tutorialPointerType[SwapTut] = 0;
-		tutorialContinue[SwapTut] = true;
-		tutorialMessage[ShuffleTut] = "Select SUBTRACT";
-		tutorialPointerType[ShuffleTut] = -1;
-		tutorialContinue[ShuffleTut] = false;
-		tutorialMessage[NukeTut] = "Swiping now subtracts";
-		tutorialPointer[NukeTut,0] = new IntVector2(1,0);
-		tutorialPointer[NukeTut,1] = new IntVector2(0,0);
-		tutorialPointerType[NukeTut] = 3;
-		tutorialContinue[NukeTut] = false;
-		tutorialMessage[SnipeTut] = "Smallest is taken\nfrom the largest";
-		tutorialPointer[SnipeTut,0] = new IntVector2(2,1);
-		tutorialPointer[SnipeTut,1] = new IntVector2(3,1);
-		tutorialPointerType[SnipeTut] = 4;
-		tutorialContinue[SnipeTut] = false;
-		tutorialMessage[SpinTut] = "Make three more 3's\n<i>(Use add OR subtract)</i>";
-		tutorialPointerType[SpinTut] = 0;
-		tutorialContinue[SpinTut] = false;
-		tutorialMessage[HiScoreTut] = "";
-		tutorialPointerType[HiScoreTut] = 1;
-		tutorialMessage[Plus1Tut] = "A quick word about\nSCORING...";
-		tutorialPointerType[Plus1Tut] = 0;
-		tutorialContinue[Plus1Tut] = true;			
-		tutorialMessage[HelperTut] = "Score points by\nmaking numbers";
-		tutorialPointerType[HelperTut] = -4;
-		tutorialContinue[HelperTut] = true;
+		tutorialMessage[10] = "Give it a try!\nMake five 4's";
+		tutorialPointerType[10] = 0;
+		tutorialContinue[10] = false;
+		tutorialMessage[11] = "";
+		tutorialPointerType[11] = 0;
+		tutorialMessage[12] = "You can now\nADD and SUBTRACT";
+		tutorialPointerType[12] = 0;
+		tutorialContinue[12] = true;
+		tutorialMessage[13] = "Select SUBTRACT";
+		tutorialPointerType[13] = -1;
+		tutorialContinue[13] = false;
+		tutorialMessage[14] = "Swiping now subtracts";
+		tutorialPointer[14,0] = new IntVector2(1,0);
+		tutorialPointer[14,1] = new IntVector2(0,0);
+		tutorialPointerType[14] = 3;
+		tutorialContinue[14] = false;
+		tutorialMessage[15] = "Smallest is taken\nfrom the largest";
+		tutorialPointer[15,0] = new IntVector2(2,1);
+		tutorialPointer[15,1] = new IntVector2(3,1);
+		tutorialPointerType[15] = 4;
+		tutorialContinue[15] = false;
+		tutorialMessage[16] = "Make three more 3's\n<i>(Use add OR subtract)</i>";
+		tutorialPointerType[16] = 0;
+		tutorialContinue[16] = false;
+		tutorialMessage[17] = "";
+		tutorialPointerType[17] = 1;
+		tutorialMessage[18] = "A quick word about\nSCORING...";
+		tutorialPointerType[18] = 0;
+		tutorialContinue[18] = true;			
+		tutorialMessage[19] = "Score points by\nmaking numbers";
+		tutorialPointerType[19] = -4;
+		tutorialContinue[19] = true;
 		tutorialMessage[20] = "Score BONUS points\nby making ROWS";
 		tutorialPointerType[20] = -5;
 		tutorialContinue[20] = true;
@@ -258,7 +257,7 @@ public class Tutorial : MonoBehaviour {
 		tutorialPointerType[57] = 0;
 		tutorialContinue[57] = true;
 		tutorialMessage[58] = "";
-		tutorialPointerType[58] = TimerTut;
+		tutorialPointerType[58] = 10;
 		tutorialMessage[59] = "Now lets make numbers\nlarger than 9!";
 		tutorialPointerType[59] = 0;
 		tutorialContinue[59] = true;
@@ -351,7 +350,7 @@ public class Tutorial : MonoBehaviour {
 		tutorialPointerType[85] = 0;
 		tutorialContinue[85] = true;
 		tutorialMessage[86] = "";
-		tutorialPointerType[86] = SwapTut;
+		tutorialPointerType[86] = 12;
 		tutorialMessage[87] = "Here's how to SHUFFLE";
 		tutorialPointerType[87] = 0;
 		tutorialContinue[87] = true;
@@ -365,7 +364,7 @@ public class Tutorial : MonoBehaviour {
 		tutorialPointerType[90] = 0;
 		tutorialContinue[90] = true;
 		tutorialMessage[91] = "";
-		tutorialPointerType[91] = ShuffleTut;
+		tutorialPointerType[91] = 13;
 		tutorialMessage[92] = "Here's how to NUKE";
 		tutorialPointerType[92] = 0;
 		tutorialContinue[92] = true;
@@ -380,7 +379,7 @@ public class Tutorial : MonoBehaviour {
 		tutorialPointerType[95] = 0;
 		tutorialContinue[95] = true;
 		tutorialMessage[96] = "";
-		tutorialPointerType[96] = NukeTut;
+		tutorialPointerType[96] = 14;
 		tutorialMessage[97] = "Here's how to SNIPE";
 		tutorialPointerType[97] = 0;
 		tutorialContinue[97] = true;
@@ -395,7 +394,7 @@ public class Tutorial : MonoBehaviour {
 		tutorialPointerType[100] = 0;
 		tutorialContinue[100] = true;
 		tutorialMessage[101] = "";
-		tutorialPointerType[101] = SnipeTut;
+		tutorialPointerType[101] = 15;
 		tutorialMessage[102] = "Let's try our luck\nwith the SPIN";
 		tutorialPointerType[102] = 0;
 		tutorialContinue[102] = true;
@@ -410,7 +409,7 @@ public class Tutorial : MonoBehaviour {
 		tutorialPointerType[105] = 0;
 		tutorialContinue[105] = true;
 		tutorialMessage[106] = "";
-		tutorialPointerType[106] = SpinTut;
+		tutorialPointerType[106] = 16;
 		tutorialMessage[107] = "Here's how to use\nHI-SCORE";
 		tutorialPointerType[107] = 0;
 		tutorialContinue[107] = true;
@@ -424,7 +423,7 @@ public class Tutorial : MonoBehaviour {
 		tutorialPointerType[110] = 0;
 		tutorialContinue[110] = true;
 		tutorialMessage[111] = "";
-		tutorialPointerType[111] = HiScoreTut;
+		tutorialPointerType[111] = 17;
 		tutorialMessage[112] = "Here's how to use\nPLUS-1";
 		tutorialPointerType[112] = 0;
 		tutorialContinue[112] = true;
@@ -439,7 +438,7 @@ public class Tutorial : MonoBehaviour {
 		tutorialPointerType[115] = 0;
 		tutorialContinue[115] = true;
 		tutorialMessage[116] = "";
-		tutorialPointerType[116] = Plus1Tut;
+		tutorialPointerType[116] = 18;
 		tutorialStep = -1;
 		hasTouchedChallengeHighlighter = false;
 	}
@@ -471,8 +470,8 @@ public class Tutorial : MonoBehaviour {
 	public bool SwipeCorrectForTutorial (int direction, int x, int y) {
 		// Free-play goal steps accept any swipe. They must stay in step with the list in
 		// HideTutorialStep, which hides the goal for the same steps.
-		if (tutorialStep == TimerTut ||
-		    tutorialStep == SpinTut ||
+		if (tutorialStep == 10 ||
+		    tutorialStep == 16 ||
 		    tutorialStep == 33 ||
 		    tutorialStep == 41 ||
 		    tutorialStep == 46 ||
@@ -537,7 +536,7 @@ public class Tutorial : MonoBehaviour {
 			lP.currentOperator = lD.DisplayOperators(-1);
 		}
 		
-		if (tutorialStep == ShuffleTut ||
+		if (tutorialStep == 13 ||
 		    tutorialStep == 66) {			
 			lD.operatorDisplayObjects[1].GetComponent<OperatorController>().disabled = false;
 		}	
@@ -546,7 +545,7 @@ public class Tutorial : MonoBehaviour {
 			lD.operatorDisplayObjects[2].GetComponent<OperatorController>().disabled = false;
 		}	
 		
-		if (tutorialStep == SpinTut) {			
+		if (tutorialStep == 16) {			
 			lD.operatorDisplayObjects[0].GetComponent<OperatorController>().disabled = false;
 		}		
 		
@@ -593,10 +592,10 @@ public class Tutorial : MonoBehaviour {
 		if (tutorialStep == 5) {
 			lP.SetCascadeNumber(3);
 		}		
-		if (tutorialStep == NukeTut) {
+		if (tutorialStep == 14) {
 			lP.SetCascadeNumber(7);
 		}		
-		if (tutorialStep == SnipeTut) {
+		if (tutorialStep == 15) {
 			lP.SetCascadeNumber(4);
 		}		
 		if (tutorialStep == 27) {
@@ -621,8 +620,8 @@ public class Tutorial : MonoBehaviour {
 	public void HideTutorialStep () {
 		DeactivatePointer();
 		RemoveTutorialMessage();
-		if (tutorialStep == TimerTut ||
-		    tutorialStep == SpinTut ||
+		if (tutorialStep == 10 ||
+		    tutorialStep == 16 ||
 		    tutorialStep == 33 ||
 		    tutorialStep == 41 ||
 		    tutorialStep == 46 ||
@@ -1112,7 +1111,7 @@ public class Tutorial : MonoBehaviour {
 		if (tutorialContinue[tutorialStep]) {			
 			tutorialButton.SetActive (true);			
 			// Step 12 is "You can now ADD and SUBTRACT". Its button sits lower than the others.
-			if (tutorialStep == SwapTut) {
+			if (tutorialStep == 12) {
 				tutorialButton.transform.position = new Vector3 (0, -wC.worldHeight / 2 + lD.scorePanelHeight*0.75f, -4.86f);
 			} else {
 				tutorialButton.transform.position = new Vector3 (0, -wC.worldHeight / 2 + lD.scorePanelHeight, -4.86f);
@@ -1253,13 +1252,12 @@ public class Tutorial : MonoBehaviour {
 			tutorialStep = -1;
 			firstTutorialLevel = 300000;
 			lastTutorialLevel = 300002;			
-		} else if (nG.currentLevel == ScoreTut && !tutorialDone[ScoreTut]) {
-			// The step value reuses a constant whose number is the wanted index. HiScoreTut is 17,
-			// and the next step shown is 18, the scoring intro.
-			tutorialStep = HiScoreTut;
+		} else if (nG.currentLevel == 2 && !tutorialDone[ScoreTut]) {
+			// The next step shown is 18, the scoring intro.
+			tutorialStep = 17;
 			firstTutorialLevel = 300003;
 			lastTutorialLevel = 300003;
-		} else if (nG.currentLevel == SpinTut && !tutorialDone[MatchRowColTut]) {
+		} else if (nG.currentLevel == 16 && !tutorialDone[MatchRowColTut]) {
 			// Starting from the map screen begins one step later (step 24), so the "doing great"
 			// message on step 23 is skipped.
 			if (nG.state == "MapScreen") {
