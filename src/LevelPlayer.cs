@@ -386,7 +386,6 @@ public class LevelPlayer : MonoBehaviour {
 			nG.choiceMade = 0;
 		}
 
-		// Pause menu choices: 1 replays, 2 quits, 3 resumes.
 		if (gameState == Paused && pM.choiceMade > PauseMenu.NotChosen){
 			pM.HidePauseMenu();
 			if (pM.choiceMade == PauseMenu.Restart){

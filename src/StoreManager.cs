@@ -500,8 +500,7 @@ public class StoreManager : MonoBehaviour {
 
         
         itemHeight = storeItemPrefab.GetComponent<Renderer>().bounds.size.y;
-        // This assumes six items of equal height. It has to agree with the number of display
-        // objects made in Start.
+        // This assumes the items made in Start are all of this height.
         storeHeight = itemHeight * NumItems;
         
         if (storeHeight <= (wC.worldHeight - headerHeight - footerHeight))
