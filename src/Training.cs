@@ -104,17 +104,16 @@ public class Training : MonoBehaviour
         Debug.Log("Today is day num " + today.ToString());
 
         start = firstDayTrained;
-        // Unwraps a streak that crosses the new year: first 360, last 3 becomes last 368. The
-        // assignment also changes lastDayTrained itself, which the later comparisons use.
-        end = (lastDayTrained<firstDayTrained)? (lastDayTrained += 365) : lastDayTrained;
-        // Keeps today on the same unwrapped scale as lastDayTrained, e.g. today 2 against last 364
+        // Unwraps a streak that crosses the new year: first 360, last 3 gives end 368.
+        end = (lastDayTrained<firstDayTrained)? (lastDayTrained + 365) : lastDayTrained;
+        // Keeps today on the same unwrapped scale as end, e.g. today 2 against last 364
         // becomes 367.
-        if (today < lastDayTrained) today += 365;
+        if (today < end) today += 365;
         Debug.Log("first: " + start.ToString() + "  last: " + end.ToString() + "  today:" + today.ToString());
 
         // The calendar survives only if the last training was today or yesterday and the streak
         // started under 7 days ago; anything else wipes it.
-        if ((today - lastDayTrained <= 1)  && (today - start < 7) )      // IE trained today or yesterday.  Note the added 365 or today
+        if ((today - end <= 1)  && (today - start < 7) )      // IE trained today or yesterday.  Note the added 365 or today
         {
             trainingDay = 0;
             Debug.Log("Trained either today or yesterday, so loading local results");
@@ -199,8 +198,8 @@ public class Training : MonoBehaviour
         {
             targetContent.transform.FindChild("ButtonTrain").gameObject.SetActive(false);
             targetContent.transform.FindChild("Diplomas").gameObject.SetActive(false);
-            // lastDayTrained may be -1 or an unwrapped value above 365, so only an exact match
-            // with today's day-of-year shows the finished message.
+            // Only a day finished today (lastDayTrained equal to today's day-of-year) shows the
+            // finished message.
             if (lastDayTrained != System.DateTime.Today.DayOfYear)
             {
                 targetContent.transform.FindChild("Message").GetComponent<TextMesh>().text = "DAILY DIPLOMAS\nTrain every day else the calendar will reset";
@@ -231,13 +230,12 @@ public class Training : MonoBehaviour
         Color optionColor1 = new Color(245f/255f,245f/255f,245f/255f,1f);
         Color optionColor2 = new Color(82f/255f,87f/255f,95f/255f,1f);   
         
-        // Same new-year unwrapping as GetTrainingHistory; this again adds 365 to lastDayTrained in
-        // place, so repeated calls can keep growing it.
+        // Same new-year unwrapping as GetTrainingHistory.
         int start = firstDayTrained;
-        int end = (lastDayTrained<firstDayTrained)? (lastDayTrained += 365) : lastDayTrained;
+        int end = (lastDayTrained<firstDayTrained)? (lastDayTrained + 365) : lastDayTrained;
 
         int today = System.DateTime.Today.DayOfYear;
-        if (today < lastDayTrained) today += 365;
+        if (today < end) today += 365;
 
         if ((lastDayTrained == -1) || (firstDayTrained == -1))
         {
@@ -247,7 +245,7 @@ public class Training : MonoBehaviour
         {
             // Inclusive span, e.g. first 10 and last 12 gives 3 finished days drawn before today's
             // entry.
-            numDays = lastDayTrained - firstDayTrained + 1;
+            numDays = end - firstDayTrained + 1;
         }
 
         for (day=0; day<numDays; day++)
@@ -714,8 +712,7 @@ public class Training : MonoBehaviour
 
     public bool TrainingAvailable()
     {
-        // Compares against the raw day-of-year, so a lastDayTrained that was unwrapped past 365
-        // here always counts as available.
+        // Compares against the raw day-of-year that AnnounceResult stores.
         if (lastDayTrained == System.DateTime.Today.DayOfYear)
         {
             return false;
